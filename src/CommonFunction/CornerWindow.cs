@@ -1,0 +1,6 @@
+namespace ObraRix.CommonFunction
+{
+    public class CornerWindow
+    {
+    }
+}
