@@ -17,29 +17,11 @@ using ObraRix.CommonFunction;
 using System.Net.NetworkInformation;
 using System.Management;
 using ObraRix.Forms;
-using ObraRix.Jig;
 using ObraRix.Forms.UserControls;
 using System.Reflection;
 using ObraRix.Tool;
 using System.Web.Script.Serialization;
-using ObraRix.Stamp;
-using ObraRix.Bridge.Monitoring;
-using Autodesk.AutoCAD.DynamicLinkLibrary;
-using ObraRix.Hatch;
-using ObraRix.Bridge.ProcessRate;
-using ObraRix.Bridge.HelpInfo;
-using ObraRix.Bridge.StampCheck;
-using ObraRix.Bridge.RAchievementMonitoring;
-using ObraRix.Bridge.AllProcessSupervision;
-using ObraRix.Bridge.Antetittype;
-using ObraRix.Bridge.RSMedian;
-using ObraRix.Bridge.DeepRendering;
-using ObraRix.Bridge.ConferenceDisk;
 using System.Windows.Controls;
-using ObraRix.Bridge.PDFOutput;
-using ObraRix.Bridge.InteriorModelManag;
-using ObraRix.Bridge.DWGOut;
-using ObraRix.Bridge.MoreFunctions;
 
 namespace ObraRix
 {
@@ -64,7 +46,6 @@ namespace ObraRix
         /// lisp文件目录
         /// </summary>
         public static string lispDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\PeltetixCADPreferences\\lisp";
-        public static System.Windows.Window lengendWindow;
         public void Initialize()
         {
             var errorMsg = CheckUpgrade(version);

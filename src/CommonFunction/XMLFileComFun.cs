@@ -10,7 +10,7 @@
 
 using System;
 using System.Text.RegularExpressions;
-using System.Windows;
+using System.Windows.Forms;
 using System.Xml;
 
 #endregion

@@ -1,7 +1,5 @@
 using Autodesk.AutoCAD.Runtime;
 using System.Windows.Forms;
-using ObraRix.CADHelper;
-using ObraRix.CADHelper.AutoCAD;
 using ObraRix.CommonFunction;
 using ObraRix.Forms.UserControls;
 using Application = System.Windows.Forms.Application;

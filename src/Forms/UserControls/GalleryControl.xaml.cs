@@ -16,18 +16,19 @@ namespace ObraRix.Forms.UserControls
     /// </summary>
     public partial class GalleryControl : UserControl
     {
+        public static Window lengendWindow;
         public GalleryControl(string path)
         {
             InitializeComponent();
 
             BindTreeView(path);
 
-            App.lengendWindow?.Close();
+            lengendWindow?.Close();
 
-            App.lengendWindow = new Window();
-            App.lengendWindow.Content = this;
-            App.lengendWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            App.lengendWindow.Show();
+            lengendWindow = new Window();
+            lengendWindow.Content = this;
+            lengendWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            lengendWindow.Show();
         }
 
         /// <summary>
