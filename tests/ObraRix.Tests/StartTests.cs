@@ -28,6 +28,9 @@ namespace ObraRix.Tests
             Assert.Contains("程序加载中", output);
             Assert.Contains("Lisp loaded:", output);
             Assert.DoesNotContain("[Alert]", output);
+            var supportPath = ((AcadPreferences)Autodesk.AutoCAD.ApplicationServices.Application.Preferences).Files.SupportPath;
+            Assert.Contains("PeltetixCADPreferences\\pattern", supportPath);
+            Assert.Contains("PeltetixCADPreferences\\setting", supportPath);
 
             var tabs = App.paletteSet.Tabs;
             Assert.Equal(MajorTypes("建筑"), tabs.Select(t => t.Key).ToArray());
