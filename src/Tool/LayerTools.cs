@@ -22,7 +22,6 @@ using Form = System.Windows.Forms;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using System.Resources;
 using System.Drawing;
-using ObraRix.CommonFunction.ToKml;
 
 namespace ObraRix.Tool
 {
