@@ -642,11 +642,11 @@ namespace ObraRix.Tool
                         string objLyr = acInsert.Layer;
                         if (bpo.StringResult == "2.与块（参照）图层一致")
                         {
-                            BlockComFun.BlockRecursion(acT, acBlkTblRec, BlockReferenceTraverse, EntityTraverse, objLyr, bpoc.StringResult);
+                            BlockComFun.BlockRecursion(acT, acT.GetObject(acInsert.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord, BlockReferenceTraverse, EntityTraverse, objLyr, bpoc.StringResult);
                         }
                         else if (bpo.StringResult == "1.移动到0层")
                         {
-                            BlockComFun.BlockRecursion(acT, acBlkTblRec, BlockReferenceTraverseToZeroLayer, EntityTraverseToZeroLayer, objLyr, bpoc.StringResult);
+                            BlockComFun.BlockRecursion(acT, acT.GetObject(acInsert.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord, BlockReferenceTraverseToZeroLayer, EntityTraverseToZeroLayer, objLyr, bpoc.StringResult);
                         }
                     }
                     else
