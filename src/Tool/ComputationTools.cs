@@ -52,7 +52,7 @@ namespace ObraRix.Tool
 
             bool isNestedInBlk = true;
             //选择
-            SelectionSet ss = PromptComFun.GetSelectionSet(doc.Editor);
+            SelectionSet ss = PromptComFun.GetSelectionSet(doc.Editor, SelTypeEnum.GetSelection, null, null);
             if (ss != null)
             {
                 List<ObjectId> idList = new List<ObjectId>();
@@ -88,7 +88,7 @@ namespace ObraRix.Tool
 
             using (Transaction trans = db.TransactionManager.StartTransaction())
             {
-                SelectionSet ss = PromptComFun.GetSelectionSet(doc.Editor);
+                SelectionSet ss = PromptComFun.GetSelectionSet(doc.Editor, SelTypeEnum.GetSelection, null, null);
                 if (ss == null)
                 {
                     return;
@@ -428,7 +428,7 @@ namespace ObraRix.Tool
             {
                 BlockTableRecord btr = trans.GetObject(db.CurrentSpaceId, OpenMode.ForRead) as BlockTableRecord;
 
-                SelectionSet ss = PromptComFun.GetSelectionSet(doc.Editor);
+                SelectionSet ss = PromptComFun.GetSelectionSet(doc.Editor, SelTypeEnum.GetSelection, null, null);
                 if (ss == null)
                 {
                     return;
