@@ -1,0 +1,63 @@
+using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Xunit;
+
+namespace ObraRix.Tests
+{
+    public class ComputationTests
+    {
+        private static string Texts(params string[] texts) =>
+            string.Concat(texts.Select((t, i) => "<DBText Layer=\"0\" TextString=\"" + t + "\" Position=\"0," + i * 500 + ",0\" Height=\"250\" />"));
+
+        /// <summary>Runs RangeSel with the bounds on every entity and returns the texts of the pickfirst set it leaves.</summary>
+        private static string[] RangeSel(string drawing, string min, string max)
+        {
+            var doc = Cad.Open("<Drawing>" + drawing + "</Drawing>");
+            Cad.Run("RangeSel", min, max, "ALL");
+            var picked = doc.Editor.SelectImplied().Value?.GetObjectIds().ToList();
+            return Cad.Entities().Where(e => picked?.Contains(e.ObjectId) ?? false)
+                .Select(e => e is DBText t ? t.TextString : e is MText m ? m.Contents : ((Dimension)e).Measurement.ToString()).ToArray();
+        }
+
+        [Fact]
+        public void RangeSelSelectsTheNumericTextsMtextsAndDimensionsBetweenTheBounds()
+        {
+            var picked = RangeSel(Texts("3.5", "12", "abc") + "<MText Layer=\"0\" Contents=\"5\" Location=\"0,2000,0\" />"
+                + "<AlignedDimension Layer=\"0\" XLine1Point=\"0,0,0\" XLine2Point=\"8,0,0\" DimLinePoint=\"0,5,0\" />", "3", "10");
+            Assert.Equal(new[] { "3.5", "5", "8" }, picked);
+        }
+
+        [Fact]
+        public void RangeSelKeepsBothBoundsAndSkipsTextsThatAreNoNumbers()
+        {
+            Assert.Equal(new[] { "-2", "10" }, RangeSel(Texts("-2", "-2.5", "10", "10.01", "3.5m", ".5", "abc"), "-2", "10"));
+
+            Cad.Open("<Drawing>" + Texts("5") + "</Drawing>");
+            var output = Cad.Run("RangeSel", "1", "x", "ALL");
+            Assert.Contains("[Alert] 请输入数字！", output);
+            Assert.DoesNotContain("Select objects", output);
+        }
+
+        [Fact]
+        public void EleBlkSumTabulatesTheDevicesOfTheLegendDrawingAlsoInsideOtherBlocks()
+        {
+            Cad.Open("<Drawing>"
+                + "<BlockTableRecord Name=\"灯\"><Circle Layer=\"0\" Center=\"0,0,0\" Radius=\"200\" /><AttributeDefinition Tag=\"A\" TextString=\"吸顶灯\" /></BlockTableRecord>"
+                + "<BlockTableRecord Name=\"开关\"><AttributeDefinition Tag=\"S\" TextString=\"单联开关\" /></BlockTableRecord>"
+                + "<BlockTableRecord Name=\"灯组\"><BlockReference Layer=\"0\" Block=\"灯\" Position=\"0,0,0\"><Attribute Tag=\"A\" TextString=\"吸顶灯\" /></BlockReference>"
+                + "<AttributeDefinition Tag=\"A\" TextString=\"灯组\" /></BlockTableRecord>"
+                + "<BlockReference Layer=\"0\" Block=\"灯\" Position=\"0,0,0\"><Attribute Tag=\"A\" TextString=\"吸顶灯\" /></BlockReference>"
+                + "<BlockReference Layer=\"0\" Block=\"开关\" Position=\"500,0,0\"><Attribute Tag=\"S\" TextString=\"单联开关\" /></BlockReference>"
+                + "<BlockReference Layer=\"0\" Block=\"灯\" Position=\"1000,0,0\"><Attribute Tag=\"A\" TextString=\"吸顶灯\" /></BlockReference>"
+                + "<BlockReference Layer=\"0\" Block=\"灯组\" Position=\"2000,0,0\"><Attribute Tag=\"A\" TextString=\"灯组\" /></BlockReference>"
+                + "<BlockReference Layer=\"0\" Block=\"开关\" Position=\"3000,0,0\"><Attribute Tag=\"S\" TextString=\"双联开关\" /></BlockReference>"
+                + "</Drawing>");
+            Cad.Run("EleBlkSum", "ALL", "0,-5000");
+            var table = Cad.Entities().OfType<Table>().Single();
+            Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(0, -5000, 0), table.Position);
+            var cells = Enumerable.Range(0, table.NumRows).Select(r => table.Cells[r, 0].TextString + "=" + table.Cells[r, 1].TextString).ToArray();
+            Assert.Equal(new[] { "设备统计表=", "名称=数量(个)", "吸顶灯=3", "单联开关=1" }, cells);
+        }
+    }
+}
