@@ -867,7 +867,7 @@ namespace ObraRix.Tool
             window.Height = 600d;
             window.Width = 800d;
             window.ResizeMode = ResizeMode.NoResize;
-            window.Show();
+            window.ShowDialog();
             ElePrfEntity elePrfEntity = eleProfileLayer.elePrfEnt;
             Hcadlib hcad = new Hcadlib();
             Point3d point3d = hcad.Getmypoint("\n请选择放置点");

@@ -1,7 +1,6 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using DotNetARX;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,8 +13,6 @@ using System.Windows.Media;
 using System.Text.RegularExpressions;
 using ObraRix.ZBEntity;
 using ObraRix.Forms.GenerativeDesignUserControl;
-using ObraRix.ZBCommand;
-using ObraRix.ZBDefine;
 using System.Windows.Threading;
 
 namespace ObraRix.Forms.GenerativeDesignUserControl

@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
-using ModuleMaster;
 using System.Text.RegularExpressions;
 using ObraRix.ParametricComponents;
 using ObraRix.CommonFunction;

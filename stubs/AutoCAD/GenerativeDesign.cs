@@ -1,0 +1,45 @@
+// Stand-in of the AutoCAD .NET API (Autodesk.AutoCAD.DatabaseServices, EditorInput): draw order
+// tables, entity coordinate systems, best-fit extents and selection options that the generative
+// design windows call. AutoCAD itself is not rebuilt.
+using System.Linq;
+using Autodesk.AutoCAD.Geometry;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public abstract partial class Entity
+    {
+        public Matrix3d Ecs => Matrix3d.Identity;
+    }
+
+    public partial class BlockReference
+    {
+        public Extents3d GeometryExtentsBestFit() => GeometricExtents;
+    }
+
+    /// <summary>The draw order of a block's entities: the order of its entity list.</summary>
+    public partial class DrawOrderTable : DBObject
+    {
+        public void MoveToTop(ObjectIdCollection ids)
+        {
+            var btr = (BlockTableRecord)OwnerId.Object;
+            db.TransactionManager.TopTransaction?.Snapshot(btr);
+            var moved = ids.Cast<ObjectId>().Select(i => i.handle).ToList();
+            btr.entities.RemoveAll(moved.Contains);
+            btr.entities.AddRange(moved);
+        }
+    }
+
+    public partial class BlockTableRecord
+    {
+        [HandleRef] internal long drawOrderTable;
+        public ObjectId DrawOrderTableId => new ObjectId(db, drawOrderTable != 0 ? drawOrderTable : drawOrderTable = db.AddObject(new DrawOrderTable(), handle));
+    }
+}
+
+namespace Autodesk.AutoCAD.EditorInput
+{
+    public partial class PromptSelectionOptions
+    {
+        public bool SelectEverythingInAperture { get; set; }
+    }
+}
