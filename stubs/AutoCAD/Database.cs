@@ -472,6 +472,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 bt.Add(target);
             }
             target.Origin = source.Insbase;
+            target.isDynamic = ((BlockTableRecord)srcMs.Object).isDynamic; target.dynamicProperties = ((BlockTableRecord)srcMs.Object).dynamicProperties.ToList();
             var map = DwgFiler.CloneInto(source, ((BlockTableRecord)srcMs.Object).Entities.Cast<DBObject>().ToList(), this, target.handle, DuplicateRecordCloning.Ignore);
             foreach (var e in ((BlockTableRecord)srcMs.Object).Entities) target.entities.Add(map[e.handle]);
             return target.ObjectId;

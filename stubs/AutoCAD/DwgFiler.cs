@@ -227,7 +227,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     case TextStyleTableRecord s: ((SymbolTable)db.TextStyleTableId.Object).Add(s); break;
                     case LinetypeTableRecord s: ((SymbolTable)db.LinetypeTableId.Object).Add(s); break;
                     case BlockTableRecord b:
-                        db.BlockTable.Add(b);
+                        if (db.BlockTable.Find(b.Name) is BlockTableRecord space) ReadInto(b = space, el, h => new ObjectId(db, h), true); // model space: its dynamic data
+                        else db.BlockTable.Add(b);
                         foreach (var child in el.Elements().Where(c => types.ContainsKey(c.Name.LocalName)))
                             ReadEntity(db, child, b);
                         break;

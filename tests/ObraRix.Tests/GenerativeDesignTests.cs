@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Xunit;
+
+namespace ObraRix.Tests
+{
+    public class GenerativeDesignTests
+    {
+        private const string RailLayer = "A-立面阳台栏杆";
+
+        private static string H(Entity e) => e.Handle.Value.ToString("X");
+        private static List<BlockReference> Railings() => Cad.Entities().OfType<BlockReference>().Where(b => b.Layer == RailLayer).ToList();
+        private static List<DBObject> Contents(BlockReference br)
+        {
+            using (var tr = br.Database.TransactionManager.StartTransaction())
+                return ((BlockTableRecord)tr.GetObject(br.BlockTableRecord, OpenMode.ForRead)).Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).ToList();
+        }
+        private static Dictionary<string, object> Props(BlockReference br) => br.DynamicBlockReferencePropertyCollection.ToDictionary(p => p.PropertyName, p => p.Value);
+
+        [Fact]
+        public void IronRailingsFollowPickedLinesPolylineSegmentsAndLinesInABlock()
+        {
+            Cad.Open(@"<Drawing>
+  <BlockTableRecord Name=""BAL""><Line Start=""0,-3000,0"" End=""1000,-3000,0"" /></BlockTableRecord>
+  <Line Start=""3000,0,0"" End=""0,0,0"" />
+  <Polyline><vertices><i Point=""0,5000"" /><i Point=""2000,5000"" /><i Point=""2000,7000"" /></vertices></Polyline>
+  <BlockReference Block=""BAL"" Position=""0,0,0"" />
+</Drawing>");
+            var ents = Cad.Entities();
+            var bal = (BlockReference)ents[2];
+            var nested = H((Entity)Contents(bal)[0]);
+            Cad.Run("CreateHandrail", "1", "1200", "", H(ents[0]), H(ents[1]), "*Cancel*");
+            // 块中单线：选到非线对象（块参照本身）结束
+            Cad.Run("CreateHandrail", "", "", "2", H(bal) + ">" + nested, H(bal));
+
+            var rails = Railings();
+            Assert.Equal(new[] { "0,0", "0,5000", "2000,5000", "0,-3000" }, rails.Select(r => r.Position.X + "," + r.Position.Y));
+            Assert.Equal(new[] { 0, 0, 90, 0 }, rails.Select(r => (int)System.Math.Round(r.Rotation * 180 / System.Math.PI)));
+            Assert.Equal(new[] { 2940d, 1940, 1940, 940 }, rails.Select(r => (double)Props(r)["ArrayLength"]));
+            Assert.Equal(new[] { 1200d, 1200, 1200, 1100 }, rails.Select(r => (double)Props(r)["Height"]));
+            Assert.True(Cad.Layer(RailLayer).ObjectId.IsValid);
+        }
+
+        [Fact]
+        public void GlassRailingsFillEveryLineOfTheRailingLayerAndHatchThePanel()
+        {
+            Cad.Open(@"<Drawing>
+  <LayerTableRecord Name=""A-立面阳台栏杆"" />
+  <BlockTableRecord Name=""BAL""><Line Layer=""A-立面阳台栏杆"" Start=""0,3000,0"" End=""2000,3000,0"" /></BlockTableRecord>
+  <Line Layer=""A-立面阳台栏杆"" Start=""0,0,0"" End=""3000,0,0"" />
+  <Line Layer=""0"" Start=""0,9000,0"" End=""3000,9000,0"" />
+  <BlockReference Block=""BAL"" Position=""0,0,0"" />
+</Drawing>");
+            var output = Cad.Run("CreateHandrail", "2", "1000", "30", "3");
+
+            Assert.DoesNotContain("[Alert]", output);
+            var rails = Railings();
+            Assert.Equal(new[] { "0,0", "0,3000" }, rails.Select(r => r.Position.X + "," + r.Position.Y));
+            var p = Props(rails[0]);
+            Assert.Equal(new[] { 1000d, 3000, 230, 2400, 230 }, new[] { "Height", "Length", "StartLength", "ArrayLength", "EndLength" }.Select(n => (double)p[n]));
+            Assert.Equal(330d, (double)Props(rails[1])["StartLength"]);
+            var hatch = Contents(rails[0]).OfType<Hatch>().First();
+            Assert.Equal("栏杆_玻璃", hatch.PatternName);
+            Assert.Equal(30d, hatch.PatternScale);
+            Assert.True(hatch.Area > 0);
+        }
+
+        [Fact]
+        public void WrongAnswersAndUnfitLinesGiveAlertsAndNoRailing()
+        {
+            Cad.Open(@"<Drawing>
+  <Line Start=""0,0,0"" End=""1300,0,0"" />
+  <Polyline Closed=""true""><vertices><i Point=""0,5000"" /><i Point=""2000,5000"" /><i Point=""2000,7000"" /></vertices></Polyline>
+</Drawing>");
+            var ents = Cad.Entities();
+            Assert.Contains("[Alert] 请输入数字！", Cad.Run("CreateHandrail", "1", "1.1m"));
+            Assert.Contains("[Alert] 请输入数字！", Cad.Run("CreateHandrail", "2", "", "x"));
+            Assert.Contains("[Alert] 线长度需大于1200mm", Cad.Run("CreateHandrail", "2", "", "", "", H(ents[0]), "*Cancel*"));
+            Assert.Contains("[Alert] 本功能不支持闭合多义线！", Cad.Run("CreateHandrail", "1", "", "", H(ents[1]), "*Cancel*"));
+            Assert.Empty(Railings());
+        }
+    }
+}
