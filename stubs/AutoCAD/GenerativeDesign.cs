@@ -32,7 +32,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public partial class BlockTableRecord
     {
         [HandleRef] internal long drawOrderTable;
-        public ObjectId DrawOrderTableId => new ObjectId(db, drawOrderTable != 0 ? drawOrderTable : drawOrderTable = db.AddObject(new DrawOrderTable(), handle));
+        public ObjectId DrawOrderTableId
+        {
+            get
+            {
+                if (drawOrderTable == 0) { db.TransactionManager.TopTransaction?.Snapshot(this); drawOrderTable = db.AddObject(new DrawOrderTable(), handle); }
+                return new ObjectId(db, drawOrderTable);
+            }
+        }
     }
 }
 
