@@ -601,13 +601,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var s = c.StartPoint; var t = c.EndPoint;
             bool forward = s.IsEqualTo(end, new Tolerance(1e-6, 1e-6));
             if (!forward && !t.IsEqualTo(end, new Tolerance(1e-6, 1e-6))) throw new Runtime.Exception(ErrorStatus.InvalidInput, "not connected");
+            if (c is Polyline p) { var parts = new DBObjectCollection(); p.Explode(parts); if (!forward) parts.Reverse(); foreach (Entity x in parts) JoinEntity(x); return; }
             double bulge = 0;
             if (c is Arc a) bulge = Math.Tan(a.TotalAngle / 4) * (forward ? 1 : -1);
             var last = vertices[vertices.Count - 1]; last.Bulge = bulge; vertices[vertices.Count - 1] = last;
             var next = forward ? t : s;
             AddVertexAt(vertices.Count, new Point2d(next.X, next.Y), 0, 0, 0);
         }
-        public Matrix3d Ecs => Matrix3d.Identity;
     }
 
     public partial class LineSegment3d
