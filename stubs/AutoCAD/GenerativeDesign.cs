@@ -1,16 +1,11 @@
 // Stand-in of the AutoCAD .NET API (Autodesk.AutoCAD.DatabaseServices, EditorInput): draw order
-// tables, entity coordinate systems, best-fit extents and selection options that the generative
+// tables, best-fit extents and selection options that the generative
 // design windows call. AutoCAD itself is not rebuilt.
 using System.Linq;
 using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public abstract partial class Entity
-    {
-        public Matrix3d Ecs => Matrix3d.Identity;
-    }
-
     public partial class BlockReference
     {
         public Extents3d GeometryExtentsBestFit() => GeometricExtents;
