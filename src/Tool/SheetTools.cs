@@ -23,6 +23,32 @@ namespace ObraRix.Tool
             Application.ShowModelessDialog(hf);
 
         }
+
+        //批量打印
+        [CommandMethod("BatchPlot")]
+        public void BatchPlot()
+        {
+            BatchPlotControl batchPlotControl = new BatchPlotControl();
+            System.Windows.Window window = new System.Windows.Window();
+            window.Content = batchPlotControl;
+            window.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+            window.Height = 500d;
+            window.Width = 500d;
+            window.Show();
+        }
+
+        //自定义命令简称
+        [CommandMethod("CustomCommand")]
+        public void CustomCommand()
+        {
+            CustomCommandControl customCommandControl = new CustomCommandControl();
+            System.Windows.Window window = new System.Windows.Window();
+            window.Content = customCommandControl;
+            window.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+            window.Height = 500d;
+            window.Width = 420d;
+            window.Show();
+        }
     }
 
 }

@@ -343,15 +343,6 @@ namespace Autodesk.AutoCAD.EditorInput
         }
     }
 
-    public partial class ViewTableRecord : DatabaseServices.ViewTableRecord
-    {
-        public Point2d CenterPoint { get; set; }
-        public double Height { get; set; } = 300;
-        public double Width { get; set; } = 500;
-        public Point3d Target { get; set; }
-        public Vector3d ViewDirection { get; set; } = Vector3d.ZAxis;
-    }
-
     public partial class Editor
     {
         private readonly Document doc;
@@ -715,6 +706,15 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
+    public partial class ViewTableRecord
+    {
+        public Point2d CenterPoint { get; set; }
+        public double Height { get; set; } = 300;
+        public double Width { get; set; } = 500;
+        public Point3d Target { get; set; }
+        public Vector3d ViewDirection { get; set; } = Vector3d.ZAxis;
+    }
+
     public static partial class EntityDrawExtensions
     {
         /// <summary>Stand-in: an entity drawn into a jig's view draws nothing.</summary>

@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Tolerance(double equalVector, double equalPoint) { EqualVector = equalVector; EqualPoint = equalPoint; }
     }
 
-    public struct Point2d
+    public partial struct Point2d
     {
         public double X { get; }
         public double Y { get; }
@@ -33,7 +33,7 @@ namespace Autodesk.AutoCAD.Geometry
         public override string ToString() => "(" + X.ToString(CultureInfo.InvariantCulture) + "," + Y.ToString(CultureInfo.InvariantCulture) + ")";
     }
 
-    public struct Vector2d
+    public partial struct Vector2d
     {
         public double X { get; }
         public double Y { get; }
