@@ -154,7 +154,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
                     sb.Append(" at=").Append(P(t.Position)).Append(" height=").Append(F(t.Height)).Append(" rotation=").Append(F(t.Rotation)).Append(" text=\"").Append(t.TextString).Append('"');
                     break;
                 case MText m: sb.Append(" at=").Append(P(m.Location)).Append(" height=").Append(F(m.TextHeight)).Append(" text=\"").Append(m.Contents.Replace("\n", "\\P")).Append('"'); break;
-                case BlockReference br:
+                case BlockReference br when !(e is IListable):
                     sb.Append(" block=").Append(br.Name).Append(" at=").Append(P(br.Position)).Append(" rotation=").Append(F(br.Rotation)).Append(" scale=").Append(br.ScaleFactors);
                     foreach (ObjectId id in br.AttributeCollection) if (id.Object is AttributeReference ar) sb.Append(' ').Append(ar.Tag).Append("=\"").Append(ar.TextString).Append('"');
                     foreach (var p in br.DynamicBlockReferencePropertyCollection) sb.Append(" [").Append(p.PropertyName).Append('=').Append(Convert.ToString(p.Value, CultureInfo.InvariantCulture)).Append(']');
