@@ -130,6 +130,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["PICKFIRST"] = (short)1, ["TEXTSIZE"] = 2.5, ["DIMSCALE"] = 1.0, ["LTSCALE"] = 1.0, ["INSUNITS"] = (short)4, ["HPSCALE"] = 1.0, ["HPNAME"] = "ANGLE",
             ["SNAPMODE"] = (short)0, ["QAFLAGS"] = (short)0, ["ATTREQ"] = (short)1, ["ATTDIA"] = (short)0, ["CELTSCALE"] = 1.0, ["LWDISPLAY"] = (short)0,
             ["SECURELOAD"] = (short)1, ["PEDITACCEPT"] = (short)0, ["DELOBJ"] = (short)1, ["PDMODE"] = (short)0, ["USERI1"] = (short)0, ["USERS1"] = "",
+            ["BACKGROUNDPLOT"] = (short)2, ["RE-INIT"] = (short)0,
         };
         private static Database Db => DocumentManager.MdiActiveDocument?.Database;
         /// <summary>AutoCAD's defaults; CLAYER, TILEMODE and DWGNAME come from the active drawing.</summary>
