@@ -273,6 +273,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 return new DynamicBlockReferencePropertyCollection(list);
             }
         }
+        /// <summary>A copy outside the drawing: its attributes stay with the original.</summary>
+        public override object Clone() { var c = (BlockReference)base.Clone(); c.attributes = new List<long>(); return c; }
         public void ResetBlock() => dynamicValues.Clear();
         public void ConvertToStaticBlock() { }
         internal override IEnumerable<Point3d> ExtentPoints()

@@ -74,6 +74,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             db.TransactionManager.TopTransaction?.Snapshot(this);
             db.AddObject(record, handle);
             records.Add(record.handle);
+            if (record is BlockTableRecord btr) btr.AppendPending();
             return record.ObjectId;
         }
         public SymbolTable IncludingErased => this;
@@ -164,6 +165,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal bool isDynamic;
         [HandleRef] internal long dynamicOwner;
         internal List<DynamicProperty> dynamicProperties = new List<DynamicProperty>();
+        // Entities appended before the record is in a drawing: they go in with it.
+        [NonSerialized] private List<Entity> pending = new List<Entity>();
 
         public bool IsLayout => name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase) || name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
         public bool IsAnonymous => name.StartsWith("*") && !IsLayout;
@@ -176,12 +179,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId AppendEntity(Entity entity)
         {
-            if (db == null) throw new Runtime.Exception(ErrorStatus.NoDatabase);
+            if (db == null) { pending.Add(entity); return ObjectId.Null; }
             if (entity.db != null) throw new Runtime.Exception(ErrorStatus.InvalidInput, "entity already in a database");
             db.TransactionManager.TopTransaction?.Snapshot(this);
             db.AddObject(entity, handle);
             entities.Add(entity.handle);
             return entity.ObjectId;
+        }
+
+        internal void AppendPending()
+        {
+            foreach (var e in pending) AppendEntity(e);
+            pending.Clear();
         }
 
         public ObjectIdCollection GetBlockReferenceIds(bool directOnly, bool forceValidity)

@@ -90,6 +90,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsHighlighted => highlighted;
         public void Highlight() => highlighted = true;
         public void Draw() { }
+        public void RecordGraphicsModified(bool setModified) { }
         public void Unhighlight() => highlighted = false;
         public void SetDatabaseDefaults() => SetDatabaseDefaults(HostApplicationServices.WorkingDatabase);
         public void SetDatabaseDefaults(Database d)
