@@ -649,6 +649,7 @@ namespace ObraRix.CommonFunction
                         {
                             BlockReference br = ent as BlockReference;
                             AttributeCollection attColl = br.AttributeCollection;
+                            bool isDevice = false;
                             foreach (ObjectId attId in attColl)
                             {
                                 DBObject attOjbect = acTrans.GetObject(attId, OpenMode.ForRead);
@@ -657,6 +658,7 @@ namespace ObraRix.CommonFunction
                                     AttributeReference attRef = attOjbect as AttributeReference;
                                     if ((attRef.Tag=="A" || attRef.Tag == "S") && blkRefs.Contains(attRef.TextString))
                                     {
+                                        isDevice = true;
                                         if (!blkCnt.ContainsKey(attRef.TextString))
                                         {
                                             blkCnt.Add(attRef.TextString, 1);
@@ -666,15 +668,12 @@ namespace ObraRix.CommonFunction
                                             blkCnt[attRef.TextString]++;
                                         }
                                     }
-                                    else
-                                    {
-                                        if (!br.BlockTableRecord.IsNull)
-                                        {
-                                            BlockTableRecord btrBlkRef = acTrans.GetObject(br.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
-                                            BlockRecursion(acTrans, btrBlkRef, blkRefs, ref blkCnt);
-                                        }
-                                    }
                                 }
+                            }
+                            if (!isDevice && !br.BlockTableRecord.IsNull)
+                            {
+                                BlockTableRecord btrBlkRef = acTrans.GetObject(br.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
+                                BlockRecursion(acTrans, btrBlkRef, blkRefs, ref blkCnt);
                             }
                         }
                     }

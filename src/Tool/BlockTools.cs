@@ -705,11 +705,11 @@ namespace ObraRix.Tool
                     clone[i] = (BlockReference)entities[i].Clone();//克隆对象
                 }
                 BlockTableRecord btRec, btRec1;
-                btRec=new BlockTableRecord();
 
                 //如果文字存在于块中，将文字旋转翻转以匹配最终图形
                 for (int i = 0; i < clone.Length; i++)
                 {
+                    btRec=new BlockTableRecord();
                     DBObjectCollection DBOC = new DBObjectCollection();//创建块内实体的集合
                     clone[i].Explode(DBOC);
 

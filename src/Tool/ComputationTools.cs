@@ -65,7 +65,12 @@ namespace ObraRix.Tool
                         {
                             BlockReference br = sEntity as BlockReference;
                             BlockTableRecord btr = trans.GetObject(br.BlockTableRecord, OpenMode.ForRead, false, true) as BlockTableRecord;
-                            BlockComFun.BlockRecursion(trans, btr, isNestedInBlk, RangeSelFunc, reString, max, min, db.CurrentSpaceId, ref idList);
+                            List<ObjectId> blkIdList = new List<ObjectId>();
+                            BlockComFun.BlockRecursion(trans, btr, isNestedInBlk, RangeSelFunc, reString, max, min, db.CurrentSpaceId, ref blkIdList);
+                            if (blkIdList.Count > 0)
+                            {
+                                idList.Add(so.ObjectId);
+                            }
                         }
                         else
                         {
@@ -440,6 +445,7 @@ namespace ObraRix.Tool
                     {
                         BlockReference br = entity as BlockReference;
                         AttributeCollection ac = br.AttributeCollection;
+                        bool isDevice = false;
                         foreach (ObjectId id in ac)
                         {
                             DBObject obj = trans.GetObject(id, OpenMode.ForRead);
@@ -449,6 +455,7 @@ namespace ObraRix.Tool
 
                                 if ((ar.Tag == "A" || ar.Tag == "S") && attVal.Contains(ar.TextString))
                                 {
+                                    isDevice = true;
                                     if (!blkDic.ContainsKey(ar.TextString))
                                     {
                                         blkDic.Add(ar.TextString, 1);
@@ -458,13 +465,13 @@ namespace ObraRix.Tool
                                         blkDic[ar.TextString]++;
                                     }
                                 }
-                                else
-                                {
-                                    //如果指定块块中的块
-                                    BlockTableRecord blkBtr = trans.GetObject(br.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
-                                    BlockComFun.BlockRecursion(trans, blkBtr, attVal, ref blkDic);
-                                }
                             }
+                        }
+                        if (!isDevice)
+                        {
+                            //如果指定块块中的块
+                            BlockTableRecord blkBtr = trans.GetObject(br.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
+                            BlockComFun.BlockRecursion(trans, blkBtr, attVal, ref blkDic);
                         }
                     }
                 }

@@ -113,6 +113,8 @@ namespace ObraRix.Tool
                     while (true)
                     {
                         PromptNestedEntityResult pneRes = ed.GetNestedEntity(pneo);
+                        if (pneRes.Status != PromptStatus.OK)
+                            break;
 
                         if (pneRes.ObjectId.ObjectClass.DxfName == "LINE" || pneRes.ObjectId.ObjectClass.DxfName == "LWPOLYLINE")
                         {
@@ -122,7 +124,7 @@ namespace ObraRix.Tool
                             }
                             else
                             {
-                                Entity ent = transaction.GetObject(pneRes.ObjectId, OpenMode.ForRead) as Entity;
+                                Entity ent = (transaction.GetObject(pneRes.ObjectId, OpenMode.ForRead) as Entity).GetTransformedCopy(pneRes.Transform);
                                 LineOrPolylineDrawHandrail(transaction, db, blockTableRecord, handrailOption, handrailheight, ent);
                             }
                         }
@@ -289,7 +291,7 @@ namespace ObraRix.Tool
             String glass_railings = Filepath + "插件使用\\立面栏杆\\恒远栏杆_玻璃.dwg";     //玻璃栏杆路径
 
             ObjectId btrId;     //块ID
-            String btrName = "";          //二维块名
+            String btrName = handrailOption == "玻璃栏杆" ? "筑博栏杆_玻璃" : "筑博栏杆_铁艺";          //二维块名
             Database SouceBlockDb = new Database(false, true);
 
             //判断选项，插入铁艺栏杆或玻璃栏杆

@@ -131,6 +131,13 @@ namespace ObraRix.Tests
 
             Cad.Run("MirrorExcludeText", "21", "0,1000", "100,1000", "Y");
             Assert.DoesNotContain("block=DOOR at", List());
+
+            // 不同块的两个参照：各自生成新块
+            Cad.Open(Door.Replace("</Drawing>", "<BlockTableRecord Name='WIN2'><DBText TextString='C' Position='200,200,0' Height='100' /></BlockTableRecord>"
+                + "<BlockReference Block='WIN2' Position='5000,0,0' /></Drawing>"));
+            Cad.Run("MirrorExcludeText", string.Join(" ", Cad.Entities().OfType<BlockReference>().Select(b => b.Handle.Value.ToString("X"))), "0,1000", "100,1000", "N");
+            Assert.EndsWith("|BlockReference layer=0 block=DOOR_1 at=(0,0,0) rotation=0 scale=(1,1,1)|BlockReference layer=0 block=WIN2_1 at=(0,0,0) rotation=0 scale=(1,1,1)", List());
+            Assert.Equal("DBText@(5280,1800,0)", Block("WIN2_1"));
         }
 
         [Fact]

@@ -25,17 +25,17 @@ namespace ObraRix.Tests
   <BlockTableRecord Name=""BAL""><Line Start=""0,-3000,0"" End=""1000,-3000,0"" /></BlockTableRecord>
   <Line Start=""3000,0,0"" End=""0,0,0"" />
   <Polyline><vertices><i Point=""0,5000"" /><i Point=""2000,5000"" /><i Point=""2000,7000"" /></vertices></Polyline>
-  <BlockReference Block=""BAL"" Position=""0,0,0"" />
+  <BlockReference Block=""BAL"" Position=""30000,5000,0"" />
 </Drawing>");
             var ents = Cad.Entities();
             var bal = (BlockReference)ents[2];
             var nested = H((Entity)Contents(bal)[0]);
             Cad.Run("CreateHandrail", "1", "1200", "", H(ents[0]), H(ents[1]), "*Cancel*");
-            // 块中单线：选到非线对象（块参照本身）结束
-            Cad.Run("CreateHandrail", "", "", "2", H(bal) + ">" + nested, H(bal));
+            // 块中单线：按块参照所在位置生成，Esc 结束
+            Cad.Run("CreateHandrail", "", "", "2", H(bal) + ">" + nested, "*Cancel*");
 
             var rails = Railings();
-            Assert.Equal(new[] { "0,0", "0,5000", "2000,5000", "0,-3000" }, rails.Select(r => r.Position.X + "," + r.Position.Y));
+            Assert.Equal(new[] { "0,0", "0,5000", "2000,5000", "30000,2000" }, rails.Select(r => r.Position.X + "," + r.Position.Y));
             Assert.Equal(new[] { 0, 0, 90, 0 }, rails.Select(r => (int)System.Math.Round(r.Rotation * 180 / System.Math.PI)));
             Assert.Equal(new[] { 2940d, 1940, 1940, 940 }, rails.Select(r => (double)Props(r)["ArrayLength"]));
             Assert.Equal(new[] { 1200d, 1200, 1200, 1100 }, rails.Select(r => (double)Props(r)["Height"]));
@@ -64,6 +64,11 @@ namespace ObraRix.Tests
             Assert.Equal("栏杆_玻璃", hatch.PatternName);
             Assert.Equal(30d, hatch.PatternScale);
             Assert.True(hatch.Area > 0);
+
+            // 再画铁艺栏杆并再次按图层生成：玻璃栏杆不变，栏杆块中的线不再生成栏杆
+            Cad.Run("CreateHandrail", "1", "", "1", H(Cad.Entities()[1]), "*Cancel*");
+            Cad.Run("CreateHandrail", "1", "", "3");
+            Assert.Equal(new[] { "筑博栏杆_玻璃", "筑博栏杆_玻璃", "筑博栏杆_铁艺", "筑博栏杆_铁艺", "筑博栏杆_铁艺" }, Railings().Select(r => r.Name));
         }
 
         [Fact]
