@@ -184,6 +184,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             db.TransactionManager.TopTransaction?.Snapshot(this);
             db.AddObject(entity, handle);
             entities.Add(entity.handle);
+            (entity as Table)?.LayOut(true);
             return entity.ObjectId;
         }
 

@@ -1,6 +1,7 @@
 // Stand-in of the AutoCAD .NET API (Autodesk.AutoCAD.DatabaseServices): tables with cells, merged
-// ranges, row heights and column widths, only the members the plug-in calls. AutoCAD itself is
-// not rebuilt.
+// ranges, row heights and column widths, only the members the plug-in calls; a table in a drawing
+// shows through its own anonymous block (*T…) holding each non-empty cell's text as an MText.
+// AutoCAD itself is not rebuilt.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,8 +96,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void MergeCells(CellRange range) { Touch(); merged.Add(new Range { Top = range.TopRow, Left = range.LeftColumn, Bottom = range.BottomRow, Right = range.RightColumn }); }
         public void UnmergeCells(CellRange range) { Touch(); merged.RemoveAll(m => m.Top == range.TopRow && m.Left == range.LeftColumn); }
         internal Range MergedRangeOf(int row, int column) => merged.FirstOrDefault(m => row >= m.Top && row <= m.Bottom && column >= m.Left && column <= m.Right);
-        public void GenerateLayout() { }
-        public void RecomputeTableBlock(bool forceUpdate) { }
+        public void GenerateLayout() => LayOut(false);
+        public void RecomputeTableBlock(bool forceUpdate) => LayOut(false);
+        /// <summary>Fills the table's block (a new one when asked or when it has none here) with the cells' texts; outside a drawing it waits for AppendEntity.</summary>
+        internal void LayOut(bool newBlock)
+        {
+            if (db == null) return;
+            var btr = newBlock ? null : Definition;
+            if (btr == null) BlockTableRecord = db.BlockTable.Add(btr = new BlockTableRecord { Name = "*T" + Handle });
+            foreach (var e in btr.Entities.ToList()) { db.TransactionManager.TopTransaction?.Snapshot(e); e.Erase(); }
+            for (int r = 0; r < NumRows; r++)
+                for (int c = 0; c < NumColumns; c++)
+                    if (Data(r, c).Text != "")
+                        btr.AppendEntity(new MText { Contents = Data(r, c).Text, TextHeight = Data(r, c).TextHeight, Location = new Point3d(columnWidths.Take(c).Sum(), -rowHeights.Take(r).Sum(), 0) });
+        }
         internal override IEnumerable<Point3d> ExtentPoints() => new[] { Position, new Point3d(Position.X + Width, Position.Y - Height, Position.Z) };
         public override void TransformBy(Matrix3d m) { Position = m.Apply(Position); }
         /// <summary>Size, then each row's cells as text; a merged range shows once, at its top-left cell.</summary>

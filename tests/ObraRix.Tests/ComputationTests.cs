@@ -29,6 +29,14 @@ namespace ObraRix.Tests
                 + "<BlockTableRecord Name=\"B6\">" + Texts("6") + "</BlockTableRecord><BlockTableRecord Name=\"B99\">" + Texts("99") + "</BlockTableRecord>"
                 + "<BlockReference Layer=\"0\" Block=\"B6\" Position=\"5000,0,0\" /><BlockReference Layer=\"0\" Block=\"B99\" Position=\"6000,0,0\" />", "3", "10");
             Assert.Equal(new[] { "3.5", "5", "8", "B6" }, picked);
+
+            // EleBlkSum 的表格：单元格中的数量在范围内时选中表格
+            var doc = Cad.Open("<Drawing><BlockTableRecord Name=\"灯\"><AttributeDefinition Tag=\"A\" TextString=\"吸顶灯\" /></BlockTableRecord>"
+                + "<BlockReference Layer=\"0\" Block=\"灯\" Position=\"0,0,0\"><Attribute Tag=\"A\" TextString=\"吸顶灯\" /></BlockReference>"
+                + "<BlockReference Layer=\"0\" Block=\"灯\" Position=\"500,0,0\"><Attribute Tag=\"A\" TextString=\"吸顶灯\" /></BlockReference></Drawing>");
+            Cad.Run("EleBlkSum", "ALL", "0,-5000");
+            Cad.Run("RangeSel", "2", "2", "ALL");
+            Assert.IsType<Table>(Cad.Entities().Single(e => doc.Editor.SelectImplied().Value.GetObjectIds().Contains(e.ObjectId)));
         }
 
         [Fact]
@@ -64,10 +72,15 @@ namespace ObraRix.Tests
                 + "<BlockReference Layer=\"0\" Block=\"房间\" Position=\"5000,0,0\"><Attribute Tag=\"NO\" TextString=\"101\" /><Attribute Tag=\"AREA\" TextString=\"20\" /></BlockReference>"
                 + "</Drawing>");
             Cad.Run("EleBlkSum", "ALL", "0,-5000");
-            var table = Cad.Entities().OfType<Table>().Single();
-            Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(0, -5000, 0), table.Position);
-            var cells = Enumerable.Range(0, table.NumRows).Select(r => table.Cells[r, 0].TextString + "=" + table.Cells[r, 1].TextString).ToArray();
-            Assert.Equal(new[] { "设备统计表=", "名称=数量(个)", "吸顶灯=5", "单联开关=3" }, cells);
+            // 再统计一次：已有的表格不是设备，也不含设备
+            Cad.Run("EleBlkSum", "ALL", "0,-20000");
+            var tables = Cad.Entities().OfType<Table>().ToList();
+            Assert.Equal(new[] { new Autodesk.AutoCAD.Geometry.Point3d(0, -5000, 0), new Autodesk.AutoCAD.Geometry.Point3d(0, -20000, 0) }, tables.Select(t => t.Position));
+            foreach (var table in tables)
+            {
+                var cells = Enumerable.Range(0, table.NumRows).Select(r => table.Cells[r, 0].TextString + "=" + table.Cells[r, 1].TextString).ToArray();
+                Assert.Equal(new[] { "设备统计表=", "名称=数量(个)", "吸顶灯=5", "单联开关=3" }, cells);
+            }
         }
     }
 }
