@@ -25,6 +25,7 @@ namespace ObraRix.Forms
     {
         private PlotSettingsEx ps = null;
         private Autodesk.AutoCAD.DatabaseServices.Layout layout = null;
+        private ObjectId layoutID = ObjectId.Null;
         private List<ViewPaperInfomation> viewPaperInfomations = new List<ViewPaperInfomation>();
         private EntityList globalEntities = new EntityList(new Entity[0]);
 
@@ -35,7 +36,7 @@ namespace ObraRix.Forms
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
                 LayoutManager lm = LayoutManager.Current;
-                ObjectId layoutID = lm.GetLayoutId(lm.CurrentLayout);
+                layoutID = lm.GetLayoutId(lm.CurrentLayout);
                 layout = layoutID.GetObject(OpenMode.ForRead) as Layout;
                 String layoutName = layout.ModelType ? "模型" : layout.LayoutName;
                 ps = new PlotSettingsEx(layout);
@@ -122,6 +123,7 @@ namespace ObraRix.Forms
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
+                layout = tr.GetObject(layoutID, OpenMode.ForRead) as Layout;
                 //是否整出整图
                 if (CheckBox_PrintTogether.IsChecked == true)
                 {
@@ -334,6 +336,7 @@ namespace ObraRix.Forms
                 }
 
                 EntityList plotEntities = new EntityList(new Entity[0]);
+                viewPaperInfomations.Clear();
                 //标准图框信息
                 List<StandardPaperInfomation> standardPaperInfomations = StandardPaperInfomations.standardPaperInfomations;
                 //图框放大比例
@@ -444,6 +447,7 @@ namespace ObraRix.Forms
                             viewPaperInfomations[i].PaperName = (i+1).ToString() + "_";
                         }
                         ListView_PaperInfo.ItemsSource = viewPaperInfomations;
+                        ListView_PaperInfo.Items.Refresh();
                         if(plotEntities.Count==0)
                         {
                             MessageBox.Show("没有找到可打印的图形");
@@ -475,7 +479,7 @@ namespace ObraRix.Forms
                             Extents3d extent = new Extents3d(new Point3d(minX, minY, 0), new Point3d(maxX, maxY, 0));
                             var matrix = block.BlockTransform;
                             extent.TransformBy(matrix);
-                            Extents2d _Extents2d = Ucs2Dcs(extent.MinPoint, extent.MaxPoint);
+                            Extents2d _Extents2d = Wcs2Dcs(extent.MinPoint, extent.MaxPoint);
                                        
                             viewPaperInfomations[i].Extents2D = _Extents2d;
                         }
@@ -485,7 +489,8 @@ namespace ObraRix.Forms
                 catch (System.Exception ex)
                 {
                     MessageBox.Show("error:" + ex.Message.ToString()+"请截图联系开发人员");
-                    MessageBox.Show(debugger.Name);
+                    if (debugger != null) MessageBox.Show(debugger.Name);
+                    printWindow.Show();
                     return;
                 }
                 tr.Commit();
@@ -494,14 +499,14 @@ namespace ObraRix.Forms
         }
 
         /// <summary>
-        /// UCS坐标转DCS坐标
+        /// WCS坐标转DCS坐标
         /// </summary>
-        /// <param name="objStart">UCS起点</param>
-        /// <param name="objEnd">UCS终点</param>
+        /// <param name="objStart">WCS起点</param>
+        /// <param name="objEnd">WCS终点</param>
         /// <returns>DCS范围</returns>
-        private Extents2d Ucs2Dcs(Point3d objStart,Point3d objEnd)
+        private Extents2d Wcs2Dcs(Point3d objStart,Point3d objEnd)
         {
-            ResultBuffer rbFrom = new ResultBuffer(new TypedValue(5003, 1));
+            ResultBuffer rbFrom = new ResultBuffer(new TypedValue(5003, 0));
             ResultBuffer rbTo = new ResultBuffer(new TypedValue(5003, 2));
             double[] retStart = new double[] { 0, 0, 0 };
             double[] retEnd = new double[] { 0, 0, 0 };

@@ -200,6 +200,7 @@ namespace ObraRix.Forms
                     PromptSelectionResult PSResult = acEditor.GetSelection(pso);
                     if (PSResult.Status != PromptStatus.OK)
                         return;
+                    parkingBlock = parkingBlock.Select(b => acTrans.GetObject(b.ObjectId, OpenMode.ForRead, true) as BlockReference).ToList();
                     SelectionSet SS = PSResult.Value;
                     for (int i = 0; i < SS.Count; i++)
                     {
@@ -317,6 +318,10 @@ namespace ObraRix.Forms
                     SelectionSet ss = PromptComFun.GetSelectionSet(acDoc.Editor, SelTypeEnum.GetSelection, null, null);
                     if (ss == null)
                         return;
+                    // Only the ObjectIds of the references kept from earlier transactions are used:
+                    // they are opened again here.
+                    parkingBlock = parkingBlock.Select(b => acTrans.GetObject(b.ObjectId, OpenMode.ForRead, true) as BlockReference).ToList();
+                    parkingBlocks = parkingBlocks.Select(b => acTrans.GetObject(b.ObjectId, OpenMode.ForWrite, false, true) as BlockReference).ToList();
 
                     // When templates exist, a selected reference is kept only if its name equals
                     // some template's name. Template names are already unique, so each reference
@@ -333,7 +338,7 @@ namespace ObraRix.Forms
 
                                 for (int i = 0; i < parkingBlock.Count; i++)
                                 {
-                                    if (Bref.Name == parkingBlock[i].Name)
+                                    if (Bref.Name == parkingBlock[i].Name && !parkingBlocks.Any(b => b.ObjectId == Bref.ObjectId))
                                     {
                                         parkingBlocks.Add(Bref);
                                     }
@@ -357,7 +362,8 @@ namespace ObraRix.Forms
                             {
                                 BlockReference Bref = ent as BlockReference;
                                
-                                parkingBlocks.Add(Bref);
+                                if (!parkingBlocks.Any(b => b.ObjectId == Bref.ObjectId))
+                                    parkingBlocks.Add(Bref);
                             }
                         }
                         RemoveOversizeBlocks(parkingBlocks);
@@ -458,8 +464,8 @@ namespace ObraRix.Forms
                     {
                         return;
                     }
-                    // The polyline is kept beyond this uncommitted read transaction and is used
-                    // later for intersection and parameter queries.
+                    // Only the polyline's ObjectId is used beyond this uncommitted read transaction:
+                    // NumberSpaceMain opens it again for intersection and parameter queries.
                     route = acTrans.GetObject(acPESRes.ObjectId, OpenMode.ForRead) as Polyline;
                     route.Highlight();
 
@@ -485,6 +491,7 @@ namespace ObraRix.Forms
 
                     if (parkingBlocks != null)
                     {
+                        parkingBlocks = parkingBlocks.Select(b => acTrans.GetObject(b.ObjectId, OpenMode.ForRead) as BlockReference).ToList();
                         if(isAuto == true)
                         {
                             // This only warns; execution continues, and with an empty list
@@ -511,6 +518,7 @@ namespace ObraRix.Forms
                         {
                             if (route != null)
                             {
+                                route = acTrans.GetObject(route.ObjectId, OpenMode.ForRead) as Polyline;
                                 if (parkingBlocks.Count == 0)
                                 {
                                     Application.ShowAlertDialog("请框选要依据路径编号的停车区域，以减少全图检索的运算时间");
@@ -519,10 +527,10 @@ namespace ObraRix.Forms
                                 for (int i = 0; i < parkingBlocks.Count; i++)
                                 {
                                     Point3dCollection ipts = new Point3dCollection();
-                                    // ExtendBoth lets the path and the block outline be extended
-                                    // when intersections are computed, so a block near the path
-                                    // can still yield points.
-                                    route.IntersectWith(parkingBlocks[i], Intersect.ExtendBoth, ipts, IntPtr.Zero, IntPtr.Zero);
+                                    // ExtendArgument lets the block outline, but not the path, be
+                                    // extended when intersections are computed, so every point
+                                    // found lies on the path itself.
+                                    route.IntersectWith(parkingBlocks[i], Intersect.ExtendArgument, ipts, IntPtr.Zero, IntPtr.Zero);
                                     if (ipts.Count >= 2)
                                     {
                                         try
@@ -530,13 +538,14 @@ namespace ObraRix.Forms
                                             // The first intersection point is turned into a curve
                                             // parameter, which grows along the path from its
                                             // start. The call throws when the point is not on the
-                                            // actual polyline, and that case only raises an alert
-                                            // and adds no value.
+                                            // actual polyline, and that case raises an alert and
+                                            // adds 0.0, so the block is left unnumbered.
                                             doubles.Add(route.GetParameterAtPoint(ipts[0]));
                                         }
                                         catch
                                         {
                                             Application.ShowAlertDialog("请确认绘制的路径跟每个图块都有且只有两个交点");
+                                            doubles.Add(0.0);
                                         }
                                     }
                                     else
@@ -560,11 +569,14 @@ namespace ObraRix.Forms
                                 { 
                                     if(d != 0.0)
                                     {
-                                        // IndexOf returns the first position holding this
-                                        // parameter, and that position is used as the block index.
+                                        // IndexOf returns the first position still holding this
+                                        // parameter, and that position is used as the block index,
+                                        // then spent, so an equal parameter finds the next block.
                                         // For parameters [2.5, 0.0, 1.2], the sorted order 0.0,
                                         // 1.2, 2.5 skips 0.0 and yields block 2 then block 0.
-                                        sortedParkingBlocks.Add(parkingBlocks[doubles.IndexOf(d)]);
+                                        int k = doubles.IndexOf(d);
+                                        doubles[k] = double.NaN;
+                                        sortedParkingBlocks.Add(parkingBlocks[k]);
                                     }
                                 }
                                 // Index 1 is the second order option, which reverses the path
@@ -732,9 +744,9 @@ namespace ObraRix.Forms
         }
 
         /// <summary>
-        /// Compares every pair once. When two references lie within overlapTolerance and have
-        /// exactly equal rotation, the earlier one of the pair is marked and erased in the
-        /// database, and the later one is kept. For example, references at (0,0) and (10,5) are
+        /// Compares each reference with the later ones. At the first later one that lies within
+        /// overlapTolerance and has exactly equal rotation, the earlier one is marked and erased in
+        /// the database, and the later one is kept. For example, references at (0,0) and (10,5) are
         /// about 11.2 apart, so the first is erased.
         /// </summary>
         public void RemoveDulipcateBlocks(List<BlockReference> parkingBlocks, int num)
@@ -753,8 +765,9 @@ namespace ObraRix.Forms
                         duplicatesToRemove.Add(duplicateBlock);
                         duplicateBlock.Erase(true);
                         // num is a by-value parameter, so the count shown is the starting value
-                        // passed in plus the matching pairs in this call.
+                        // passed in plus the references erased in this call.
                         num = num + 1;
+                        break;
                     }
                 }
             }

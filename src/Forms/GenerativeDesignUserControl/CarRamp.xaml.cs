@@ -39,7 +39,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         private void CarRampMain()
         {
 
-            if (slopeText.Text == "" || lowLength.Text == "" || upLength.Text == "" || rampHeight.Text == "" || startElevation.Text == ""
+            if (slopeText.Text == "" || lowLength.Text == "" || upLength.Text == "" || rampHeight.Text == "" || startElevation.Text == "" || startElevation.Text.Trim() == "-"
                 || LPlatformTxt.Text == "" || RPlatformTxt.Text == "" || surfaceTxt.Text == "" || rampslabTxt.Text == ""
                 || beamwidthTxt.Text == "" || beamheightTxt.Text == "")
             {
@@ -387,7 +387,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     hatch.Associative = true;
                     try
                     {
-                        hatch.SetHatchPattern(Autodesk.AutoCAD.DatabaseServices.HatchPatternType.CustomDefined, "SOLID");
+                        hatch.SetHatchPattern(Autodesk.AutoCAD.DatabaseServices.HatchPatternType.PreDefined, "SOLID");
                     }
                     catch (System.Exception)
                     {
@@ -467,7 +467,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         private void dp_PreviewTextInput(object sender, TextChangedEventArgs e)
         {
             string strContent = startElevation.Text.Trim();
-            if (!Regex.IsMatch(strContent, @"^(\-)\d?|([0-9]+[.]?[0-9]*)$") && strContent != "")
+            if (!Regex.IsMatch(strContent, @"^(\-)?([0-9]+[.]?[0-9]*)?$") && strContent != "")
             {
                 startElevation.Text = "";
             }
