@@ -64,14 +64,21 @@ namespace ObraRix.CommonFunction
                    p.StartInfo.RedirectStandardError = true;
                    p.StartInfo.CreateNoWindow = true;
                    p.Start();
+                   // 关闭输入：net 要求输入密码等时读到结尾即失败，而不是一直等待
+                   p.StandardInput.Close();
+                   string error = p.StandardError.ReadToEnd();
+                   p.WaitForExit();
+                   if (p.ExitCode != 0)
+                   {
+                       throw new Exception("退出码 " + p.ExitCode + "：" + error.Trim());
+                   }
             }
-            catch
+            catch (Exception ex)
             {
+                throw new Exception("执行 net use 失败：" + ex.Message, ex);
             }
             finally
             {
-                p.WaitForExit();
-
                    if (p != null)
                    {
                        p.Close();

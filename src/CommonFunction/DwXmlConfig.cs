@@ -142,7 +142,7 @@ namespace ObraRix.CommonFunction
         /// <returns></returns>
         private static Dictionary<string, Dictionary<string, string>> GetNode(XmlDocument localXmlDoc, string nodeName, string childNodeName)
         {
-            XmlNode node = localXmlDoc.SelectSingleNode(nodeName);
+            XmlNode node = localXmlDoc.DocumentElement.SelectSingleNode(nodeName);
             if (node == null)
             {
                 return null;
@@ -227,7 +227,7 @@ namespace ObraRix.CommonFunction
             {
                 return false;
             }
-            XmlNode node = localXmlDoc.SelectSingleNode(nodeName);
+            XmlNode node = localXmlDoc.DocumentElement.SelectSingleNode(nodeName);
             if (node == null)
             {
                 return false;
@@ -288,7 +288,7 @@ namespace ObraRix.CommonFunction
             {
                 return false;
             }
-            XmlNode node = localXmlDoc.SelectSingleNode(nodeName);
+            XmlNode node = localXmlDoc.DocumentElement.SelectSingleNode(nodeName);
             if (node == null)
             {
                 return false;

@@ -297,10 +297,11 @@ namespace ObraRix.CommonFunction
                                 }
                                 IRow firstRow = sheet.GetRow(firstRowIndex);
                                 int cellCount = firstRow.LastCellNum;//列数
+                                startRow = firstRowIndex;
                                 //构建datatable的列，下面要先把头计算下，是否头要重复
                                 if (isHasColName)
                                 {
-                                    startRow = 1;//从第二行开始
+                                    startRow = firstRowIndex + 1;//从列名的下一行开始
                                     for (int i = firstRow.FirstCellNum; i < cellCount; i++)
                                     {
                                         cell = firstRow.GetCell(i);
@@ -311,6 +312,10 @@ namespace ObraRix.CommonFunction
                                                 column = new DataColumn(cell.StringCellValue);
                                                 tmpDataTable.Columns.Add(column);
                                             }
+                                        }
+                                        else
+                                        {
+                                            tmpDataTable.Columns.Add(new DataColumn("column" + (i + 1)));
                                         }
                                     }
                                 }
@@ -330,9 +335,10 @@ namespace ObraRix.CommonFunction
                                     if (headRow == null) continue;
 
                                     dataRow = tmpDataTable.NewRow();
-                                    for (int j = headRow.FirstCellNum; j < cellCount; ++j)
+                                    //按列的位置写入，列从首行的第一个单元格算起
+                                    for (int j = 0; j < tmpDataTable.Columns.Count; ++j)
                                     {
-                                        cell = headRow.GetCell(j);
+                                        cell = headRow.GetCell(j + firstRow.FirstCellNum);
                                         if (cell == null)
                                         {
                                             dataRow[j] = "";
@@ -359,6 +365,18 @@ namespace ObraRix.CommonFunction
                                                 case CellType.String:
 
                                                     dataRow[j] = cell.StringCellValue;
+                                                    break;
+                                                case CellType.Boolean:
+                                                    dataRow[j] = cell.BooleanCellValue;
+                                                    break;
+                                                case CellType.Formula:
+                                                    //公式取其计算结果
+                                                    switch (cell.CachedFormulaResultType)
+                                                    {
+                                                        case CellType.Numeric: dataRow[j] = cell.NumericCellValue; break;
+                                                        case CellType.String: dataRow[j] = cell.StringCellValue; break;
+                                                        case CellType.Boolean: dataRow[j] = cell.BooleanCellValue; break;
+                                                    }
                                                     break;
                                             }
                                         }
@@ -427,7 +445,10 @@ namespace ObraRix.CommonFunction
             font.IsBold = true;
             headStyle.SetFont(font);
             ceil.CellStyle = headStyle;
-            sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, dt.Columns.Count - 1));
+            if (dt.Columns.Count > 1)
+            {
+                sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, dt.Columns.Count - 1));
+            }
 
             //新建列标题行以及其样式
             IRow headerRow1 = sheet.CreateRow(1);
@@ -461,7 +482,7 @@ namespace ObraRix.CommonFunction
             }
             using (MemoryStream stream = new MemoryStream())
             {
-                workbook.Write(stream);
+                workbook.Write(stream, true);
                 stream.Flush();
                 stream.Position = 0;
 
@@ -503,7 +524,10 @@ namespace ObraRix.CommonFunction
             font.IsBold = true;
             headStyle.SetFont(font);
             ceil.CellStyle = headStyle;
-            sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, colNameList.Count - 1));
+            if (colNameList.Count > 1)
+            {
+                sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, colNameList.Count - 1));
+            }
 
             //新建列标题行以及其样式
             IRow headerRow1 = sheet.CreateRow(1);

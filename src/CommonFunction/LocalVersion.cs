@@ -68,9 +68,10 @@ namespace ObraRix.CommonFunction
                 xml.Save(filePath);
                 #endregion
             }
-            catch
+            catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(new Exception().Message);
+                System.Windows.MessageBox.Show(ex.Message);
+                throw;
             }
         }
 

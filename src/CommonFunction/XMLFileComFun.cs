@@ -1,8 +1,8 @@
 /*
  * Keeps the plugin's share settings in config.xml under the user's roaming application data
  * folder. LoadXML makes sure the file exists and parses, and that its Path element has Ip,
- * DirName, DirPackageName and Major attributes with Ip equal to the built-in default. Whenever any
- * of these checks fails, the file is rewritten with defaults and read again, and the values are
+ * DirName, DirPackageName and Major attributes with Ip in dotted IPv4 form. Whenever any of these
+ * checks fails, the file is rewritten with defaults and read again, and the values are
  * then handed to PeltetixConfig. UpdateXML writes Ip and Major back into the existing file, and
  * InitializeXML is the only code that writes the default content.
  */
@@ -44,8 +44,9 @@ namespace ObraRix.CommonFunction {
                 // missing, broken or out of range.
                 xmlDoc.Save(filePath);
             }
-            catch {
-                MessageBox.Show(new Exception().Message);
+            catch (Exception ex) {
+                MessageBox.Show(ex.Message);
+                throw;
             }
         }
 
@@ -82,13 +83,10 @@ namespace ObraRix.CommonFunction {
             var dirName = (root != null ? root.Attributes["DirName"] : null);
             var dirPackageName = (root != null ? root.Attributes["DirPackageName"] : null);
             var major = (root != null ? root.Attributes["Major"] : null);
-            // Resets the file when an attribute is missing, when Ip differs from the built-in
-            // default, or when Ip is not in dotted IPv4 form with each part between 0 and 255. As
-            // a result, an Ip saved through UpdateXML that differs from the default is replaced on
-            // the next load.
+            // Resets the file when an attribute is missing, or when Ip is not in dotted IPv4 form
+            // with each part between 0 and 255. An Ip saved through UpdateXML is kept.
             if (
                 ip == null ||
-                ip.Value != "10.0.3.210" ||
                 (dirName == null || dirPackageName == null) ||
                 !Regex.IsMatch(ip.Value, @"^(([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])\.){3}([0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])$")
                 || major == null

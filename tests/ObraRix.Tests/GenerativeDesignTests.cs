@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
+using ObraRix.CommonFunction;
 using Xunit;
 
 namespace ObraRix.Tests
@@ -84,6 +86,27 @@ namespace ObraRix.Tests
             Assert.Contains("[Alert] 线长度需大于1200mm", Cad.Run("CreateHandrail", "2", "", "", "", H(ents[0]), "*Cancel*"));
             Assert.Contains("[Alert] 本功能不支持闭合多义线！", Cad.Run("CreateHandrail", "1", "", "", H(ents[1]), "*Cancel*"));
             Assert.Empty(Railings());
+        }
+
+        [Fact]
+        public void TheDoorAndWindowStandardIsReadAndSavedSectionBySection()
+        {
+            var path = Path.GetTempFileName();
+            try
+            {
+                File.Copy("/10.0.3.210/ObraRix/Package/设置/WindowNumber.xml", path, true);
+                Assert.Equal("L", DwXmlConfig.ReadDwNumberXml(path).MaterialTypes["材料类型"]["铝合金"]);
+
+                var std = DwXmlConfig.ReadWindowNumberXml(path);
+                std.DwAttrs["门窗类型"]["门"] = "MM";
+                std.DwAttrs["开启方式"]["上悬"] = "X";
+                std.Sizemantissaes["尺寸尾数"][new DWSize { Width = 50, Height = 0 }] = "e";
+                Assert.True(DwXmlConfig.WriteDwNumberXml(path, std));
+                var saved = DwXmlConfig.ReadWindowNumberXml(path);
+                Assert.Equal(new[] { "MM", "X" }, new[] { saved.DwAttrs["门窗类型"]["门"], saved.DwAttrs["开启方式"]["上悬"] });
+                Assert.Equal("e", saved.Sizemantissaes["尺寸尾数"][new DWSize { Width = 50, Height = 0 }]);
+            }
+            finally { File.Delete(path); }
         }
     }
 }

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
+using NPOI.XSSF.UserModel;
 using ObraRix.CommonFunction;
 using Xunit;
 
@@ -60,6 +63,45 @@ namespace ObraRix.Tests
                 Cad.Open(File.ReadAllText(Path.Combine(dir, "PIPE/P102.dwg")));
                 Assert.Single(Cad.Entities());
                 Assert.Contains("BlockReference layer=PIPE block=PUMP at=(2000,0,0) rotation=0 scale=(1,1,1) NO=\"P/102\"", Cad.Run("LIST"));
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+
+        [Fact]
+        public void ExcelHelperExportsOneColumnTablesAndReadsTheirColumnNamesAndCellValuesBack()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "obrarix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var dt = new DataTable();
+                dt.Columns.Add("编号");
+                dt.Rows.Add("M1");
+                dt.Rows.Add("M2");
+                ExcelHelper.DataTableToExcel(dt, "门窗表", Path.Combine(dir, "table.xlsx"));
+                var read = ExcelHelper.ExcelToDataTable(Path.Combine(dir, "table.xlsx"), true, true);
+                Assert.Equal(new[] { "编号" }, read.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new[] { "M1", "M2" }, read.Rows.Cast<DataRow>().Select(r => r[0]));
+                Assert.Equal(new[] { "编号", "M1", "M2" }, ExcelHelper.ExcelToDataTable(Path.Combine(dir, "table.xlsx"), true, false).Rows.Cast<DataRow>().Select(r => r[0]));
+
+                ExcelHelper.DataTableToExcelHead(new List<string> { "编号" }, "门窗表", Path.Combine(dir, "head.xlsx"));
+                Assert.Equal(0, ExcelHelper.ExcelToDataTable(Path.Combine(dir, "head.xlsx"), true, true).Rows.Count);
+
+                // 列从 B 开始、C 列无标题，数据含布尔值和公式
+                var workbook = new XSSFWorkbook();
+                var sheet = workbook.CreateSheet();
+                var names = sheet.CreateRow(0);
+                names.CreateCell(1).SetCellValue("编号");
+                names.CreateCell(3).SetCellValue("数量");
+                var row = sheet.CreateRow(1);
+                row.CreateCell(1).SetCellValue("C1");
+                row.CreateCell(2).SetCellValue(true);
+                row.CreateCell(3).SetCellFormula("2+3");
+                row.GetCell(3).SetCellValue(5);
+                using (var fs = File.Create(Path.Combine(dir, "sheet.xlsx"))) workbook.Write(fs);
+                read = ExcelHelper.ExcelToDataTable(Path.Combine(dir, "sheet.xlsx"), false, true);
+                Assert.Equal(new[] { "编号", "column3", "数量" }, read.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new object[] { "C1", "True", "5" }, read.Rows[0].ItemArray);
             }
             finally { Directory.Delete(dir, true); }
         }

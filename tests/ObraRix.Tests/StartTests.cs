@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -114,6 +115,28 @@ namespace ObraRix.Tests
             Assert.True(IPAddressRange.Parse("172.16.100.0/30").Contains(IPAddress.Parse("172.16.100.3")));
             Assert.False(IPAddressRange.Parse("172.16.100.0/30").Contains(IPAddress.Parse("172.16.100.4")));
             Assert.Throws<FormatException>(() => IPAddressRange.Parse("10.0.0.0/33"));
+        }
+
+        [Fact]
+        public void ASavedShareAddressIsKeptAndAFailingNetUseReportsItsCause()
+        {
+            Cad.Start();
+            var config = XMLFileComFun.LoadXML(false);
+            Assert.Equal("10.0.3.210", config.Ip);
+            try
+            {
+                config.Ip = "10.0.3.211";
+                XMLFileComFun.UpdateXML(config);
+                Assert.Equal(@"\\10.0.3.211\ObraRix\Data\", XMLFileComFun.LoadXML(true).Path);
+            }
+            finally
+            {
+                config.Ip = "10.0.3.210";
+                XMLFileComFun.UpdateXML(config);
+            }
+
+            // 这里没有 net：启动失败的原因要报给调用方
+            Assert.IsType<Win32Exception>(Assert.ThrowsAny<Exception>(() => ClassConnWin.KillLink(@"\\10.0.3.210\ObraRix")).InnerException);
         }
     }
 }
