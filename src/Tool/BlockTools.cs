@@ -38,7 +38,9 @@ namespace ObraRix.Tool
             pko.Keywords.Add("I", "I", "I", false, true);//可以输入I、i
             pko.Keywords.Default = "I";
             PromptResult prt = ed.GetKeywords(pko);
+            if (prt.Status != Autodesk.AutoCAD.EditorInput.PromptStatus.OK) { return; }
             BlockTableRecord replacebtr = new BlockTableRecord();
+            Dictionary<string, string> attValues = new Dictionary<string, string>();//原块的属性值
             ObjectId blockRefId;
             Point3d Tangentpoint = new Point3d(1000, 1000, 0);//初始化切点
 
@@ -48,6 +50,11 @@ namespace ObraRix.Tool
                 BlockReference br = tr.GetObject(per.ObjectId, OpenMode.ForWrite, false, true) as BlockReference;
                 BlockReference brclone = br.Clone() as BlockReference;
                 string brname = brclone.Name;
+                foreach (ObjectId attId in br.AttributeCollection)
+                {
+                    AttributeReference att = tr.GetObject(attId, OpenMode.ForRead) as AttributeReference;
+                    attValues[att.Tag] = att.TextString;
+                }
 
                 //判断是否为动态块
                 DynamicBlockReferencePropertyCollection dbrpc = null;
@@ -65,6 +72,7 @@ namespace ObraRix.Tool
                 if (prt.StringResult == "I")
                 {
                     string blockName = CommonFunction.PromptComFun.GetPromptString(ed, "请输入块名", false);//打印该字符串给用户，提示用户输入字符串
+                    if (blockName == null) { return; }
 
                     if (blt.Has(blockName))
                     {
@@ -82,8 +90,8 @@ namespace ObraRix.Tool
                         string RstBlockName = brname.Substring(0, brname.Length - msNm.Length); //去掉后缀
                         if (string.IsNullOrEmpty(RstBlockName))
                         { RstBlockName = brname; }
-                        if (RstBlockName.Contains("_"))
-                        { RstBlockName = RstBlockName.Replace("_", ""); }
+                        if (RstBlockName.EndsWith("_"))
+                        { RstBlockName = RstBlockName.TrimEnd('_'); }
                         ///找出所有名字包含RstBlockName的块名字
                         List<string> NameList = new List<string>();
                         foreach (ObjectId blockId in blt)
@@ -168,7 +176,7 @@ namespace ObraRix.Tool
                                 {
                                     ar.SetAttributeFromBlock(ad, br.BlockTransform);
                                     ar.Position = ad.Position;
-                                    ar.TextString = ad.TextString;
+                                    ar.TextString = attValues.ContainsKey(ad.Tag) ? attValues[ad.Tag] : ad.TextString;
                                     br.AttributeCollection.AppendAttribute(ar);
                                     tr.AddNewlyCreatedDBObject(ar, true);
                                 }
@@ -282,7 +290,7 @@ namespace ObraRix.Tool
 
 
                             //镜像是否保留
-                            if (pr.StringResult == "是")
+                            if (pr.StringResult == "是" && enth is BlockReference)
                             {
                                 IfkeepBlock = pr.StringResult;
 
@@ -290,7 +298,7 @@ namespace ObraRix.Tool
                                 {
                                     BlockReference brclone = enth.Clone() as BlockReference;//克隆块对象
 
-                                    if (bt.Has(brclone.Name))
+                                    if (addofBlockRefIDmir.IsNull && bt.Has(brclone.Name))//所选各块镜像到同一个新块
                                     {
                                         string Number = Regex.Match(brclone.Name, @"\d+$").Value;//提取后缀的数字
                                         string NewName = brclone.Name.Substring(0, brclone.Name.Length - Number.Length);//去掉后缀
@@ -302,13 +310,14 @@ namespace ObraRix.Tool
                                             numtest++;
                                             Number = Convert.ToString(numtest);
                                         }
+                                        while (bt.Has(NewName + Number)) { Number = Convert.ToString(Convert.ToInt32(Number) + 1); }//跳过已有块名
 
                                         addbtrmir.Name = NewName + Number;//添加到新块                                          
                                     }
 
 
 
-                                    addofBlockRefIDmir = bkcomfun.AddBlockTableRecord(addbtrmir, db);//将镜像文字块添加到块表中
+                                    if (addofBlockRefIDmir.IsNull) { addofBlockRefIDmir = bkcomfun.AddBlockTableRecord(addbtrmir, db); }//将镜像文字块添加到块表中
 
 
                                     //镜像块对象
@@ -334,7 +343,7 @@ namespace ObraRix.Tool
                             else
                             {
 
-                                //镜像不保留               
+                                //镜像不保留，或非块对象直接镜像
                                 Entity tangenEnt2 = enth.Clone() as Entity;
                                 tangenEnt2.TransformBy(Matrix3d.Mirroring(axis_of_mirroring));//镜像
 
@@ -381,7 +390,7 @@ namespace ObraRix.Tool
             Database db = doc.Database;
 
             //使用正则表达式判断输入值是否为正确
-            Regex r = new Regex(@"^(-?[0-9]*[.]*[0-9]{0,3})$");
+            Regex r = new Regex(@"^(-?(?=[.]?[0-9])[0-9]*[.]?[0-9]{0,3})$");
 
             using (Transaction trans = db.TransactionManager.StartTransaction())
             {
@@ -407,18 +416,19 @@ namespace ObraRix.Tool
 
 
 
-                //获取【Y绝对值最小】的文字的值，字典的Key是TextY坐标
+                //获取【Y绝对值最小】的数字文字的值，字典的Key是TextY坐标
                 Dictionary<double, ObjectId> TextDictionary = new Dictionary<double, ObjectId>();
                 foreach (SelectedObject SltObj in sltSet)
                 {
                     Entity ent = SltObj.ObjectId.GetObject(OpenMode.ForRead) as Entity;
 
-                    if (ent is DBText)
+                    if (ent is DBText && r.IsMatch(((DBText)ent).TextString))
                     {
                         DBText dt = (DBText)ent;
-                        TextDictionary.Add(dt.Position.Y, SltObj.ObjectId);
+                        TextDictionary[dt.Position.Y] = SltObj.ObjectId;//同一行的文字只记一次
                     }
                 }
+                if (TextDictionary.Count == 0) { return; }
 
                 //得到最小Y值及其ObjectID
                 double dicKeyMin = TextDictionary.Keys.OrderBy(objDic => objDic).First();//获取字典中的【Key】的最小值
@@ -438,8 +448,7 @@ namespace ObraRix.Tool
                         dt.UpgradeOpen();//提升文字写访问权限
                         if (r.IsMatch(dt.TextString))
                         {
-                            Rstheight = Rstheight + ChangeHeightValue;
-                            dt.TextString = Rstheight.ToString();
+                            dt.TextString = (Rstheight + TextDictionary.Keys.OrderBy(objDic => objDic).ToList().IndexOf(dt.Position.Y) * ChangeHeightValue).ToString();//按Y坐标由低到高逐层累加
                         }
                         else
                         {
@@ -686,7 +695,7 @@ namespace ObraRix.Tool
             {
                 PromptSelectionOptions Option = new PromptSelectionOptions();
                 Option.MessageForAdding = "选择对象";//允许往选择集中添加项
-                PromptSelectionResult psr=ed.GetSelection(Option);
+                PromptSelectionResult psr=ed.GetSelection(Option, new SelectionFilter(new TypedValue[] { new TypedValue((int)DxfCode.Start, "INSERT") }));//只选块参照
                 if (psr.Status!=PromptStatus.OK) { return; }
                 SelectionSet set = psr.Value;
                 ObjectId[]ids=set.GetObjectIds();//选中对象的ID数组
@@ -859,12 +868,18 @@ namespace ObraRix.Tool
                 {
                     BlockReference bre = (BlockReference)e;
                     DBObjectCollection dbObjCol = new DBObjectCollection();
-                    BlockRecursion(acTrans, ref bre, dbObjCol);
+                    if (BlockRecursion(acTrans, ref bre, dbObjCol)) { flag = true; }//嵌套块中含天正文字
                 }
             }
             if (flag == true)
             {
-                tangenTextBr.Explode(dBObjectCollection1);
+                DBObjectCollection exploded = new DBObjectCollection();
+                tangenTextBr.Explode(exploded);
+                foreach (DBObject obj in exploded)
+                {
+                    BlockReference nestedBr = obj as BlockReference;//嵌套块继续炸开到天正文字所在的一层
+                    if (nestedBr == null || !BlockRecursion(acTrans, ref nestedBr, dBObjectCollection1)) { dBObjectCollection1.Add(obj); }
+                }
                 return true;
             }
             else
@@ -881,7 +896,7 @@ namespace ObraRix.Tool
         /// </summary>
         public static void ElseHandle(Entity entity)
         {
-            if (entity is DBText)
+            if (entity is DBText || entity.ObjectId.ObjectClass.DxfName == "TCH_TEXT")
             {
                 if (entity is AttributeDefinition) { }
                 else if (entity is DBText)

@@ -72,11 +72,15 @@ namespace ObraRix.Tests
         {
             Cad.Open(Door);
             Assert.Contains("已成功命名新块DOOR_1", Cad.Run("AlterRenameBlock", "21", "D"));
-            Assert.Equal("BlockReference layer=0 block=DOOR_1 at=(2000,0,0) rotation=0 scale=(1,1,1) NO=\"M1\"", List().Split('|')[1]);
+            Assert.Equal("BlockReference layer=0 block=DOOR_1 at=(2000,0,0) rotation=0 scale=(1,1,1) NO=\"M2\"", List().Split('|')[1]);
             Assert.Equal("Line@(2000,0,0)|DBText@(2100,200,0)|AttributeDefinition@(2000,100,0)", Block("DOOR_1"));
 
             var copy = Cad.Entities().OfType<BlockReference>().Single().Handle.ToString();
             Assert.Contains("已成功命名新块DOOR_2", Cad.Run("AlterRenameBlock", copy, "d"));
+
+            // 块名中间有下划线
+            Cad.Open(Door.Replace("</Drawing>", "<BlockTableRecord Name='A_B' /><BlockReference Block='A_B' /></Drawing>"));
+            Assert.Contains("已成功命名新块A_B_1", Cad.Run("AlterRenameBlock", Cad.Entities().Last().Handle.ToString(), "D"));
         }
 
         [Fact]
@@ -90,6 +94,8 @@ namespace ObraRix.Tests
         [Theory]
         [InlineData("AlterRenameBlock", "21", "I", "DOOR")]
         [InlineData("AlterRenameBlock", "*Cancel*")]
+        [InlineData("AlterRenameBlock", "21", "*Cancel*")]
+        [InlineData("AlterRenameBlock", "21", "I", "*Cancel*")]
         [InlineData("MirrorExcludeText2", "21", "0,1000", "100,1000", "*Cancel*")]
         [InlineData("MirrorExcludeText", "21", "*Cancel*")]
         [InlineData("MirrorExcludeText", "21", "0,1000", "*Cancel*")]
@@ -110,6 +116,15 @@ namespace ObraRix.Tests
             Cad.Run("MirrorExcludeText2", "21", "0,1000", "100,1000", "是");
             Assert.Equal(Unchanged + "|BlockReference layer=0 block=DOOR1 at=(2000,2000,0) rotation=0 scale=(1,1,1)", List());
             Assert.Equal("Line@(2000,2000,0)|DBText@(2100,1800,0) mirrored|AttributeDefinition@(2000,1900,0) mirrored", Block("DOOR1"));
+
+            // 只选文字：文字照常镜像
+            Cad.Run("MirrorExcludeText2", "23", "0,1000", "100,1000", "是");
+            Assert.EndsWith("block=DOOR1 at=(2000,2000,0) rotation=0 scale=(1,1,1)|DBText layer=0 at=(0,1500,0) height=250 rotation=0 text=\"3.000\"", List());
+
+            // 两个块一同镜像到一个新块，块名跳过已有的DOOR1
+            Cad.Run("MirrorExcludeText2", "21 " + Cad.Entities().OfType<BlockReference>().Last().Handle, "0,1000", "100,1000", "是");
+            Assert.EndsWith("|BlockReference layer=0 block=DOOR2 at=(2000,0,0) rotation=0 scale=(1,1,1)", List());
+            Assert.Equal(6, Block("DOOR2").Split('|').Length);
         }
 
         [Fact]
@@ -124,7 +139,7 @@ namespace ObraRix.Tests
         public void MirrorExcludeTextMirrorsIntoANewBlockWithReadableTexts()
         {
             Cad.Open(Door);
-            Cad.Run("MirrorExcludeText", "21", "0,1000", "100,1000", "N");
+            Cad.Run("MirrorExcludeText", "21 23", "0,1000", "100,1000", "N");//文字不在选择之列
             Assert.Equal(Unchanged + "|BlockReference layer=0 block=DOOR_1 at=(0,0,0) rotation=0 scale=(1,1,1)", List());
             Assert.Equal("Line@(2000,2000,0)|DBText@(2180,1800,0)|AttributeDefinition@(2000,1900,0) mirrored", Block("DOOR_1"));
             Assert.False(Cad.Entities()[0].IsHighlighted);
@@ -152,6 +167,14 @@ namespace ObraRix.Tests
 
             Assert.Contains("[Alert] 必须输入纯数字", Cad.Run("FloorHeightTable", "ALL", "3米"));
             Assert.Equal("3.6", Cad.Entities().OfType<DBText>().ElementAt(1).TextString);
+            Assert.Contains("[Alert] 必须输入纯数字", Cad.Run("FloorHeightTable", "ALL", ""));
+            Assert.DoesNotContain("Exception", Cad.Run("FloorHeightTable", Cad.Entities().OfType<Line>().Single().Handle.ToString(), "3.6"));
+
+            // 两列标高，同一行Y相同，选择顺序不是自下而上
+            Cad.Open(@"<Drawing><DBText TextString='6.000' Position='0,6000,0' /><DBText TextString='0.000' Position='0,0,0' /><DBText TextString='3.000' Position='0,3000,0' />
+  <DBText TextString='3.000' Position='9000,3000,0' /><DBText TextString='0.000' Position='9000,0,0' /></Drawing>");
+            Cad.Run("FloorHeightTable", "ALL", "3.6");
+            Assert.Equal(new[] { "7.2", "0", "3.6", "3.6", "0.000" }, Cad.Entities().OfType<DBText>().Select(t => t.TextString));
         }
 
         // Two DOOR references (21, 22) and a WIN reference (23).
