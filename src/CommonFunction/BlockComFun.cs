@@ -244,7 +244,7 @@ namespace ObraRix.CommonFunction
                         {
                             Type type = ent.GetType();
                             List<string> pKeyList = new List<string>(properties.Keys);
-
+                            int matchCnt = 0;
                             foreach (string pKey in pKeyList)
                             {
                                 PropertyInfo property = type.GetProperty(pKey);
@@ -260,7 +260,7 @@ namespace ObraRix.CommonFunction
                                         string val = Convert.ToString(value);
                                         if (val == properties[pKey])
                                         {
-                                            ents.Add(ent);
+                                            matchCnt++;
                                         }
                                     }
                                     else if (properties[pKey] == null && !ignoreValue)
@@ -269,9 +269,13 @@ namespace ObraRix.CommonFunction
                                     }
                                     else if (properties[pKey] == null && ignoreValue)
                                     {
-                                        ents.Add(ent);
+                                        matchCnt++;
                                     }
                                 }
+                            }
+                            if (matchCnt == pKeyList.Count)
+                            {
+                                ents.Add(ent);
                             }
                         }
                         else if (properties == null && ignoreValue)
@@ -384,7 +388,7 @@ namespace ObraRix.CommonFunction
                 DBObjectCollection dbCol = new DBObjectCollection();
                 ents.Explode(dbCol);
                 dicExplodeBlocks.Add(indexBlockRef++, dbCol);
-                foreach (DBObject obj in dbCol)
+                foreach (DBObject obj in dbCol.Cast<DBObject>().ToList())
                 {
                     if (obj is BlockReference)
                     {
@@ -832,6 +836,7 @@ namespace ObraRix.CommonFunction
         {
             if (btr != null)
             {
+                bool isCopied = false;
                 foreach (ObjectId id in btr)
                 {
                     Entity ent = acTrans.GetObject(id, OpenMode.ForWrite, false, true) as Entity;
@@ -844,8 +849,9 @@ namespace ObraRix.CommonFunction
                             this.BlockRecursion(acTrans, btrBlkRef, func);
                         }
                     }
-                    else if (ent is DBText)
+                    else if (ent is DBText && !isCopied)
                     {
+                        isCopied = true;
                         Database db = HostApplicationServices.WorkingDatabase;
                         BlockTableRecord newBtr = new BlockTableRecord();
                         newBtr.Name = btr.Name;
@@ -858,9 +864,9 @@ namespace ObraRix.CommonFunction
                             {
                                 baseName = newBtr.Name;
                             }
-                            if (baseName.Contains("_"))
+                            if (baseName.EndsWith("_"))
                             {
-                                baseName = baseName.Replace("_", "");
+                                baseName = baseName.TrimEnd('_');
                             }
                             List<string> blkNames = new List<string>();
                             foreach (ObjectId btrId in bt)
@@ -1003,7 +1009,7 @@ namespace ObraRix.CommonFunction
         {
             if (bt.Has(btr.Name))
             {
-                string postfix = Regex.Match(btr.Name, @"_\d{1,2}").Value;
+                string postfix = Regex.Match(btr.Name, @"_\d{1,2}$").Value;
                 string name = string.Empty;
                 if (!string.IsNullOrEmpty(postfix))
                 {
@@ -1029,9 +1035,9 @@ namespace ObraRix.CommonFunction
                 int[] nums = new int[blkNames.Count];
                 for (int i = 0; i < blkNames.Count; i++)
                 {
-                    if (!string.IsNullOrEmpty(Regex.Match(blkNames[i], @"_\d{1,2}").Value))
+                    if (!string.IsNullOrEmpty(Regex.Match(blkNames[i], @"_\d{1,2}$").Value))
                     {
-                        string blkNum = Regex.Match(blkNames[i], @"_\d{1,2}").Value;
+                        string blkNum = Regex.Match(blkNames[i], @"_\d{1,2}$").Value;
                         blkNum = blkNum.Substring(1, blkNum.Length - 1);
                         nums[i] = Convert.ToInt32(blkNum);
                     }

@@ -57,15 +57,16 @@ namespace ObraRix.CommonFunction {
             if (!string.IsNullOrEmpty(fullPath)) {
                 string fileDwg = fullPath;//文件路径全称
 
-                // Remains a null id unless one of the two branches below produces a block
-                // definition, and the jig loop uses whatever it holds.
+                // Set by one of the two branches below to the block definition the jig loop
+                // places; every other way out returns before the loop.
                 ObjectId btrId = new ObjectId();
                 Document acDoc = Application.DocumentManager.MdiActiveDocument;
+                Database destDb = acDoc.Database;
 
                 // Side database with no default objects, filled from the file. It is disposed at
                 // the end of this block.
                 using (Database sourceDb = new Database(false, true)) {
-                    using (Database destDb = Application.DocumentManager.MdiActiveDocument.Database) {
+                    {
                         //使用对象列表
                         ObjectIdCollection sourceIds = new ObjectIdCollection();
                         string blockName = string.Empty;
@@ -117,10 +118,11 @@ namespace ObraRix.CommonFunction {
                                                 // table.
                                                 sourceDb.WblockCloneObjects(ids, destDb.BlockTableId, new IdMapping(),
                                                  DuplicateRecordCloning.Replace, false);
-                                                transaction1.Commit();
-                                                // Looks the new definition up by name to get the id
-                                                // the jig places.
+                                                // Looks the new definition up by name, while the
+                                                // transaction is still open, to get the id the jig
+                                                // places.
                                                 btrId = blockTable1[blockName1];
+                                                transaction1.Commit();
                                             }
                                             else {
                                                 Application.ShowAlertDialog("已存在同名块：" + blockName1 + "!");
@@ -138,11 +140,12 @@ namespace ObraRix.CommonFunction {
 
                                         blockName = IOPath.GetFileNameWithoutExtension(fileDwg);
                                         // The name is checked against the source file's own block
-                                        // table, not the active drawing's, and a clash adds the
+                                        // table and the active drawing's, and a clash adds the
                                         // suffix once. For example, Stair.dwg that already
-                                        // contains a Stair block is inserted as Stair(复制).
-                                        if (nameList.Contains(blockName)) {
-                                            {
+                                        // contains a Stair block, or a drawing that already has
+                                        // one, gives Stair(复制).
+                                        using (Transaction transaction1 = destDb.TransactionManager.StartTransaction()) {
+                                            if (nameList.Contains(blockName) || ((BlockTable)transaction1.GetObject(destDb.BlockTableId, OpenMode.ForRead)).Has(blockName)) {
                                                 blockName += "(复制)";
                                             }
                                         }
@@ -155,9 +158,10 @@ namespace ObraRix.CommonFunction {
                             }
                         }
                         catch (Exception e) {
-                            // Read and copy failures are only written to the command line;
-                            // execution then continues to the panel and the jig.
+                            // Read and copy failures are written to the command line and end the
+                            // insert before any panel or jig appears.
                             Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\n" + e.Message);
+                            return;
                         }
                     }
                 }

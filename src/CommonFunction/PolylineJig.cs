@@ -28,8 +28,8 @@ namespace ObraRix.CommonFunction
         /// <returns>一个弧度值</returns>
         public static double Atan(double y, double x)
         {
-            // Example: y=1 and x=1 give π/4. When x is 0, the result is π, -π or 0, depending on
-            // the sign of y.
+            // Example: y=1 and x=1 give π/4. When x is 0, the result is π/2, -π/2 or 0, depending
+            // on the sign of y.
             if (x > 0)
                 return Math.Atan(y / x);
             else if (x < 0)
@@ -37,9 +37,9 @@ namespace ObraRix.CommonFunction
             else
             {
                 if (y > 0)
-                    return Math.PI;
+                    return Math.PI / 2;
                 else if (y < 0)
-                    return -Math.PI;
+                    return -Math.PI / 2;
                 else
                     return 0;
             }

@@ -89,20 +89,25 @@ namespace ObraRix.CommonFunction
         /// <summary>
         /// 选择点坐标
         /// </summary>
-        public static Point3d GetSelectPoint(Editor ed, SelTypeEnum selType, string message)
+        public static Point3d? GetSelectPoint(Editor ed, SelTypeEnum selType, string message, Point3d basePoint = default(Point3d))
         {
             PromptPointOptions selectPointOptions = new PromptPointOptions(message);
             PromptPointResult result = null;
             // Only the GetCorner and GetPoint values issue a prompt here, and both use the same
-            // message.
+            // message; GetCorner draws its rectangle from basePoint.
             switch (selType)
             {
                 case SelTypeEnum.GetCorner:
-                    result = ed.GetCorner((PromptCornerOptions)selectPointOptions);
+                    result = ed.GetCorner(new PromptCornerOptions(message, basePoint));
                     break;
                 case SelTypeEnum.GetPoint:
                     result = ed.GetPoint(selectPointOptions);
                     break;
+            }
+            // Other selection types, Esc and any other non-OK status give null, like GetSelectionSet.
+            if (result == null || result.Status != PromptStatus.OK)
+            {
+                return null;
             }
             return result.Value;
         }

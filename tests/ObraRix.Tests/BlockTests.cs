@@ -222,5 +222,14 @@ namespace ObraRix.Tests
             AcApp.DocumentManager.Open("E:/Temp/MyTestBlock.dwg");
             Assert.Equal("BlockReference layer=A-DOOR block=DOOR at=(1000,0,0) rotation=0 scale=(1,1,1) NO=\"M2\"|DBText layer=0 at=(-1000,500,0) height=250 rotation=0 text=\"3.000\"", List());
         }
+
+        [Fact]
+        public void MirrorExcludeTextCountsOnlyATrailingSuffixOfABlockNameWithDigits()
+        {
+            Cad.Open(Door.Replace("'DOOR'", "'M_0921'"));
+            Cad.Run("MirrorExcludeText", "21", "0,1000", "100,1000", "N");
+            Cad.Run("MirrorExcludeText", "21", "0,1000", "100,1000", "N");
+            Assert.Equal(new[] { "M_0921", "M_0921_1", "M_0921_2" }, Cad.Entities().OfType<BlockReference>().Select(b => b.Name));
+        }
     }
 }
