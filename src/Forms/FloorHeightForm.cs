@@ -1,10 +1,11 @@
 /*
  * Builds a floor elevation list in a dialog and inserts it into the active drawing as a table
- * entity. Every edit to a parameter box rebuilds the whole list with the standard height and binds
- * it to the grid, so the grid's bound list is the only store of rows. Selecting a row copies its
- * floor and height into the side boxes. Leaving the height box rebuilds the list with that one
- * height changed and shifts the elevations above it, or for a basement the ones below it. The list
- * is always ordered top first: optional roof, above-ground floors descending, then basements.
+ * entity. Each edit to a parameter box that leaves numbers rebuilds the whole list with the
+ * standard height and binds it to the grid, so the grid's bound list is the only store of rows.
+ * Selecting a row copies its floor and height into the side boxes. Leaving the height box rebuilds
+ * the list with that one height changed and shifts the elevations above it, or for a basement the
+ * ones below it. The list is always ordered top first: optional roof, above-ground floors
+ * descending, then basements.
  * Confirm reads that list, closes the dialog, asks for an insertion point and writes the rows into
  * a one-column or three-column table sized by the proportion.
  */
@@ -110,14 +111,14 @@ namespace ObraRix.Forms
             //判断输入框是否是纯数字
             var reg = new System.Text.RegularExpressions.Regex(@"^[+-]?\d*[.]?\d*$");
             // The pattern allows an optional sign, digits and one dot, and it also matches an
-            // empty string, so only letters and other symbols are rejected here.
-            if (!reg.IsMatch(txtProportion.Text) || !reg.IsMatch(txtCurrentHeight.Text))
+            // empty string, so only letters and other symbols are rejected by it; the proportion
+            // must also be a whole number.
+            if (!reg.IsMatch(txtProportion.Text) || !reg.IsMatch(txtCurrentHeight.Text) || !int.TryParse(txtProportion.Text, out var Proportion))
             {
                 MessageBox.Show("比例或当前层高应输入纯数字");
             }
             else
             {
-                var Proportion = Convert.ToInt32(txtProportion.Text);
                 // DataSource stays null until TextBoxOnChangeEvent has bound a list.
                 if (dataGridView1.DataSource == null)
                 {
@@ -352,23 +353,26 @@ namespace ObraRix.Forms
         }
 
         /// <summary>
-        /// Rebuilds the whole list when all five required boxes have text, giving every floor the
-        /// standard height; elevations are the input divided by 1000 and rounded to three places,
-        /// which matches the m and mm headers of the single-column table.
+        /// Rebuilds the whole list when all five required boxes have text and the four it reads hold
+        /// numbers, giving every floor the standard height; elevations are the input divided by 1000
+        /// and rounded to three places, which matches the m and mm headers of the single-column
+        /// table.
         /// </summary>
         public void TextBoxOnChangeEvent()
         {
             if (txtStartFloor.Text != "" && txtStartFloor.Text != null && txtStartElevation.Text != "" && txtStartElevation.Text != null && txtTotalFloors.Text != "" && txtTotalFloors.Text != null && txtStandardHeight.Text != "" && txtStandardHeight.Text != null && txtProportion.Text != "" && txtProportion.Text != null)
             {
-                // The checkbox states are read only here and in txtCurrentHeight_Leave; toggling a
-                // box by itself does not rebuild the list.
+                // The checkbox states are read only here and in txtCurrentHeight_Leave; toggling the
+                // roof box by itself does not rebuild the list, toggling the basement box does.
                 var Roof = chk_RoofHeight.Checked;
                 var UnderFloor = chk_UnderNumbers.Checked;
                 var list = new List<FloorHeightClass>(); //建立列表
-                var StartFloor = Convert.ToInt32(txtStartFloor.Text); //起始楼层
-                var StartElevation = Convert.ToDouble(txtStartElevation.Text); //起始楼层的起止高度
-                var TotalFloors = Convert.ToInt32(txtTotalFloors.Text); //总楼层数
-                var StandardHeight = Convert.ToDouble(txtStandardHeight.Text); //标准层高
+                // Until each of these boxes holds a number (a lone minus sign typed first does not),
+                // the grid keeps its previous list.
+                if (!int.TryParse(txtStartFloor.Text, out var StartFloor)) return; //起始楼层
+                if (!double.TryParse(txtStartElevation.Text, out var StartElevation)) return; //起始楼层的起止高度
+                if (!int.TryParse(txtTotalFloors.Text, out var TotalFloors)) return; //总楼层数
+                if (!double.TryParse(txtStandardHeight.Text, out var StandardHeight)) return; //标准层高
                 if (!UnderFloor)
                 {
                     if (Roof)
@@ -396,12 +400,13 @@ namespace ObraRix.Forms
                 }
                 else
                 {
-                    // Until the basement count is filled in, the grid keeps its previous list.
+                    // Until the basement count is filled in with a number, the grid keeps its previous
+                    // list.
                     if (string.IsNullOrEmpty(txt_UnderNumbers.Text))
                     {
                         return;
                     }
-                    var UnderNumber = Convert.ToInt32(txt_UnderNumbers.Text);
+                    if (!int.TryParse(txt_UnderNumbers.Text, out var UnderNumber)) return;
                     // From here TotalFloors counts only the above-ground floors: 10 in total with
                     // 2 below makes 8F the top floor, and with the defaults the roof is at 24.000.
                     TotalFloors = TotalFloors - UnderNumber;
@@ -457,12 +462,13 @@ namespace ObraRix.Forms
             var Roof = chk_RoofHeight.Checked;
             var UnderFloor = chk_UnderNumbers.Checked;
             // The floor number comes from the selected row's label with F removed, e.g. "-2F"
-            // gives -2.
-            var CurrentFloor = Convert.ToInt32(dataGridView1.CurrentRow.Cells[0].Value.ToString().Replace("F", "")); //当前选中单元格的楼层数
+            // gives -2; the roof row has no number and no height to edit, so it changes nothing.
+            if (!int.TryParse(dataGridView1.CurrentRow.Cells[0].Value.ToString().Replace("F", ""), out var CurrentFloor)) return; //当前选中单元格的楼层数
             var StartFloor = Convert.ToInt32(txtStartFloor.Text); //起始楼层
-            var TotalFloors = Convert.ToInt32(txtTotalFloors.Text); //总楼层数
-            // floorList and oldList both refer to the grid's bound list itself.
-            var floorList = (List<FloorHeightClass>)dataGridView1.DataSource;
+            if (!int.TryParse(txtTotalFloors.Text, out var TotalFloors)) return; //总楼层数
+            // floorList and oldList both refer to a copy of the grid's bound list, so removing the
+            // roof below leaves the grid's rows whole when the method stops early.
+            var floorList = new List<FloorHeightClass>((List<FloorHeightClass>)dataGridView1.DataSource);
             var oldList = floorList;
             // Removing the roof row puts the top floor at index 0, so above-ground floor i is at
             // index TotalFloors - i (with 10 floors, 3F is at index 7); the roof is recomputed
@@ -478,13 +484,13 @@ namespace ObraRix.Forms
             if (UnderFloor) //如果含有地下楼层
             {
                 var FloorHeight = txtCurrentHeight.Text; //当前单元格的层高
-                if (string.IsNullOrEmpty(FloorHeight)) //当前层高单元格内容为空
+                if (!double.TryParse(FloorHeight, out _)) //当前层高单元格内容为空或不是数字
                 {
                     return; //退出
                 }
                 else
                 {
-                    var UnderNumber = Convert.ToInt32(txt_UnderNumbers.Text); //地下楼层数
+                    if (!int.TryParse(txt_UnderNumbers.Text, out var UnderNumber)) return; //地下楼层数
                     // TotalFloors is reduced to the above-ground count as when the list was built,
                     // so the rows are laid out as above-ground floors at indexes 0 to TotalFloors
                     // - 1, then -1F, -2F and so on.
@@ -601,13 +607,13 @@ namespace ObraRix.Forms
             else
             {
                 // Without basements the same upward shift runs with above-ground indexing only; an
-                // empty height box stops the method before any rebinding.
+                // empty or non-numeric height box stops the method before any rebinding.
                 double Difference = 0;
                 for (int i = CurrentFloor; i <= TotalFloors; i++) //遍历楼层序列
                 {
                     var item = new FloorHeightClass();
                     var FloorHeight = txtCurrentHeight.Text; //当前单元格的层高
-                    if (string.IsNullOrEmpty(FloorHeight))
+                    if (!double.TryParse(FloorHeight, out _))
                     {
                         return;
                     }
@@ -655,8 +661,8 @@ namespace ObraRix.Forms
         }
 
         /// <summary>
-        /// Only shows or hides the basement count inputs; the list picks up the change at the next
-        /// parameter edit or height edit.
+        /// Shows or hides the basement count inputs and rebuilds the list, since the height edit
+        /// reads the box's state to tell the basement rows from the floors above ground.
         /// </summary>
         private void chk_UnderNumbers_CheckedChanged(object sender, EventArgs e)
         {
@@ -670,6 +676,7 @@ namespace ObraRix.Forms
                 lbl_UnderNumbers.Visible = false;
                 txt_UnderNumbers.Visible = false;
             }
+            TextBoxOnChangeEvent();
         }
 
         /// <summary>

@@ -125,7 +125,17 @@ namespace ObraRix.Tests
             Assert.Equal(new[] { "屋面 15.000 ", "5F 12.000 3000", "4F 9.000 3000", "3F 6.000 3000", "2F 3.000 3000", "1F 0.000 3000" }, Rows(form));
 
             ChangeHeight(form, "2F", "3500");
-            Assert.Equal(new[] { "屋面 15.500 ", "5F 12.500 3000", "4F 9.500 3000", "3F 6.500 3000", "2F 3.000 3500", "1F 0.000 3000" }, Rows(form));
+            var edited = new[] { "屋面 15.500 ", "5F 12.500 3000", "4F 9.500 3000", "3F 6.500 3000", "2F 3.000 3500", "1F 0.000 3000" };
+            Assert.Equal(edited, Rows(form));
+
+            // The roof row, current after the rebuild, has no height to change; a cleared or
+            // non-numeric height changes nothing and keeps the roof in the list.
+            var grid = Ctl<DataGridView>(form, "dataGridView1");
+            grid.CurrentCell = grid.Rows[0].Cells[0];
+            Raise(typeof(Control), Ctl<TextBox>(form, "txtCurrentHeight"), "OnLeave", EventArgs.Empty);
+            ChangeHeight(form, "3F", "");
+            ChangeHeight(form, "3F", "3a");
+            Assert.Equal(edited, Rows(form));
         }
 
         [Fact]
@@ -133,22 +143,56 @@ namespace ObraRix.Tests
         {
             var form = Open("FloorHeightSetting");
             Ctl<CheckBox>(form, "chk_RoofHeight").Checked = true;
+            // Checked, but no count yet: a height edit waits for it.
+            Basements(form, "");
+            ChangeHeight(form, "3F", "3600");
+            Assert.Equal("3F 6.000 3000", Rows(form)[7]);
             Basements(form, "2");
             Assert.Equal(new[] { "屋面 24.000 ", "8F 21.000 3000" }, Rows(form).Take(2));
             Assert.Equal(new[] { "1F 0.000 3000", "-1F -3.000 3000", "-2F -6.000 3000" }, Rows(form).Skip(8));
 
+            ChangeHeight(form, "-2F", "3a");
             ChangeHeight(form, "-1F", "3500");
             Assert.Equal(new[] { "屋面 24.000 ", "8F 21.000 3000" }, Rows(form).Take(2));
             Assert.Equal(new[] { "1F 0.000 3000", "-1F -3.500 3500", "-2F -6.500 3000" }, Rows(form).Skip(8));
+
+            // Unchecking the box takes the basements out, so a height edit then finds its floor.
+            Ctl<CheckBox>(form, "chk_UnderNumbers").Checked = false;
+            ChangeHeight(form, "3F", "3600");
+            Assert.Equal(new[] { "屋面 30.600 ", "10F 27.600 3000" }, Rows(form).Take(2));
+            Assert.Equal(new[] { "4F 9.600 3000", "3F 6.000 3600", "2F 3.000 3000", "1F 0.000 3000" }, Rows(form).Skip(7));
+        }
+
+        [Fact]
+        public void AParameterBoxRebuildsTheRowsOnlyOnceItHoldsANumber()
+        {
+            var form = Open("FloorHeightSetting");
+            var before = Rows(form);
+            Ctl<TextBox>(form, "txtStartElevation").Text = "-";
+            Assert.Equal(before, Rows(form));
+            Ctl<TextBox>(form, "txtStartElevation").Text = "-300";
+            Assert.Equal(new[] { "2F 2.700 3000", "1F -0.300 3000" }, Rows(form).Skip(8));
+            before = Rows(form);
+            Basements(form, "-");
+            Assert.Equal(before, Rows(form));
+
+            // A cleared total keeps the rows, and a height edit waits for it.
+            Ctl<CheckBox>(form, "chk_UnderNumbers").Checked = false;
+            Ctl<TextBox>(form, "txtTotalFloors").Text = "";
+            ChangeHeight(form, "3F", "3600");
+            Assert.Equal(before, Rows(form));
         }
 
         [Fact]
         public void ConfirmInsertsNothingForANonNumericProportionOrACancelledPoint()
         {
             var form = Open("FloorHeightSetting");
-            Ctl<TextBox>(form, "txtProportion").Text = "x";
-            Assert.DoesNotContain("请选择一个点", Confirm(form, "0,0"));
-            Assert.False(form.IsDisposed);
+            foreach (var proportion in new[] { "x", "", "1.5" })
+            {
+                Ctl<TextBox>(form, "txtProportion").Text = proportion;
+                Assert.DoesNotContain("请选择一个点", Confirm(form, "0,0"));
+                Assert.False(form.IsDisposed);
+            }
 
             Ctl<TextBox>(form, "txtProportion").Text = "1";
             Confirm(form, "*Cancel*");
