@@ -235,8 +235,8 @@ namespace ObraRix
             }
 
             acDoc.Editor.WriteMessage("执行命令自动触发\n");
-            //监听执行命令触发
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandWillStart += delegate (object cmdsender, CommandEventArgs cmde)
+            //监听执行命令触发（已打开及之后新建、打开的每张图纸）
+            CommandEventHandler commandWillStart = delegate (object cmdsender, CommandEventArgs cmde)
             {
                 if (isIntranet)
                 {
@@ -271,7 +271,7 @@ namespace ObraRix
                             string result = HttpWebRequestFun.PostRequest("http://plugin.cadtools.example:8055/api/PlugApi", postData);
                             if (String.IsNullOrEmpty(result))
                             {
-                                acDoc.Editor.WriteMessage("请求埋点失败！\n");
+                                ((Document)cmdsender).Editor.WriteMessage("请求埋点失败！\n");
                             }
                         }
                         catch (System.Exception e)
@@ -283,8 +283,11 @@ namespace ObraRix
                     }
                 }
 
-                acDoc.Editor.WriteMessage("程序加载成功\n");
+                ((Document)cmdsender).Editor.WriteMessage("程序加载成功\n");
             };
+            foreach (Document openDoc in Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager)
+                openDoc.CommandWillStart += commandWillStart;
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.DocumentCreated += (docsender, doce) => doce.Document.CommandWillStart += commandWillStart;
         }
         public void Terminate()
         {
@@ -325,7 +328,8 @@ namespace ObraRix
             {
                 string existHatchLocalDir = ";" + hatchLocalDir;
                 dynamic acadPref = acadPrefs.Files;
-                acadPref.SupportPath += existHatchLocalDir;
+                if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(hatchLocalDir.ToLower()))
+                    acadPref.SupportPath += existHatchLocalDir;
             }
             catch (System.Exception ee)
             {
@@ -343,7 +347,8 @@ namespace ObraRix
             {
                 string exitFontLocalDir = ";" + fontLocalDir;
                 dynamic acadPref = acadPrefs.Files;
-                acadPref.SupportPath += exitFontLocalDir;
+                if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(fontLocalDir.ToLower()))
+                    acadPref.SupportPath += exitFontLocalDir;
             }
             catch (System.Exception ee)
             {
@@ -361,7 +366,8 @@ namespace ObraRix
             {
                 string exitLispLocalDir = ";" + lispLocalDir;
                 dynamic acadPref = acadPrefs.Files;
-                acadPref.SupportPath += exitLispLocalDir;
+                if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(lispLocalDir.ToLower()))
+                    acadPref.SupportPath += exitLispLocalDir;
             }
             catch (System.Exception ee)
             {
@@ -396,7 +402,8 @@ namespace ObraRix
             {
                 string existSettingLocalDir = ";" + settingLocalDir;
                 dynamic acadPref = acadPrefs.Files;
-                acadPref.SupportPath += existSettingLocalDir;
+                if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(settingLocalDir.ToLower()))
+                    acadPref.SupportPath += existSettingLocalDir;
             }
             catch (System.Exception ee)
             {

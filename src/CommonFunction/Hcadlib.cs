@@ -76,7 +76,7 @@ namespace ObraRix.CommonFunction
 						trans.AddNewlyCreatedDBObject(Ltr, true);
 					}
 					trans.Commit();
-					return LayTab.ObjectId;
+					return LayTab[layername];
 				}
 			}
 			else
@@ -316,13 +316,13 @@ namespace ObraRix.CommonFunction
 				btr = trans.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
 
 				Arc arc = new Arc(pt, rad, startang, endang);
+				arc.SetDatabaseDefaults();
 				if (layername != null)
 				{
 					Creatlayer(layername, 0);
 					arc.Layer = layername;
 				}
 				arc.ColorIndex = (int)colorindex;
-				arc.SetDatabaseDefaults();
 
 				btr.AppendEntity(arc);
 				trans.AddNewlyCreatedDBObject(arc, true);
@@ -462,7 +462,8 @@ namespace ObraRix.CommonFunction
 		/// <param name="Selectstr">
 		/// GetSelection 用户选择对象
 		/// SelectAll 全选
-		/// SelectCrossingPolygon或SelectFence 栅栏选对象
+		/// SelectCrossingPolygon 多边形交叉选对象
+		/// SelectFence 栅栏选对象
 		/// SelectCrossingWindow 以一方形矩阵选择对象
 		/// SelectWindow 平行矩形对角线选择对象
 		/// SelectPrevious 之前被选择的对象
@@ -492,7 +493,7 @@ namespace ObraRix.CommonFunction
 			}
 			else if (Selectstr == "SelectFence")
 			{
-				psr = acEd.SelectCrossingPolygon(ptCollection, filter);
+				psr = acEd.SelectFence(ptCollection, filter);
 			}
 			else if (Selectstr == "SelectWindowPolygon")
 			{
@@ -789,7 +790,10 @@ namespace ObraRix.CommonFunction
 							textStyleTableRecord.FileName = fontname;
 							textStyleTableRecord.BigFontFileName = bigfontname;
 							textStyleTableRecord.TextSize = textsize;
-							textStyleTableRecord.XScale = widthscale;
+							if (widthscale > 0)
+							{
+								textStyleTableRecord.XScale = widthscale;
+							}
 							break;
 						}
 					}
@@ -1050,7 +1054,7 @@ namespace ObraRix.CommonFunction
 					btr.AppendEntity(o);
 					trans.AddNewlyCreatedDBObject(o, true);
 					trans.Commit();
-					return acPoly.ObjectId;
+					return o.ObjectId;
 				}
 
 

@@ -1,9 +1,9 @@
 /*
  * Sends HTTP requests and returns the response body as a string. PostRequest writes a UTF-8 JSON
- * body and decodes the reply using the name in the response's content encoding. GetRequest and
- * GetRequest2 send bodiless GETs and pass the response content type back through a ref argument.
- * All three catch every exception. PostRequest and GetRequest signal failure with null, while
- * GetRequest2 returns the exception message in place of a body.
+ * body and decodes the reply using the charset named in the response's content type. GetRequest
+ * and GetRequest2 send bodiless GETs and pass the response content type back through a ref
+ * argument. All three catch every exception. PostRequest and GetRequest signal failure with null,
+ * while GetRequest2 returns the exception message in place of a body.
  */
 using System;
 using System.Data;
@@ -42,11 +42,10 @@ namespace ObraRix.CommonFunction
 
                 HttpWebResponse resp = req.GetResponse() as HttpWebResponse;
                 //接收返回参数
-                string encoding = resp.ContentEncoding;
-                // ContentEncoding is the Content-Encoding header, which is usually empty, and an
-                // empty or null value falls back to UTF-8. Any other value goes to
-                // Encoding.GetEncoding, where an unknown name throws and the catch below turns it
-                // into null.
+                string encoding = resp.CharacterSet;
+                // CharacterSet is the charset named in the Content-Type header; an empty or null
+                // value falls back to UTF-8. Any other value goes to Encoding.GetEncoding, where an
+                // unknown name throws and the catch below turns it into null.
                 if (encoding == null || encoding.Length < 1)
                 {
                     encoding = "UTF-8"; //默认编码  

@@ -240,8 +240,10 @@ namespace ObraRix.CommonFunction
             double param1 = curve.GetParameterAtPoint(curve.StartPoint);
             double param2 = curve.GetParameterAtPoint(curve.EndPoint);
 
-            // 测试点1
-            double param = curve.GetParameterAtPoint(pt);
+            // 测试点1（不在曲线上的点取参数会抛出异常，视为不在线上）
+            double param;
+            try { param = curve.GetParameterAtPoint(pt); }
+            catch (Autodesk.AutoCAD.Runtime.Exception) { return false; }
 
             // A parameter outside the start-to-end range means the point lies beyond the curve's
             // ends.

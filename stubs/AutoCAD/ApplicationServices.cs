@@ -19,6 +19,13 @@ namespace Autodesk.AutoCAD.ApplicationServices
     }
     public delegate void CommandEventHandler(object sender, CommandEventArgs e);
 
+    public partial class DocumentCollectionEventArgs : EventArgs
+    {
+        public Document Document { get; }
+        public DocumentCollectionEventArgs(Document document) { Document = document; }
+    }
+    public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
+
     public sealed partial class DocumentLock : IDisposable { public void Dispose() { } }
 
     public partial class DocumentWindow
@@ -66,6 +73,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Document CurrentDocument => active;
         public int Count => docs.Count;
         public bool IsApplicationContext => false;
+        /// <summary>Raised for each drawing opened or created, once it is the active one.</summary>
+        public event DocumentCollectionEventHandler DocumentCreated;
         /// <summary>Stand-in only: opens a drawing file (or a new drawing when the path is null) and makes it active.</summary>
         public Document Open(string fileName) => Open(fileName, false, null);
         public Document Open(string fileName, bool forReadOnly) => Open(fileName, forReadOnly, null);
@@ -76,6 +85,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             var doc = new Document(db, fileName ?? "Drawing" + (docs.Count + 1) + ".dwg") { IsReadOnly = forReadOnly };
             docs.Add(doc);
             MdiActiveDocument = doc;
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
             return doc;
         }
         public Document Add(string templateFileName) => Open(null);

@@ -31,6 +31,9 @@ namespace ObraRix.Tests
             var supportPath = ((AcadPreferences)Autodesk.AutoCAD.ApplicationServices.Application.Preferences).Files.SupportPath;
             Assert.Contains("PeltetixCADPreferences\\pattern", supportPath);
             Assert.Contains("PeltetixCADPreferences\\setting", supportPath);
+            new App().LoadPreferencesFile();
+            var supportDirs = ((AcadPreferences)Autodesk.AutoCAD.ApplicationServices.Application.Preferences).Files.SupportPath.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(supportDirs.Distinct().Count(), supportDirs.Length);
 
             var tabs = App.paletteSet.Tabs;
             Assert.Equal(MajorTypes("建筑"), tabs.Select(t => t.Key).ToArray());
@@ -43,6 +46,7 @@ namespace ObraRix.Tests
             var legend = tabs.First(t => t.Key == "图例").Value.Controls[0].Controls.OfType<Button>().First(b => b.Name == "ArchGallery");
             typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(legend, new object[] { EventArgs.Empty });
             Assert.Equal("ARCHGALLERY", started);
+            Assert.Contains("程序加载成功", Cad.Run("RangeSel", "*Cancel*"));
         }
 
         [Fact]
