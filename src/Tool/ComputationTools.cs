@@ -372,11 +372,6 @@ namespace ObraRix.Tool
                         lyrDetails[circle.Layer] = diameterDiction;
                     }
                 }
-                else
-                {
-                    circle.UpgradeOpen();
-                    circle.Erase(true);
-                }
             }
         }
         #endregion

@@ -197,8 +197,6 @@ namespace ObraRix.Tool
                 Line l = ent as Line;
 
                 LineToHandtail(acTrans, acDb, acBlkTblRec, l, handrailOption, handrailheight);
-                //当栏杆选项是玻璃栏杆时，对其进行填充
-                UpdateHatch(); 
             }
             else if (ent is Polyline)
             {
@@ -218,8 +216,6 @@ namespace ObraRix.Tool
                     foreach (Line l in DrawingLine)
                     {
                         LineToHandtail(acTrans, acDb, acBlkTblRec, l, handrailOption, handrailheight);
-                        //当栏杆选项是玻璃栏杆时，对其进行填充
-                        UpdateHatch();
                     }
                 }
             }
@@ -383,6 +379,11 @@ namespace ObraRix.Tool
             );
 
             br.TransformBy(mat);
+            //当栏杆选项是玻璃栏杆时，对其进行填充
+            if (handrailOption == "玻璃栏杆")
+            {
+                CreateHatch(acTrans, br);
+            }
             acDb.TransactionManager.QueueForGraphicsFlush();
         }
 

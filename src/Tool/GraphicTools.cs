@@ -83,7 +83,7 @@ namespace ObraRix.Tool
                             return;
                         }
                         string str_Num = _promptResult.StringResult;
-                        string str_regex = @"^-?[0-9]+(.[0-9]+)?$";
+                        string str_regex = @"^[0-9]+$";
                         if (!System.Text.RegularExpressions.Regex.IsMatch(str_Num, str_regex))
                         {
                             Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog("请输入数字");

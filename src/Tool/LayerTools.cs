@@ -348,8 +348,11 @@ namespace ObraRix.Tool
                 {
                     ObjectIdCollection ids = new ObjectIdCollection(objectIds.ToArray());
                     Group grp = new Group();
+                    (ts.GetObject(db.GroupDictionaryId, OpenMode.ForWrite) as DBDictionary).SetAt("*", grp);
+                    ts.AddNewlyCreatedDBObject(grp, true);
                     grp.Append(ids);
                     grp.SetLayer(layerRcd.ObjectId);
+                    grp.Erase();
                     doc.Editor.WriteMessage("图层替换到目标图层" + layerRcd.Name + "成功！");
                 }
                 ts.Commit();
@@ -421,6 +424,10 @@ namespace ObraRix.Tool
                     foreach (ObjectId entId in boxEnts)
                     {
                         var obj = (Entity)ts.GetObject(entId, OpenMode.ForRead);
+                        if (obj.LayerId == db.Clayer)
+                        {
+                            continue;
+                        }
                         var layerRcd =
                           ts.GetObject(obj.LayerId, OpenMode.ForWrite, false, true) as LayerTableRecord;
                       

@@ -101,7 +101,6 @@ namespace ObraRix.Tool
                                 lyr.ViewportVisibilityDefault = lyrObj.VptVisibile;
                                 lyr.Description = lyrObj.Illustration;
                             }
-                            lyr.UpgradeOpen();
                             lyr.Transparency = lyrObj.Transparency;
 
                             if (!lyrType.Has(lyrObj.LyrLineType))
@@ -171,7 +170,7 @@ namespace ObraRix.Tool
                                             {
                                                 BlockTable block = transx.GetObject(bdb.BlockTableId, OpenMode.ForWrite, false, true) as BlockTable;
                                                 BlockTableRecord model = transx.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(bdb), OpenMode.ForWrite, false, true) as BlockTableRecord;
-                                                bdb.WblockCloneObjects(blkIds, bdb.CurrentSpaceId, new IdMapping(), DuplicateRecordCloning.Replace, false);
+                                                cdb.WblockCloneObjects(blkIds, bdb.CurrentSpaceId, new IdMapping(), DuplicateRecordCloning.Replace, false);
                                                 transx.Commit();
                                                 bdb.SaveAs(blkPath, DwgVersion.AC1027);
                                             }

@@ -500,6 +500,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (ids.Count == 0) return;
             var source = ids[0].Database;
+            if (source != this) throw new Runtime.Exception(ErrorStatus.WrongDatabase);
             var target = ownerId.Database;
             var owner = target.Lookup(ownerId.handle);
             target.TransactionManager.TopTransaction?.Snapshot(owner);

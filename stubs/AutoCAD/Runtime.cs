@@ -40,7 +40,7 @@ namespace Autodesk.AutoCAD.Runtime
         public ExtensionApplicationAttribute(Type type) { Type = type; }
     }
 
-    public enum ErrorStatus { OK = 0, NotApplicable = 3, InvalidInput = 4, KeyNotFound = 21, DuplicateKey = 22, WasErased = 84, NotOpenForWrite = 80, NoActiveTransactions = 428, NullObjectId = 5, FileNotFound = 62, InvalidKey = 23, NoDatabase = 86, OnLockedLayer = 116, DegenerateGeometry = 300, UserBreak = 400 }
+    public enum ErrorStatus { OK = 0, NotApplicable = 3, InvalidInput = 4, KeyNotFound = 21, DuplicateKey = 22, WasErased = 84, NotOpenForWrite = 80, NoActiveTransactions = 428, NullObjectId = 5, FileNotFound = 62, InvalidKey = 23, NoDatabase = 86, OnLockedLayer = 116, DegenerateGeometry = 300, UserBreak = 400, WrongDatabase = 401 }
 
     public partial class Exception : System.Exception
     {

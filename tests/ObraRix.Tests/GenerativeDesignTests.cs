@@ -64,11 +64,14 @@ namespace ObraRix.Tests
             Assert.Equal("栏杆_玻璃", hatch.PatternName);
             Assert.Equal(30d, hatch.PatternScale);
             Assert.True(hatch.Area > 0);
+            Assert.Single(Contents(rails[1]).OfType<Hatch>());
 
             // 再画铁艺栏杆并再次按图层生成：玻璃栏杆不变，栏杆块中的线不再生成栏杆
             Cad.Run("CreateHandrail", "1", "", "1", H(Cad.Entities()[1]), "*Cancel*");
             Cad.Run("CreateHandrail", "1", "", "3");
             Assert.Equal(new[] { "筑博栏杆_玻璃", "筑博栏杆_玻璃", "筑博栏杆_铁艺", "筑博栏杆_铁艺", "筑博栏杆_铁艺" }, Railings().Select(r => r.Name));
+            // 只填充新生成的玻璃栏杆一次，铁艺栏杆不填充
+            Assert.Single(Contents(Railings()[0]).OfType<Hatch>());
         }
 
         [Fact]

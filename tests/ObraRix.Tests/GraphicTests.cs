@@ -43,6 +43,10 @@ namespace ObraRix.Tests
             Cad.Open(Curves);
             Assert.Contains("[Alert] 请输入数字", Cad.Run("SplineToPolyline", "ALL", "三"));
             Assert.Single(Cad.Entities().OfType<Spline>());
+            // 顶点数量须为整数：小数和负数同样提示，样条曲线保留
+            Assert.Contains("[Alert] 请输入数字", Cad.Run("SplineToPolyline", "ALL", "2.5"));
+            Assert.Contains("[Alert] 请输入数字", Cad.Run("SplineToPolyline", "ALL", "-5"));
+            Assert.Single(Cad.Entities().OfType<Spline>());
         }
 
         [Fact]

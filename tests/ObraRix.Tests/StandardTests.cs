@@ -54,7 +54,7 @@ namespace ObraRix.Tests
             var dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), Path.GetFileNameWithoutExtension(doc.Name));
             try
             {
-                Cad.Run("ExtractDwgs");
+                Assert.DoesNotContain("[Alert]", Cad.Run("ExtractDwgs"));
                 Assert.Equal(new[] { "EQUIP/P-101.dwg", "PIPE/P102.dwg" },
                     Directory.GetFiles(dir, "*.dwg", SearchOption.AllDirectories).Select(f => f.Substring(dir.Length + 1)).OrderBy(f => f));
                 Cad.Open(File.ReadAllText(Path.Combine(dir, "PIPE/P102.dwg")));
