@@ -431,7 +431,8 @@ namespace ObraRix.Tool
                 if (TextDictionary.Count == 0) { return; }
 
                 //得到最小Y值及其ObjectID
-                double dicKeyMin = TextDictionary.Keys.OrderBy(objDic => objDic).First();//获取字典中的【Key】的最小值
+                List<double> rowYs = TextDictionary.Keys.OrderBy(objDic => objDic).ToList();//各行Y值由低到高
+                double dicKeyMin = rowYs.First();//获取字典中的【Key】的最小值
 
                 ObjectId ValueOfMin = TextDictionary.Where(S => S.Key == dicKeyMin).Select(S => S.Value).First();//得到【MinKey对应的Value】
                 DBText Mymember = ValueOfMin.GetObject(OpenMode.ForWrite, false, true) as DBText;
@@ -448,7 +449,7 @@ namespace ObraRix.Tool
                         dt.UpgradeOpen();//提升文字写访问权限
                         if (r.IsMatch(dt.TextString))
                         {
-                            dt.TextString = (Rstheight + TextDictionary.Keys.OrderBy(objDic => objDic).ToList().IndexOf(dt.Position.Y) * ChangeHeightValue).ToString();//按Y坐标由低到高逐层累加
+                            dt.TextString = (Rstheight + rowYs.IndexOf(dt.Position.Y) * ChangeHeightValue).ToString();//按Y坐标由低到高逐层累加
                         }
                         else
                         {
