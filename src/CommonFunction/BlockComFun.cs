@@ -1060,7 +1060,7 @@ namespace ObraRix.CommonFunction
                     foreach (ObjectId nEntId in btrNest)
                     {
                         Entity nEnt = (Entity)acTrans.GetObject(nEntId, OpenMode.ForWrite, false, true);
-                        if (nEnt is DBText)
+                        if (nEnt is DBText || nEnt.ObjectId.ObjectClass.DxfName == "TCH_TEXT")
                         {
                             isIncludeDBText = true;
                         }
@@ -1080,11 +1080,11 @@ namespace ObraRix.CommonFunction
                         acTrans.AddNewlyCreatedDBObject(entClone, true);
                     }
                 }
-                else if (entClone is DBText)
+                else if (entClone is DBText || ent.ObjectId.ObjectClass.DxfName == "TCH_TEXT")
                 {
-                    fun(entClone);
                     newBtr.AppendEntity(entClone);
                     acTrans.AddNewlyCreatedDBObject(entClone, true);
+                    fun(entClone);
                 }
                 else
                 {

@@ -1,4 +1,4 @@
-// Stand-in of the AutoCAD .NET API (Autodesk.AutoCAD.DatabaseServices): texts, mtexts, block
+// Stand-in of the AutoCAD .NET API (Autodesk.AutoCAD.DatabaseServices): texts (and another program's TCH_TEXT), mtexts, block
 // references with attributes and dynamic properties, hatches and dimensions, only the members the
 // plug-in calls. AutoCAD itself is not rebuilt.
 using System;
@@ -79,6 +79,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public DBText() { }
     }
+
+    /// <summary>Stand-in only: another program's custom text (DXF name TCH_TEXT), as its object enabler shows it; it is not a DBText.</summary>
+    public partial class TchText : TextBase { }
 
     public partial class MText : Entity
     {

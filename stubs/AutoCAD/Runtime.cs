@@ -64,7 +64,7 @@ namespace Autodesk.AutoCAD.Runtime
         private static readonly Dictionary<string, string> dxfNames = new Dictionary<string, string>
         {
             ["Polyline"] = "LWPOLYLINE", ["DBText"] = "TEXT", ["BlockReference"] = "INSERT", ["AttributeDefinition"] = "ATTDEF",
-            ["AttributeReference"] = "ATTRIB", ["AlignedDimension"] = "DIMENSION", ["RotatedDimension"] = "DIMENSION", ["DBPoint"] = "POINT", ["Table"] = "ACAD_TABLE",
+            ["AttributeReference"] = "ATTRIB", ["AlignedDimension"] = "DIMENSION", ["RotatedDimension"] = "DIMENSION", ["DBPoint"] = "POINT", ["Table"] = "ACAD_TABLE", ["TchText"] = "TCH_TEXT",
         };
         public string Name { get; }
         public string DxfName { get; }

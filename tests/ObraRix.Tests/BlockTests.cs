@@ -153,6 +153,13 @@ namespace ObraRix.Tests
             Cad.Run("MirrorExcludeText", string.Join(" ", Cad.Entities().OfType<BlockReference>().Select(b => b.Handle.Value.ToString("X"))), "0,1000", "100,1000", "N");
             Assert.EndsWith("|BlockReference layer=0 block=DOOR_1 at=(0,0,0) rotation=0 scale=(1,1,1)|BlockReference layer=0 block=WIN2_1 at=(0,0,0) rotation=0 scale=(1,1,1)", List());
             Assert.Equal("DBText@(5280,1800,0)", Block("WIN2_1"));
+
+            // 块内及嵌套块内的天正文字同样保持可读
+            Cad.Open(@"<Drawing><BlockTableRecord Name='TAG'><TchText TextString='N' Position='0,0,0' Height='100' /></BlockTableRecord>
+  <BlockTableRecord Name='DOOR'><TchText TextString='T' Position='300,200,0' Height='100' /><BlockReference Block='TAG' Position='500,0,0' /></BlockTableRecord>
+  <BlockReference Block='DOOR' Position='2000,0,0' /></Drawing>");
+            Cad.Run("MirrorExcludeText", "ALL", "0,1000", "100,1000", "N");
+            Assert.Equal("TchText@(2300,1800,0)|TchText@(2500,2000,0)", Block("DOOR_1"));
         }
 
         [Fact]
