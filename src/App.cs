@@ -217,17 +217,17 @@ namespace ObraRix
 
 
             acDoc.Editor.WriteMessage("使用软件和版本\n");
-            string htoSoftVersion = RegistryEditor1.selcet_host_name();
+            string hostSoftVersion = RegistryEditor1.selcet_host_name();
             string hostVersion = "";
             string hostName = "AutoCAD";
-            if (htoSoftVersion.StartsWith(hostName))
+            if (hostSoftVersion.StartsWith(hostName))
             {
-                hostVersion = htoSoftVersion.Substring(hostName.Length, htoSoftVersion.Length - hostName.Length);
+                hostVersion = hostSoftVersion.Substring(hostName.Length, hostSoftVersion.Length - hostName.Length);
             }
-            else if (htoSoftVersion.Contains("V"))
+            else if (hostSoftVersion.Contains("V"))
             {
-                hostName = htoSoftVersion.Substring(0, htoSoftVersion.IndexOf('V'));
-                hostVersion = htoSoftVersion.Substring(htoSoftVersion.IndexOf('V'), htoSoftVersion.Length - hostName.Length);
+                hostName = hostSoftVersion.Substring(0, hostSoftVersion.IndexOf('V'));
+                hostVersion = hostSoftVersion.Substring(hostSoftVersion.IndexOf('V'), hostSoftVersion.Length - hostName.Length);
             }
             else
             {
