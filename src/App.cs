@@ -326,10 +326,9 @@ namespace ObraRix
 
             try
             {
-                string existHatchLocalDir = ";" + hatchLocalDir;
                 dynamic acadPref = acadPrefs.Files;
                 if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(hatchLocalDir.ToLower()))
-                    acadPref.SupportPath += existHatchLocalDir;
+                    acadPref.SupportPath += ";" + hatchLocalDir;
             }
             catch (System.Exception ee)
             {
@@ -345,10 +344,9 @@ namespace ObraRix
             }
             try
             {
-                string exitFontLocalDir = ";" + fontLocalDir;
                 dynamic acadPref = acadPrefs.Files;
                 if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(fontLocalDir.ToLower()))
-                    acadPref.SupportPath += exitFontLocalDir;
+                    acadPref.SupportPath += ";" + fontLocalDir;
             }
             catch (System.Exception ee)
             {
@@ -364,10 +362,9 @@ namespace ObraRix
             }
             try
             {
-                string exitLispLocalDir = ";" + lispLocalDir;
                 dynamic acadPref = acadPrefs.Files;
                 if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(lispLocalDir.ToLower()))
-                    acadPref.SupportPath += exitLispLocalDir;
+                    acadPref.SupportPath += ";" + lispLocalDir;
             }
             catch (System.Exception ee)
             {
@@ -400,10 +397,9 @@ namespace ObraRix
             }
             try
             {
-                string existSettingLocalDir = ";" + settingLocalDir;
                 dynamic acadPref = acadPrefs.Files;
                 if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(settingLocalDir.ToLower()))
-                    acadPref.SupportPath += existSettingLocalDir;
+                    acadPref.SupportPath += ";" + settingLocalDir;
             }
             catch (System.Exception ee)
             {
