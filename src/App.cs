@@ -372,12 +372,12 @@ namespace ObraRix
             }
 
             //加载未知类符号到可信任位置
-            string unknownSymbolPathEnv = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("trustedpaths").ToString().ToLower();
-            List<string> uspes = unknownSymbolPathEnv.Split(new char[]{';'}, StringSplitOptions.RemoveEmptyEntries).ToList();
-            if (!uspes.Contains(lispLocalDir.ToLower()))
+            string trustedPathsVar = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("trustedpaths").ToString().ToLower();
+            List<string> trustedPaths = trustedPathsVar.Split(new char[]{';'}, StringSplitOptions.RemoveEmptyEntries).ToList();
+            if (!trustedPaths.Contains(lispLocalDir.ToLower()))
             {
-                uspes.Add(lispLocalDir);
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("trustedpaths", string.Join(";", uspes.ToArray()));
+                trustedPaths.Add(lispLocalDir);
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("trustedpaths", string.Join(";", trustedPaths.ToArray()));
             } 
             
             //加载服务器上的相关包 到本地,并将包路径添加到支持路径中
