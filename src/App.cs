@@ -382,15 +382,15 @@ namespace ObraRix
             
             //加载服务器上的相关包 到本地,并将包路径添加到支持路径中
             config = XMLFileComFun.LoadXML(false);
-            string packageServerName = config.Path;
-            if (!Directory.Exists(packageServerName))
+            string packageServerDir = config.Path;
+            if (!Directory.Exists(packageServerDir))
             {
                 return err += "服务器不存在Package目录，请联系开发人员！";
             }
 
 
             string settingLocalDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\PeltetixCADPreferences\\setting";
-            string settingServerDir = packageServerName + "设置";
+            string settingServerDir = packageServerDir + "设置";
             if (!DownloadFromServer(settingServerDir, settingLocalDir))
             {
                 return err += "服务器不存在设置目录，请联系开发人员！";
