@@ -522,29 +522,29 @@ namespace ObraRix
                     {
                         paletteSet.ClearPalette();
 
-                        XmlNodeList commonTypeList = majorEle.GetElementsByTagName("CommandType");
-                        List<string> rlNames = new List<string>();
-                        foreach (XmlElement commonTypeEle in commonTypeList)
+                        XmlNodeList commandTypeList = majorEle.GetElementsByTagName("CommandType");
+                        List<string> commandTypeNames = new List<string>();
+                        foreach (XmlElement commandTypeEle in commandTypeList)
                         {
-                            string commonTypeName = commonTypeEle.Attributes["name"].Value;
-                            rlNames.Add(commonTypeName);
+                            string commandTypeName = commandTypeEle.Attributes["name"].Value;
+                            commandTypeNames.Add(commandTypeName);
 
-                            XmlNodeList commonList = commonTypeEle.GetElementsByTagName("Command");
+                            XmlNodeList commandList = commandTypeEle.GetElementsByTagName("Command");
                             List<CustomControl> customControls = new List<CustomControl>();
-                            foreach (XmlElement commonEle in commonList)
+                            foreach (XmlElement commandEle in commandList)
                             {
-                                string globalName = commonEle.Attributes["globalName"].Value;
-                                string chineseExplain = commonEle.Attributes["chineseExplain"].Value;
+                                string globalName = commandEle.Attributes["globalName"].Value;
+                                string chineseExplain = commandEle.Attributes["chineseExplain"].Value;
                                 customControls.Add(new CustomControl(globalName, chineseExplain, true, false));
                             }
 
-                            if (commonTypeName == "设置")
+                            if (commandTypeName == "设置")
                             {
                                 customControls.Add(new CustomControl("DoLogin", "登录", DoLogin, (hasLogin || !isIntranet) ? false : true, false));
 
                                 customControls.Add(new CustomControl("SelectMajor", "选择专业", Cbx_SelectedIndexChanged, true, true));
                             }
-                            MainMenuControl mainMenuControl = new MainMenuControl(commonTypeName, customControls, major);
+                            MainMenuControl mainMenuControl = new MainMenuControl(commandTypeName, customControls, major);
                             paletteSet.AddPalette(mainMenuControl);
                         }
                     }
