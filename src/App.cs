@@ -594,8 +594,8 @@ namespace ObraRix
                     {
                         return false;
                     }
-                    XmlNodeList sCommonTypeEles = sMajorEle.GetElementsByTagName("CommandType");
-                    if (sCommonTypeEles.Count == 0)
+                    XmlNodeList sCommandTypeEles = sMajorEle.GetElementsByTagName("CommandType");
+                    if (sCommandTypeEles.Count == 0)
                     {
                         return false;
                     }
@@ -612,45 +612,45 @@ namespace ObraRix
                     }
                     XmlElement MajorEle = (XmlElement)MajorNode;
 
-                    foreach (XmlElement sCommonTypeEle in sCommonTypeEles)
+                    foreach (XmlElement sCommandTypeEle in sCommandTypeEles)
                     {
-                        string sCommonTypeEleName = sCommonTypeEle.Attributes["name"].Value;
-                        if (sCommonTypeEleName == null)
+                        string sCommandTypeEleName = sCommandTypeEle.Attributes["name"].Value;
+                        if (sCommandTypeEleName == null)
                         {
                             return false;
                         }
-                        XmlNodeList sCommons = sCommonTypeEle.GetElementsByTagName("Command");
-                        if (sCommons.Count == 0)
+                        XmlNodeList sCommands = sCommandTypeEle.GetElementsByTagName("Command");
+                        if (sCommands.Count == 0)
                         {
                             return false;
                         }
 
-                        xPath = "CommandType[@name='" + sCommonTypeEleName + "']";
-                        XmlNode CommonTypeNode = MajorEle.SelectSingleNode(xPath);
-                        XmlElement CommonTypeEle;
-                        if (CommonTypeNode == null)
+                        xPath = "CommandType[@name='" + sCommandTypeEleName + "']";
+                        XmlNode CommandTypeNode = MajorEle.SelectSingleNode(xPath);
+                        XmlElement CommandTypeEle;
+                        if (CommandTypeNode == null)
                         {
-                            CommonTypeEle = localXmlDoc.CreateElement("CommandType");
-                            CommonTypeEle.SetAttribute("name", sCommonTypeEleName);
-                            MajorEle.AppendChild(CommonTypeEle);
+                            CommandTypeEle = localXmlDoc.CreateElement("CommandType");
+                            CommandTypeEle.SetAttribute("name", sCommandTypeEleName);
+                            MajorEle.AppendChild(CommandTypeEle);
                         }
                         else
                         {
-                            CommonTypeEle = (XmlElement)CommonTypeNode;
+                            CommandTypeEle = (XmlElement)CommandTypeNode;
                         }
 
-                        foreach (XmlElement sCommonEle in sCommons)
+                        foreach (XmlElement sCommandEle in sCommands)
                         {
                             //拉取时最好都转大写
-                            string globalName = sCommonEle.GetAttribute("globalName");
+                            string globalName = sCommandEle.GetAttribute("globalName");
                             if (String.IsNullOrEmpty(globalName))
                                 return false;
 
-                            string chineseExplain = sCommonEle.GetAttribute("chineseExplain");
+                            string chineseExplain = sCommandEle.GetAttribute("chineseExplain");
                             if (String.IsNullOrEmpty(chineseExplain))
                                 return false;
 
-                            string innerText = sCommonEle.InnerText;
+                            string innerText = sCommandEle.InnerText;
                             if (String.IsNullOrEmpty(chineseExplain))
                             {
                                 return false;
@@ -658,61 +658,61 @@ namespace ObraRix
 
                             string attrExp = "[translate(@globalName,'abcdefghijklmnopqrstuvwxyz','ABCDEFGHIJKLMNOPQRSTUVWXYZ')='" + globalName.ToUpper() + "']";
                             xPath = "Command" + attrExp;
-                            XmlNode CommonNode = CommonTypeEle.SelectSingleNode(xPath);
-                            XmlElement CommonEle;
-                            if (CommonNode == null)
+                            XmlNode CommandNode = CommandTypeEle.SelectSingleNode(xPath);
+                            XmlElement CommandEle;
+                            if (CommandNode == null)
                             {
-                                CommonNode = MajorEle.SelectSingleNode(xPath);//从专业目录下拉取（伴随版本更新，可能会移动）
-                                if (CommonNode == null)//本地和平台都没有找到
+                                CommandNode = MajorEle.SelectSingleNode(xPath);//从专业目录下拉取（伴随版本更新，可能会移动）
+                                if (CommandNode == null)//本地和平台都没有找到
                                 {
-                                    CommonEle = localXmlDoc.CreateElement("Command");
-                                    CommonEle.SetAttribute("globalName", globalName);
-                                    CommonEle.SetAttribute("chineseExplain", chineseExplain);
-                                    CommonEle.InnerText = innerText;
-                                    CommonTypeEle.AppendChild(CommonEle);
+                                    CommandEle = localXmlDoc.CreateElement("Command");
+                                    CommandEle.SetAttribute("globalName", globalName);
+                                    CommandEle.SetAttribute("chineseExplain", chineseExplain);
+                                    CommandEle.InnerText = innerText;
+                                    CommandTypeEle.AppendChild(CommandEle);
                                 }
                                 else//从平台拉取
                                 {
-                                    CommonEle = (XmlElement)CommonNode;
-                                    MajorEle.RemoveChild(CommonEle);//从专业目录下删除
-                                    string chineseExplainAttr = CommonEle.GetAttribute("chineseExplain");
+                                    CommandEle = (XmlElement)CommandNode;
+                                    MajorEle.RemoveChild(CommandEle);//从专业目录下删除
+                                    string chineseExplainAttr = CommandEle.GetAttribute("chineseExplain");
                                     if (String.IsNullOrEmpty(chineseExplainAttr) || chineseExplainAttr != chineseExplain)
                                     {
-                                        CommonEle.SetAttribute("chineseExplain", chineseExplain);
+                                        CommandEle.SetAttribute("chineseExplain", chineseExplain);
                                     }
-                                    CommonTypeEle.AppendChild(CommonEle);
+                                    CommandTypeEle.AppendChild(CommandEle);
                                 }
                             }
                             else
                             {
-                                CommonEle = (XmlElement)CommonNode;
-                                string chineseExplainAttr = CommonEle.GetAttribute("chineseExplain");
+                                CommandEle = (XmlElement)CommandNode;
+                                string chineseExplainAttr = CommandEle.GetAttribute("chineseExplain");
                                 if (String.IsNullOrEmpty(chineseExplainAttr) || chineseExplainAttr != chineseExplain)
                                 {
-                                    CommonEle.SetAttribute("chineseExplain", chineseExplain);
+                                    CommandEle.SetAttribute("chineseExplain", chineseExplain);
                                 }
                             }
                         }
 
                         //去掉本地多余的命令
-                        XmlNodeList nodeList = CommonTypeEle.GetElementsByTagName("Command");
-                        List<XmlElement> eleRmove = new List<XmlElement>();
-                        foreach (XmlElement commonEle in nodeList)
+                        XmlNodeList nodeList = CommandTypeEle.GetElementsByTagName("Command");
+                        List<XmlElement> eleRemove = new List<XmlElement>();
+                        foreach (XmlElement commandEle in nodeList)
                         {
-                            string globalName = commonEle.GetAttribute("globalName");
+                            string globalName = commandEle.GetAttribute("globalName");
                             if (String.IsNullOrEmpty(globalName))
                                 return false;
 
                             string attrExp = "[translate(@globalName,'abcdefghijklmnopqrstuvwxyz','ABCDEFGHIJKLMNOPQRSTUVWXYZ')='" + globalName.ToUpper() + "']";
                             xPath = "Command" + attrExp;
-                            XmlNode CommonNode = sCommonTypeEle.SelectSingleNode(xPath);
-                            if (CommonNode == null)
+                            XmlNode CommandNode = sCommandTypeEle.SelectSingleNode(xPath);
+                            if (CommandNode == null)
                             {
-                                eleRmove.Add(commonEle);
+                                eleRemove.Add(commandEle);
                             }
                         }
 
-                        foreach (var item in eleRmove)
+                        foreach (var item in eleRemove)
                         {
                             item.ParentNode.RemoveChild(item);
                         }
@@ -722,8 +722,8 @@ namespace ObraRix
                 }
 
                 //去掉本地多余的专业下的命令父类
-                XmlNodeList nodeList2 = localXmlDoc.SelectNodes("PeltetixCadCommand/Major/Command");
-                foreach (XmlNode item in nodeList2)
+                XmlNodeList majorCommandNodes = localXmlDoc.SelectNodes("PeltetixCadCommand/Major/Command");
+                foreach (XmlNode item in majorCommandNodes)
                 {
                     item.ParentNode.RemoveChild(item);
                 }
