@@ -217,17 +217,17 @@ namespace ObraRix
 
 
             acDoc.Editor.WriteMessage("使用软件和版本\n");
-            string htoSoftVersion = RegistryEditor1.selcet_host_name();
+            string hostSoftVersion = RegistryEditor1.selcet_host_name();
             string hostVersion = "";
             string hostName = "AutoCAD";
-            if (htoSoftVersion.StartsWith(hostName))
+            if (hostSoftVersion.StartsWith(hostName))
             {
-                hostVersion = htoSoftVersion.Substring(hostName.Length, htoSoftVersion.Length - hostName.Length);
+                hostVersion = hostSoftVersion.Substring(hostName.Length, hostSoftVersion.Length - hostName.Length);
             }
-            else if (htoSoftVersion.Contains("V"))
+            else if (hostSoftVersion.Contains("V"))
             {
-                hostName = htoSoftVersion.Substring(0, htoSoftVersion.IndexOf('V'));
-                hostVersion = htoSoftVersion.Substring(htoSoftVersion.IndexOf('V'), htoSoftVersion.Length - hostName.Length);
+                hostName = hostSoftVersion.Substring(0, hostSoftVersion.IndexOf('V'));
+                hostVersion = hostSoftVersion.Substring(hostSoftVersion.IndexOf('V'), hostSoftVersion.Length - hostName.Length);
             }
             else
             {
@@ -326,10 +326,9 @@ namespace ObraRix
 
             try
             {
-                string existHatchLocalDir = ";" + hatchLocalDir;
                 dynamic acadPref = acadPrefs.Files;
                 if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(hatchLocalDir.ToLower()))
-                    acadPref.SupportPath += existHatchLocalDir;
+                    acadPref.SupportPath += ";" + hatchLocalDir;
             }
             catch (System.Exception ee)
             {
@@ -345,10 +344,9 @@ namespace ObraRix
             }
             try
             {
-                string exitFontLocalDir = ";" + fontLocalDir;
                 dynamic acadPref = acadPrefs.Files;
                 if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(fontLocalDir.ToLower()))
-                    acadPref.SupportPath += exitFontLocalDir;
+                    acadPref.SupportPath += ";" + fontLocalDir;
             }
             catch (System.Exception ee)
             {
@@ -364,10 +362,9 @@ namespace ObraRix
             }
             try
             {
-                string exitLispLocalDir = ";" + lispLocalDir;
                 dynamic acadPref = acadPrefs.Files;
                 if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(lispLocalDir.ToLower()))
-                    acadPref.SupportPath += exitLispLocalDir;
+                    acadPref.SupportPath += ";" + lispLocalDir;
             }
             catch (System.Exception ee)
             {
@@ -375,35 +372,34 @@ namespace ObraRix
             }
 
             //加载未知类符号到可信任位置
-            string unknownSymbolPathEnv = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("trustedpaths").ToString().ToLower();
-            List<string> uspes = unknownSymbolPathEnv.Split(new char[]{';'}, StringSplitOptions.RemoveEmptyEntries).ToList();
-            if (!uspes.Contains(lispLocalDir.ToLower()))
+            string trustedPathsVar = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("trustedpaths").ToString().ToLower();
+            List<string> trustedPaths = trustedPathsVar.Split(new char[]{';'}, StringSplitOptions.RemoveEmptyEntries).ToList();
+            if (!trustedPaths.Contains(lispLocalDir.ToLower()))
             {
-                uspes.Add(lispLocalDir);
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("trustedpaths", string.Join(";", uspes.ToArray()));
+                trustedPaths.Add(lispLocalDir);
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("trustedpaths", string.Join(";", trustedPaths.ToArray()));
             } 
             
             //加载服务器上的相关包 到本地,并将包路径添加到支持路径中
             config = XMLFileComFun.LoadXML(false);
-            string packageServerName = config.Path;
-            if (!Directory.Exists(packageServerName))
+            string packageServerDir = config.Path;
+            if (!Directory.Exists(packageServerDir))
             {
                 return err += "服务器不存在Package目录，请联系开发人员！";
             }
 
 
             string settingLocalDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\PeltetixCADPreferences\\setting";
-            string settingServerDir = packageServerName + "设置";
+            string settingServerDir = packageServerDir + "设置";
             if (!DownloadFromServer(settingServerDir, settingLocalDir))
             {
                 return err += "服务器不存在设置目录，请联系开发人员！";
             }
             try
             {
-                string existSettingLocalDir = ";" + settingLocalDir;
                 dynamic acadPref = acadPrefs.Files;
                 if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(settingLocalDir.ToLower()))
-                    acadPref.SupportPath += existSettingLocalDir;
+                    acadPref.SupportPath += ";" + settingLocalDir;
             }
             catch (System.Exception ee)
             {
@@ -526,29 +522,29 @@ namespace ObraRix
                     {
                         paletteSet.ClearPalette();
 
-                        XmlNodeList commonTypeList = majorEle.GetElementsByTagName("CommandType");
-                        List<string> rlNames = new List<string>();
-                        foreach (XmlElement commonTypeEle in commonTypeList)
+                        XmlNodeList commandTypeList = majorEle.GetElementsByTagName("CommandType");
+                        List<string> commandTypeNames = new List<string>();
+                        foreach (XmlElement commandTypeEle in commandTypeList)
                         {
-                            string commonTypeName = commonTypeEle.Attributes["name"].Value;
-                            rlNames.Add(commonTypeName);
+                            string commandTypeName = commandTypeEle.Attributes["name"].Value;
+                            commandTypeNames.Add(commandTypeName);
 
-                            XmlNodeList commonList = commonTypeEle.GetElementsByTagName("Command");
+                            XmlNodeList commandList = commandTypeEle.GetElementsByTagName("Command");
                             List<CustomControl> customControls = new List<CustomControl>();
-                            foreach (XmlElement commonEle in commonList)
+                            foreach (XmlElement commandEle in commandList)
                             {
-                                string globalName = commonEle.Attributes["globalName"].Value;
-                                string chineseExplain = commonEle.Attributes["chineseExplain"].Value;
+                                string globalName = commandEle.Attributes["globalName"].Value;
+                                string chineseExplain = commandEle.Attributes["chineseExplain"].Value;
                                 customControls.Add(new CustomControl(globalName, chineseExplain, true, false));
                             }
 
-                            if (commonTypeName == "设置")
+                            if (commandTypeName == "设置")
                             {
                                 customControls.Add(new CustomControl("DoLogin", "登录", DoLogin, (hasLogin || !isIntranet) ? false : true, false));
 
                                 customControls.Add(new CustomControl("SelectMajor", "选择专业", Cbx_SelectedIndexChanged, true, true));
                             }
-                            MainMenuControl mainMenuControl = new MainMenuControl(commonTypeName, customControls, major);
+                            MainMenuControl mainMenuControl = new MainMenuControl(commandTypeName, customControls, major);
                             paletteSet.AddPalette(mainMenuControl);
                         }
                     }
@@ -598,8 +594,8 @@ namespace ObraRix
                     {
                         return false;
                     }
-                    XmlNodeList sCommonTypeEles = sMajorEle.GetElementsByTagName("CommandType");
-                    if (sCommonTypeEles.Count == 0)
+                    XmlNodeList sCommandTypeEles = sMajorEle.GetElementsByTagName("CommandType");
+                    if (sCommandTypeEles.Count == 0)
                     {
                         return false;
                     }
@@ -616,45 +612,45 @@ namespace ObraRix
                     }
                     XmlElement MajorEle = (XmlElement)MajorNode;
 
-                    foreach (XmlElement sCommonTypeEle in sCommonTypeEles)
+                    foreach (XmlElement sCommandTypeEle in sCommandTypeEles)
                     {
-                        string sCommonTypeEleName = sCommonTypeEle.Attributes["name"].Value;
-                        if (sCommonTypeEleName == null)
+                        string sCommandTypeEleName = sCommandTypeEle.Attributes["name"].Value;
+                        if (sCommandTypeEleName == null)
                         {
                             return false;
                         }
-                        XmlNodeList sCommons = sCommonTypeEle.GetElementsByTagName("Command");
-                        if (sCommons.Count == 0)
+                        XmlNodeList sCommands = sCommandTypeEle.GetElementsByTagName("Command");
+                        if (sCommands.Count == 0)
                         {
                             return false;
                         }
 
-                        xPath = "CommandType[@name='" + sCommonTypeEleName + "']";
-                        XmlNode CommonTypeNode = MajorEle.SelectSingleNode(xPath);
-                        XmlElement CommonTypeEle;
-                        if (CommonTypeNode == null)
+                        xPath = "CommandType[@name='" + sCommandTypeEleName + "']";
+                        XmlNode CommandTypeNode = MajorEle.SelectSingleNode(xPath);
+                        XmlElement CommandTypeEle;
+                        if (CommandTypeNode == null)
                         {
-                            CommonTypeEle = localXmlDoc.CreateElement("CommandType");
-                            CommonTypeEle.SetAttribute("name", sCommonTypeEleName);
-                            MajorEle.AppendChild(CommonTypeEle);
+                            CommandTypeEle = localXmlDoc.CreateElement("CommandType");
+                            CommandTypeEle.SetAttribute("name", sCommandTypeEleName);
+                            MajorEle.AppendChild(CommandTypeEle);
                         }
                         else
                         {
-                            CommonTypeEle = (XmlElement)CommonTypeNode;
+                            CommandTypeEle = (XmlElement)CommandTypeNode;
                         }
 
-                        foreach (XmlElement sCommonEle in sCommons)
+                        foreach (XmlElement sCommandEle in sCommands)
                         {
                             //拉取时最好都转大写
-                            string globalName = sCommonEle.GetAttribute("globalName");
+                            string globalName = sCommandEle.GetAttribute("globalName");
                             if (String.IsNullOrEmpty(globalName))
                                 return false;
 
-                            string chineseExplain = sCommonEle.GetAttribute("chineseExplain");
+                            string chineseExplain = sCommandEle.GetAttribute("chineseExplain");
                             if (String.IsNullOrEmpty(chineseExplain))
                                 return false;
 
-                            string innerText = sCommonEle.InnerText;
+                            string innerText = sCommandEle.InnerText;
                             if (String.IsNullOrEmpty(chineseExplain))
                             {
                                 return false;
@@ -662,61 +658,61 @@ namespace ObraRix
 
                             string attrExp = "[translate(@globalName,'abcdefghijklmnopqrstuvwxyz','ABCDEFGHIJKLMNOPQRSTUVWXYZ')='" + globalName.ToUpper() + "']";
                             xPath = "Command" + attrExp;
-                            XmlNode CommonNode = CommonTypeEle.SelectSingleNode(xPath);
-                            XmlElement CommonEle;
-                            if (CommonNode == null)
+                            XmlNode CommandNode = CommandTypeEle.SelectSingleNode(xPath);
+                            XmlElement CommandEle;
+                            if (CommandNode == null)
                             {
-                                CommonNode = MajorEle.SelectSingleNode(xPath);//从专业目录下拉取（伴随版本更新，可能会移动）
-                                if (CommonNode == null)//本地和平台都没有找到
+                                CommandNode = MajorEle.SelectSingleNode(xPath);//从专业目录下拉取（伴随版本更新，可能会移动）
+                                if (CommandNode == null)//本地和平台都没有找到
                                 {
-                                    CommonEle = localXmlDoc.CreateElement("Command");
-                                    CommonEle.SetAttribute("globalName", globalName);
-                                    CommonEle.SetAttribute("chineseExplain", chineseExplain);
-                                    CommonEle.InnerText = innerText;
-                                    CommonTypeEle.AppendChild(CommonEle);
+                                    CommandEle = localXmlDoc.CreateElement("Command");
+                                    CommandEle.SetAttribute("globalName", globalName);
+                                    CommandEle.SetAttribute("chineseExplain", chineseExplain);
+                                    CommandEle.InnerText = innerText;
+                                    CommandTypeEle.AppendChild(CommandEle);
                                 }
                                 else//从平台拉取
                                 {
-                                    CommonEle = (XmlElement)CommonNode;
-                                    MajorEle.RemoveChild(CommonEle);//从专业目录下删除
-                                    string chineseExplainAttr = CommonEle.GetAttribute("chineseExplain");
+                                    CommandEle = (XmlElement)CommandNode;
+                                    MajorEle.RemoveChild(CommandEle);//从专业目录下删除
+                                    string chineseExplainAttr = CommandEle.GetAttribute("chineseExplain");
                                     if (String.IsNullOrEmpty(chineseExplainAttr) || chineseExplainAttr != chineseExplain)
                                     {
-                                        CommonEle.SetAttribute("chineseExplain", chineseExplain);
+                                        CommandEle.SetAttribute("chineseExplain", chineseExplain);
                                     }
-                                    CommonTypeEle.AppendChild(CommonEle);
+                                    CommandTypeEle.AppendChild(CommandEle);
                                 }
                             }
                             else
                             {
-                                CommonEle = (XmlElement)CommonNode;
-                                string chineseExplainAttr = CommonEle.GetAttribute("chineseExplain");
+                                CommandEle = (XmlElement)CommandNode;
+                                string chineseExplainAttr = CommandEle.GetAttribute("chineseExplain");
                                 if (String.IsNullOrEmpty(chineseExplainAttr) || chineseExplainAttr != chineseExplain)
                                 {
-                                    CommonEle.SetAttribute("chineseExplain", chineseExplain);
+                                    CommandEle.SetAttribute("chineseExplain", chineseExplain);
                                 }
                             }
                         }
 
                         //去掉本地多余的命令
-                        XmlNodeList nodeList = CommonTypeEle.GetElementsByTagName("Command");
-                        List<XmlElement> eleRmove = new List<XmlElement>();
-                        foreach (XmlElement commonEle in nodeList)
+                        XmlNodeList nodeList = CommandTypeEle.GetElementsByTagName("Command");
+                        List<XmlElement> eleRemove = new List<XmlElement>();
+                        foreach (XmlElement commandEle in nodeList)
                         {
-                            string globalName = commonEle.GetAttribute("globalName");
+                            string globalName = commandEle.GetAttribute("globalName");
                             if (String.IsNullOrEmpty(globalName))
                                 return false;
 
                             string attrExp = "[translate(@globalName,'abcdefghijklmnopqrstuvwxyz','ABCDEFGHIJKLMNOPQRSTUVWXYZ')='" + globalName.ToUpper() + "']";
                             xPath = "Command" + attrExp;
-                            XmlNode CommonNode = sCommonTypeEle.SelectSingleNode(xPath);
-                            if (CommonNode == null)
+                            XmlNode CommandNode = sCommandTypeEle.SelectSingleNode(xPath);
+                            if (CommandNode == null)
                             {
-                                eleRmove.Add(commonEle);
+                                eleRemove.Add(commandEle);
                             }
                         }
 
-                        foreach (var item in eleRmove)
+                        foreach (var item in eleRemove)
                         {
                             item.ParentNode.RemoveChild(item);
                         }
@@ -726,8 +722,8 @@ namespace ObraRix
                 }
 
                 //去掉本地多余的专业下的命令父类
-                XmlNodeList nodeList2 = localXmlDoc.SelectNodes("PeltetixCadCommand/Major/Command");
-                foreach (XmlNode item in nodeList2)
+                XmlNodeList majorCommandNodes = localXmlDoc.SelectNodes("PeltetixCadCommand/Major/Command");
+                foreach (XmlNode item in majorCommandNodes)
                 {
                     item.ParentNode.RemoveChild(item);
                 }
