@@ -216,7 +216,7 @@ namespace ObraRix.Forms
 
                     // Reduces the list to one entry per block name. For the names A, B, A, the
                     // first A matches the later A and is removed, which leaves B then A.
-                    RemoveDulipcateBlocks(parkingBlock);
+                    RemoveDuplicateBlocks(parkingBlock);
 
                     parentWindow.WindowState = WindowState.Normal;
                     // A single type gets a preview image, while several types only get a count.
@@ -350,7 +350,7 @@ namespace ObraRix.Forms
                         // erases duplicate references, and the commit after it makes those
                         // erasures permanent.
                         RemoveOversizeBlocks(parkingBlocks);
-                        RemoveDulipcateBlocks(parkingBlocks, num);
+                        RemoveDuplicateBlocks(parkingBlocks, num);
                         acTrans.Commit();
                     }
                     else
@@ -367,7 +367,7 @@ namespace ObraRix.Forms
                             }
                         }
                         RemoveOversizeBlocks(parkingBlocks);
-                        RemoveDulipcateBlocks(parkingBlocks, num);
+                        RemoveDuplicateBlocks(parkingBlocks, num);
                         acTrans.Commit();
                     }
 
@@ -749,7 +749,7 @@ namespace ObraRix.Forms
         /// the database, and the later one is kept. For example, references at (0,0) and (10,5) are
         /// about 11.2 apart, so the first is erased.
         /// </summary>
-        public void RemoveDulipcateBlocks(List<BlockReference> parkingBlocks, int num)
+        public void RemoveDuplicateBlocks(List<BlockReference> parkingBlocks, int num)
         {
             // 创建一个用于存储要移除对象的列表
             List<BlockReference> duplicatesToRemove = new List<BlockReference>();
@@ -789,7 +789,7 @@ namespace ObraRix.Forms
         /// Keeps one entry per block name, the last occurrence of each. Nothing is erased from the
         /// drawing, only from the list.
         /// </summary>
-        public void RemoveDulipcateBlocks(List<BlockReference> parkingBlocks)
+        public void RemoveDuplicateBlocks(List<BlockReference> parkingBlocks)
         {
             // 创建一个用于存储要移除对象的列表
             List<BlockReference> duplicatesToRemove = new List<BlockReference>();
