@@ -277,7 +277,7 @@ namespace ObraRix.Forms
         /// </summary>
         private void FindBlockReferenceByName(Transaction acTrans, BlockTableRecord btr, string blockName)
         {
-            int num = 0;
+            int matchCount = 0;
             if (btr != null)
             {
                 foreach (ObjectId id in btr)
@@ -293,13 +293,13 @@ namespace ObraRix.Forms
                             parkingBlock.Clear();
                             parkingBlock.Add(blockRef);
                             BlockImage.Source = fun.AddPreview2(acTrans, parkingBlock[0]);
-                            num += 1;
+                            matchCount += 1;
                             break;
                         }
                     }
                 }
 
-                if (num <= 0)
+                if (matchCount <= 0)
                 {
                     Application.ShowAlertDialog("图中并不包含名为" + blockName + "的图块，请重新选择！");
                 }
@@ -451,11 +451,11 @@ namespace ObraRix.Forms
             {
                 using (Transaction acTrans = acDoc.Database.TransactionManager.StartTransaction())
                 {
-                    PromptEntityOptions acPolyLine = new PromptEntityOptions("请选择多义线编号路径");
-                    acPolyLine.SetRejectMessage("选择多义线");
+                    PromptEntityOptions acPolyLineOpts = new PromptEntityOptions("请选择多义线编号路径");
+                    acPolyLineOpts.SetRejectMessage("选择多义线");
                     // The true argument limits picks to exactly Polyline, not to derived classes.
-                    acPolyLine.AddAllowedClass(typeof(Polyline), true);
-                    PromptEntityResult acPESRes = acEditor.GetEntity(acPolyLine);
+                    acPolyLineOpts.AddAllowedClass(typeof(Polyline), true);
+                    PromptEntityResult acPESRes = acEditor.GetEntity(acPolyLineOpts);
                     if (acPESRes.Status == PromptStatus.Cancel)
                     {
                         return;
@@ -832,12 +832,12 @@ namespace ObraRix.Forms
                 try
                 {
                     Extents3d extents = parkingBlocks[i].GeometricExtents;
-                    double line = (extents.MaxPoint.X - extents.MinPoint.X) * (extents.MaxPoint.Y - extents.MinPoint.Y);
-                    if (line > 100000000 && line < 20000000)
+                    double area = (extents.MaxPoint.X - extents.MinPoint.X) * (extents.MaxPoint.Y - extents.MinPoint.Y);
+                    if (area > 100000000 && area < 20000000)
                     {
-                        BlockReference duplicateBlock = parkingBlocks[i];
+                        BlockReference oversizeBlock = parkingBlocks[i];
 
-                        oversizeToRemove.Add(duplicateBlock);
+                        oversizeToRemove.Add(oversizeBlock);
                     }
                 }
                 catch
