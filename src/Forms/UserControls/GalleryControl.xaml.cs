@@ -16,19 +16,19 @@ namespace ObraRix.Forms.UserControls
     /// </summary>
     public partial class GalleryControl : UserControl
     {
-        public static Window lengendWindow;
+        public static Window legendWindow;
         public GalleryControl(string path)
         {
             InitializeComponent();
 
             BindTreeView(path);
 
-            lengendWindow?.Close();
+            legendWindow?.Close();
 
-            lengendWindow = new Window();
-            lengendWindow.Content = this;
-            lengendWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            lengendWindow.Show();
+            legendWindow = new Window();
+            legendWindow.Content = this;
+            legendWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            legendWindow.Show();
         }
 
         /// <summary>
@@ -152,13 +152,13 @@ namespace ObraRix.Forms.UserControls
 
                     if (imgSource != null)
                     {
-                        ImgDetail list = new ImgDetail
+                        ImgDetail imgDetail = new ImgDetail
                         {
                             ImageSource = imgSource, //plus up an instance of the class ImageSource pass in the ImageSource attribute  
                             ImageName = blkName // pass in ImageName attribute  
                         };
                         //add each image details to the collection  
-                        Images.Add(list);
+                        Images.Add(imgDetail);
                     }
                 }
 
