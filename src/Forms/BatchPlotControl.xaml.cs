@@ -82,12 +82,12 @@ namespace ObraRix.Forms
         /// <param name="e"></param>
         private void Button_Click_SelectOutputPath(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.FolderBrowserDialog dialog1 = new System.Windows.Forms.FolderBrowserDialog();
-            if (dialog1.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
+            System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
             {
                 return;
             }
-            string dirPath = dialog1.SelectedPath.Trim();
+            string dirPath = dialog.SelectedPath.Trim();
             string[] items = new string[this.ComboBox_OutputPath.Items.Count];
             for (int i = 0; i < this.ComboBox_OutputPath.Items.Count; i++)
             {
@@ -237,7 +237,7 @@ namespace ObraRix.Forms
             printWindow.Close();
         }
 
-        public static void EndPlotProgress1(PlotProgressDialog plotDlg) { 
+        public static void EndPlotProgress(PlotProgressDialog plotDlg) { 
             plotDlg.PlotProgressPos = 100; 
             plotDlg.OnEndPlot();
             plotDlg.Dispose();
@@ -249,8 +249,8 @@ namespace ObraRix.Forms
             if (showProgressDialog)
             {
                 pdlg = new PlotProgressDialog(isPreview, 1, true);
-                string fn1 = SymbolUtilityServices.GetSymbolNameFromPathName(fileName, "dwg");
-                pdlg.set_PlotMsgString(PlotMessageIndex.DialogTitle, "正在处理图纸：" + layout.LayoutName + "(" + fn1 + ".dwg)");
+                string symbolName = SymbolUtilityServices.GetSymbolNameFromPathName(fileName, "dwg");
+                pdlg.set_PlotMsgString(PlotMessageIndex.DialogTitle, "正在处理图纸：" + layout.LayoutName + "(" + symbolName + ".dwg)");
             }
 
             PreviewEndPlotStatus status = PreviewEndPlotStatus.Cancel;
