@@ -375,7 +375,7 @@ namespace ObraRix.Forms
                                 bool IfHavingEffectivePrimitive = false;
                                 foreach (ObjectId id in btr)
                                 {
-                                    Entity entity = tr.GetObject(id, OpenMode.ForWrite, false, true) as Entity; ;
+                                    Entity entity = tr.GetObject(id, OpenMode.ForWrite, false, true) as Entity;
                                     if (entity != null)
                                     {
                                         IfHavingEffectivePrimitive = true;
@@ -390,7 +390,7 @@ namespace ObraRix.Forms
                                 List<Extents3d> extents3ds = new List<Extents3d>();
                                 foreach (ObjectId id in btr)
                                 {
-                                    Entity entity = tr.GetObject(id, OpenMode.ForWrite,false,true) as Entity; ;
+                                    Entity entity = tr.GetObject(id, OpenMode.ForWrite,false,true) as Entity;
                                     if (entity.Bounds.HasValue)
                                     {
                                         Extents3d exten = entity.GeometricExtents;
@@ -427,7 +427,7 @@ namespace ObraRix.Forms
                                             plotEntities.Add(_entity);
                                             Extents3d _Extents3d = _entity.GeometricExtents;
                                             viewPaperInfomation.Extents2D = new Extents2d(_Extents3d.MinPoint.X, _Extents3d.MinPoint.Y, _Extents3d.MaxPoint.X, _Extents3d.MaxPoint.Y);
-                                            viewPaperInfomation.SerialNumber = Convert.ToInt32(plotEntities.Count);
+                                            viewPaperInfomation.SerialNumber = plotEntities.Count;
                                             viewPaperInfomation.PaperName = plotEntities.Count.ToString() + "_";
                                             viewPaperInfomation.SelectedPaperSize = item.PaperActualSize;
                                             viewPaperInfomation.PaperSize = paperNames;
@@ -456,15 +456,15 @@ namespace ObraRix.Forms
                         }
                         for(int i=0;i<viewPaperInfomations.Count;i++)
                         {
-                            Entity entity = (Entity)tr.GetObject(viewPaperInfomations[i].ObjectId, OpenMode.ForWrite, false, true) as Entity;
+                            Entity entity = (Entity)tr.GetObject(viewPaperInfomations[i].ObjectId, OpenMode.ForWrite, false, true);
                             //是否选对图块,是否是字的同样方法判断图块
                             BlockReference block = (entity as BlockReference);
-                            BlockTableRecord btr = (BlockTableRecord)tr.GetObject(block.BlockTableRecord, OpenMode.ForWrite, false, true) as BlockTableRecord;
+                            BlockTableRecord btr = (BlockTableRecord)tr.GetObject(block.BlockTableRecord, OpenMode.ForWrite, false, true);
                             //获取图框大小
                             List<Extents3d> extents3ds = new List<Extents3d>();
                             foreach (ObjectId id in btr)
                             {
-                                Entity entity1 = tr.GetObject(id, OpenMode.ForWrite, false, true) as Entity; ;
+                                Entity entity1 = tr.GetObject(id, OpenMode.ForWrite, false, true) as Entity;
                                 if (entity1.Bounds.HasValue)
                                 {
                                     Extents3d exten = entity1.GeometricExtents;
@@ -506,16 +506,14 @@ namespace ObraRix.Forms
         /// <returns>DCS范围</returns>
         private Extents2d Wcs2Dcs(Point3d objStart,Point3d objEnd)
         {
-            ResultBuffer rbFrom = new ResultBuffer(new TypedValue(5003, 0));
-            ResultBuffer rbTo = new ResultBuffer(new TypedValue(5003, 2));
+            ResultBuffer rbFrom = new ResultBuffer(new TypedValue((int)LispDataType.Int16, 0));
+            ResultBuffer rbTo = new ResultBuffer(new TypedValue((int)LispDataType.Int16, 2));
             double[] retStart = new double[] { 0, 0, 0 };
             double[] retEnd = new double[] { 0, 0, 0 };
 
             acedTrans(objStart.ToArray(), rbFrom.UnmanagedObject, rbTo.UnmanagedObject, 0, retStart);
             acedTrans(objEnd.ToArray(), rbFrom.UnmanagedObject, rbTo.UnmanagedObject, 0, retEnd);
-            Extents2d _Extents2d = new Extents2d(retStart[0], retStart[1],retEnd[0],retEnd[1]);
-
-            return _Extents2d;
+            return new Extents2d(retStart[0], retStart[1],retEnd[0],retEnd[1]);
         }
 
         [DllImport("accore.dll", CallingConvention = CallingConvention.Cdecl)]
