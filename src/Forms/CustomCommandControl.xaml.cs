@@ -16,7 +16,7 @@ using System.Xml.XPath;
 namespace ObraRix.Forms
 {
     /// <summary>
-    /// CustomCommand.xaml 的交互逻辑
+    /// CustomCommandControl.xaml 的交互逻辑
     /// </summary>
     public partial class CustomCommandControl : System.Windows.Controls.UserControl
     {
