@@ -124,16 +124,16 @@ namespace ObraRix.Forms
 
             #region 将ListView的数据存入CustomCommand.xml文件中
             {
-                XmlDocument doc2 = new XmlDocument();
-                doc2.XmlResolver = null;
-                doc2.Load(customCommandXMLWholePath);
-                XmlNodeList majorNodeList = doc2.GetElementsByTagName("Major");
+                XmlDocument doc = new XmlDocument();
+                doc.XmlResolver = null;
+                doc.Load(customCommandXMLWholePath);
+                XmlNodeList majorNodeList = doc.GetElementsByTagName("Major");
                 //  选中的下拉框的值
-                ComboBoxItem blog = comboBox_Major.SelectedItem as ComboBoxItem;
+                ComboBoxItem majorItem = comboBox_Major.SelectedItem as ComboBoxItem;
 
                 foreach (XmlElement xe in majorNodeList)//在majorNodeList中依字从根节点按次序查找每一个子节点
                 {
-                    if (blog.Content.ToString() == xe.Attributes["name"].Value)//检查该子结节名字是否和下拉框选中项一致
+                    if (majorItem.Content.ToString() == xe.Attributes["name"].Value)//检查该子结节名字是否和下拉框选中项一致
                     {
                         XmlNodeList commandNodeList = xe.GetElementsByTagName("Command");//获取选中专业的所有的命令节点
                         for (int x = 0; x < commandNodeList.Count; x++)
@@ -143,15 +143,15 @@ namespace ObraRix.Forms
                     }
                 }
                 // 如果下拉框选中的是全专业，特殊处理
-                if (blog.Content.ToString() == "全专业")
+                if (majorItem.Content.ToString() == "全专业")
                 {
-                    XmlNodeList commandNodeList = doc2.GetElementsByTagName("Command");
+                    XmlNodeList commandNodeList = doc.GetElementsByTagName("Command");
                     for (int x = 0; x < commandNodeList.Count; x++)
                     {
                         commandNodeList[x].InnerXml = ListViewData[x].abbreviation;
                     }
                 }
-                doc2.Save(customCommandXMLWholePath);//保存
+                doc.Save(customCommandXMLWholePath);//保存
             }
             #endregion
 
@@ -253,11 +253,11 @@ namespace ObraRix.Forms
                     doc.Load(customCommandXMLWholePath);
                     XmlNodeList majorNodeList = doc.GetElementsByTagName("Major");//得到根节点下的所有的子节点
                     // 得到下拉框选中的项
-                    ComboBoxItem blog = comboBox_Major.SelectedItem as ComboBoxItem;
+                    ComboBoxItem majorItem = comboBox_Major.SelectedItem as ComboBoxItem;
 
                     foreach (XmlElement xe in majorNodeList)//在majorNodeList中依次查找每一个子节点
                     {
-                        if (blog.Content.ToString() == xe.Attributes["name"].Value)//查找和下拉框选中的专业字段一样的节点
+                        if (majorItem.Content.ToString() == xe.Attributes["name"].Value)//查找和下拉框选中的专业字段一样的节点
                         {
                             // 动态创建一个泛型List对象CommandList用来存放ListView控件的数据
                             List<CommandClass> CommandList = new List<CommandClass>();
@@ -273,7 +273,7 @@ namespace ObraRix.Forms
                             commandListView.ItemsSource = CommandList;//listview控件绑定的数据为CommandList  
                         }
                     }
-                    if (blog.Content.ToString() == "全专业")
+                    if (majorItem.Content.ToString() == "全专业")
                     {
                         XmlNodeList commandNodeList = doc.GetElementsByTagName("Command");
                         List<CommandClass> CommandList = new List<CommandClass>();
