@@ -498,8 +498,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                 else
                 {
                     stairTotalNum = Convert.ToInt32(Convert.ToDouble(floorHeight.Text) / Convert.ToDouble(stepHeight.Text));
-                    List<FloorInformation> floorInformationList = new List<FloorInformation>();
-                    floorInformationList = floorInformation.FloorList.ToList();
+                    List<FloorInformation> floorInformationList = floorInformation.FloorList.ToList();
                     foreach (FloorInformation ff in floorInformationList)
                     {
                         ff.floorHeight = Convert.ToDouble(floorHeight.Text);
@@ -522,8 +521,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                 }
                 else
                 {
-                    List<FloorInformation> floorInformationList = new List<FloorInformation>();
-                    floorInformationList = floorInformation.FloorList.ToList();
+                    List<FloorInformation> floorInformationList = floorInformation.FloorList.ToList();
                     foreach (FloorInformation ff in floorInformationList)
                     {
                         ff.rightPlatformLength = Convert.ToDouble(rightPlatformLength.Text);
@@ -545,8 +543,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                 }
                 else
                 {
-                    List<FloorInformation> floorInformationList = new List<FloorInformation>();
-                    floorInformationList = floorInformation.FloorList.ToList();
+                    List<FloorInformation> floorInformationList = floorInformation.FloorList.ToList();
                     foreach (FloorInformation ff in floorInformationList)
                     {
                         ff.leftPlatformLength = Convert.ToDouble(leftPlatformLength.Text);
@@ -583,8 +580,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                 else
                 {
                     stairTotalNum = Convert.ToInt32(Convert.ToDouble(floorHeight.Text) / Convert.ToDouble(stepHeight.Text));
-                    List<FloorInformation> floorInformationList = new List<FloorInformation>();
-                    floorInformationList = floorInformation.FloorList.ToList();
+                    List<FloorInformation> floorInformationList = floorInformation.FloorList.ToList();
                     foreach (FloorInformation ff in floorInformationList)
                     {
                         ff.floorHeight = Convert.ToDouble(floorHeight.Text);
@@ -614,8 +610,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                         FloorInformation p = floorList.SelectedItem as FloorInformation;
                         p.floorHeight = Convert.ToDouble(((System.Windows.Controls.TextBox)sender).Text);
                         AutoStairNum(p, n);
-                        List<FloorInformation> floorInformationList = new List<FloorInformation>();
-                        floorInformationList = floorInformation.FloorList.ToList();
+                        List<FloorInformation> floorInformationList = floorInformation.FloorList.ToList();
                         floorInformationList[floorList.SelectedIndex] = p;
                         floorInformation.FloorList = new ObservableCollection<FloorInformation>(floorInformationList);
                     }
