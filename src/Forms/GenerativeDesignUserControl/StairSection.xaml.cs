@@ -289,9 +289,9 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                         CreateHatch(fl);
                         //梯梁在上层显示
                         DrawOrderTable acDrOrdTbl = acTrans.GetObject(acBlkTblRec.DrawOrderTableId, OpenMode.ForWrite) as DrawOrderTable;
-                        ObjectIdCollection ObjIdCol1 = new ObjectIdCollection();
-                        ObjIdCol1.Add(polyFloor.ObjectId);
-                        acDrOrdTbl.MoveToTop(ObjIdCol1);
+                        ObjectIdCollection ObjIdCol = new ObjectIdCollection();
+                        ObjIdCol.Add(polyFloor.ObjectId);
+                        acDrOrdTbl.MoveToTop(ObjIdCol);
                         //保存改变
                         acTrans.Commit();
                     }
