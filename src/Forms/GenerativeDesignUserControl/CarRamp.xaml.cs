@@ -373,13 +373,12 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     ObjectIdCollection ObjIdCol = new ObjectIdCollection();
                     ObjIdCol.Add(pLine.Id);
                     //创建 Hatch
-                    Autodesk.AutoCAD.DatabaseServices.Hatch hatch2 = new Autodesk.AutoCAD.DatabaseServices.Hatch()
+                    Autodesk.AutoCAD.DatabaseServices.Hatch hatch = new Autodesk.AutoCAD.DatabaseServices.Hatch()
                     {
                         Layer = "0",
                         PatternScale = 1,
                         ColorIndex = 252
                     };
-                    Autodesk.AutoCAD.DatabaseServices.Hatch hatch = hatch2;
                     tcblockTableRecord.AppendEntity(hatch);
                     trans.AddNewlyCreatedDBObject(hatch, true);
                     // Set the associativity *after* the object has been appended
