@@ -84,7 +84,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     bs.caddisplay("\n坡道方向不符合规范要求！");
                 }
                 //绘制汽车坡道
-                Point3d shop = bs.Getmypoint("\n请选择坡道起点\n");
+                Point3d startPoint = bs.Getmypoint("\n请选择坡道起点\n");
                 //更改角度绘制方向
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("ANGDIR", 0);
                 //单坡
@@ -96,22 +96,22 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     if (flag)
                     {
                         //计算坡道底标高点
-                        pt2 = new Point3d(shop.X + hei / slope * 100, shop.Y + hei, 0);
+                        pt2 = new Point3d(startPoint.X + hei / slope * 100, startPoint.Y + hei, 0);
                         //添加轮廓点集
-                        pts_ld1.Add(new Point3d(shop.X - plL, shop.Y, 0));
-                        pts_ld1.Add(shop);
+                        pts_ld1.Add(new Point3d(startPoint.X - plL, startPoint.Y, 0));
+                        pts_ld1.Add(startPoint);
                         pts_ld1.Add(pt2);
                         pts_ld1.Add(new Point3d(pt2.X + plR, pt2.Y, 0));
                     }
                     else
                     {
                         //计算坡道底标高点
-                        pt2 = new Point3d(shop.X - hei / slope * 100, shop.Y + hei, 0);
+                        pt2 = new Point3d(startPoint.X - hei / slope * 100, startPoint.Y + hei, 0);
                         //添加轮廓点集
                         pts_ld1.Add(new Point3d(pt2.X - plL, pt2.Y, 0));
                         pts_ld1.Add(pt2);
-                        pts_ld1.Add(shop);
-                        pts_ld1.Add(new Point3d(shop.X + plR, shop.Y, 0));
+                        pts_ld1.Add(startPoint);
+                        pts_ld1.Add(new Point3d(startPoint.X + plR, startPoint.Y, 0));
                     }
                     //绘制多段线，根据1段点集
                     Polyline nullPl = new Polyline();
@@ -155,14 +155,14 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     objIds.Add(bs.CreatPolyline(pts_ld2, "0", 256, 0, false));//内轮廓
                     objIds.Add(bs.CreatPolyline(pts_ld4, "0", 256, 0, false));//构件线
                     //绘制坡道标注
-                    Point3d TextMiddlePoint = new Point3d((shop.X + pt2.X) / 2, (shop.Y + pt2.Y) / 2, 0);
+                    Point3d TextMiddlePoint = new Point3d((startPoint.X + pt2.X) / 2, (startPoint.Y + pt2.Y) / 2, 0);
                     bs.CreateArrow(new Point3d(TextMiddlePoint.X, TextMiddlePoint.Y + 150, 0), "A-符号标注", 3, false, slope / 100, flag);
                     bs.CreateBCText("i=" + Convert.ToString(slope) + "%", new Point3d(TextMiddlePoint.X, TextMiddlePoint.Y + 203, 0), 180, slope / 100, "PUB_TEXT", 7, flag);
                     //坡度引出线
-                    bs.CreateDimension(shop, "PUB_TEXT", "A-引出标注", 3, "起坡线", flag);
+                    bs.CreateDimension(startPoint, "PUB_TEXT", "A-引出标注", 3, "起坡线", flag);
                     bs.CreateDimension(pt2, "PUB_TEXT", "A-引出标注", 3, "起坡线", flag);
                     ////坡度线标高
-                    bs.CreateElevation(shop, "PUB_TEXT", "A-标高标注", ele, flag);
+                    bs.CreateElevation(startPoint, "PUB_TEXT", "A-标高标注", ele, flag);
                     bs.CreateElevation(pt2, "PUB_TEXT", "A-标高标注", ele + hei / 1000, flag);
                     ////合并所有线段
                     Mergepolylines(pl, objIds);
@@ -174,12 +174,12 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     //计算坡道点坐标
                     if (flag)
                     {
-                        pt2 = new Point3d(shop.X + llength, shop.Y + llength * slope / 200, 0);
+                        pt2 = new Point3d(startPoint.X + llength, startPoint.Y + llength * slope / 200, 0);
                         pt3 = new Point3d(pt2.X + (hei - (ulength + llength) * slope / 200) / slope * 100, pt2.Y + hei - (ulength + llength) * slope / 200, 0);
                         pt4 = new Point3d(pt3.X + ulength, pt3.Y + ulength * slope / 200, 0);
                         //添加轮廓点集
-                        pts_ld1.Add(new Point3d(shop.X - plL, shop.Y, 0));
-                        pts_ld1.Add(shop);
+                        pts_ld1.Add(new Point3d(startPoint.X - plL, startPoint.Y, 0));
+                        pts_ld1.Add(startPoint);
                         pts_ld1.Add(pt2);
                         pts_ld1.Add(pt3);
                         pts_ld1.Add(pt4);
@@ -187,7 +187,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     }
                     else
                     {
-                        pt2 = new Point3d(shop.X - llength, shop.Y + llength * slope / 200, 0);
+                        pt2 = new Point3d(startPoint.X - llength, startPoint.Y + llength * slope / 200, 0);
                         pt3 = new Point3d(pt2.X - (hei - (ulength + llength) * slope / 200) / slope * 100, pt2.Y + hei - (ulength + llength) * slope / 200, 0);
                         pt4 = new Point3d(pt3.X - ulength, pt3.Y + ulength * slope / 200, 0);
                         //添加轮廓点集
@@ -195,8 +195,8 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                         pts_ld1.Add(pt4);
                         pts_ld1.Add(pt3);
                         pts_ld1.Add(pt2);
-                        pts_ld1.Add(shop);
-                        pts_ld1.Add(new Point3d(shop.X + plR, shop.Y, 0));
+                        pts_ld1.Add(startPoint);
+                        pts_ld1.Add(new Point3d(startPoint.X + plR, startPoint.Y, 0));
                     }
                     //绘制多段线，根据点集
                     Polyline nullPl = new Polyline();
@@ -252,7 +252,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     objIds.Add(bs.CreatPolyline(pts_ld4, "0", 2, 0, false));
 
                     Point3d TextMiddlePoint = new Point3d((pt2.X + pt3.X) / 2, (pt2.Y + pt3.Y) / 2, 0);
-                    Point3d TextMiddlePoint1 = new Point3d((shop.X + pt2.X) / 2, (shop.Y + pt2.Y) / 2, 0);
+                    Point3d TextMiddlePoint1 = new Point3d((startPoint.X + pt2.X) / 2, (startPoint.Y + pt2.Y) / 2, 0);
                     Point3d TextMiddlePoint2 = new Point3d((pt3.X + pt4.X) / 2, (pt3.Y + pt4.Y) / 2, 0);
                     bs.CreateArrow(new Point3d(TextMiddlePoint.X, TextMiddlePoint.Y + 150, 0), "A-符号标注", 3, false, slope / 100, flag);
                     bs.CreateArrow(new Point3d(TextMiddlePoint1.X, TextMiddlePoint1.Y + 150, 0), "A-符号标注", 3, false, slope / 200, flag);
@@ -261,12 +261,12 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     bs.CreateBCText("i=" + Convert.ToString(slope / 2) + "%", new Point3d(TextMiddlePoint1.X, TextMiddlePoint1.Y + 203, 0), 180, slope / 200, "0", 7, flag);
                     bs.CreateBCText("i=" + Convert.ToString(slope / 2) + "%", new Point3d(TextMiddlePoint2.X, TextMiddlePoint2.Y + 203, 0), 180, slope / 200, "0", 7, flag);
                     //坡度引出线
-                    bs.CreateDimension(shop, "PUB_TEXT", "A-引出标注", 3, "起坡线", flag);
+                    bs.CreateDimension(startPoint, "PUB_TEXT", "A-引出标注", 3, "起坡线", flag);
                     bs.CreateDimension(pt4, "PUB_TEXT", "A-引出标注", 3, "起坡线", flag);
                     bs.CreateDimension(pt2, "PUB_TEXT", "A-引出标注", 3, "变坡线", flag);
                     bs.CreateDimension(pt3, "PUB_TEXT", "A-引出标注", 3, "变坡线", flag);
                     ////坡度线标高
-                    bs.CreateElevation(shop, "PUB_TEXT", "A-标高标注", ele, flag);
+                    bs.CreateElevation(startPoint, "PUB_TEXT", "A-标高标注", ele, flag);
                     bs.CreateElevation(pt2, "PUB_TEXT", "A-标高标注", ele + llength * slope / (200 * 1000), flag);
                     bs.CreateElevation(pt3, "PUB_TEXT", "A-标高标注", ele + (hei / 1000 - ulength * slope / (200 * 1000)), flag);
                     bs.CreateElevation(pt4, "PUB_TEXT", "A-标高标注", ele + hei / 1000, flag);
