@@ -463,7 +463,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void dp_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void startElevation_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = startElevation.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^(\-)?([0-9]+[.]?[0-9]*)?$") && strContent != "")
@@ -477,7 +477,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void nzpi_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void slopeText_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = slopeText.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^([1-9]|1[0-5])$") && strContent != "")
@@ -491,7 +491,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void tbup_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void upLength_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = upLength.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^\+?[1-9][0-9]*$") && strContent != "")
@@ -505,7 +505,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void tblow_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void lowLength_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = lowLength.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^\+?[1-9][0-9]*$") && strContent != "")
@@ -519,7 +519,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void tbheight_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void rampHeight_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = rampHeight.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^\+?[1-9][0-9]*$") && strContent != "")
@@ -533,7 +533,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void surface_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void surfaceTxt_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = surfaceTxt.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^\+?[1-9][0-9]*$") && strContent != "")
@@ -547,7 +547,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void rampslab_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void rampslabTxt_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = rampslabTxt.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^\+?[1-9][0-9]*$") && strContent != "")
@@ -561,7 +561,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void beamwidth_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void beamwidthTxt_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = beamwidthTxt.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^\+?[1-9][0-9]*$") && strContent != "")
@@ -575,7 +575,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void beamheight_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void beamheightTxt_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = beamheightTxt.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^\+?[1-9][0-9]*$") && strContent != "")
@@ -589,7 +589,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void platleft_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void LPlatformTxt_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = LPlatformTxt.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^\+?[1-9][0-9]*$") && strContent != "")
@@ -603,7 +603,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void platright_PreviewTextInput(object sender, TextChangedEventArgs e)
+        private void RPlatformTxt_TextChanged(object sender, TextChangedEventArgs e)
         {
             string strContent = RPlatformTxt.Text.Trim();
             if (!Regex.IsMatch(strContent, @"^\+?[1-9][0-9]*$") && strContent != "")
