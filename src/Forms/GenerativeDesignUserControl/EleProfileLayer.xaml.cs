@@ -95,7 +95,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
             }
         }
 
-        private void topFolWidTxt_LostFocus(object sender, RoutedEventArgs e)
+        private void topFloWidTxt_LostFocus(object sender, RoutedEventArgs e)
         {
             CheckText(sender);
         }
@@ -174,7 +174,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
             elePrfEnt.FirFloWid = Double.Parse(firFloWid.Text.Trim());
 
 
-            elePrfEnt.TopFloWid = Double.Parse(topFolWidTxt.Text.Trim());
+            elePrfEnt.TopFloWid = Double.Parse(topFloWidTxt.Text.Trim());
 
 
             elePrfEnt.HorWallWid = Double.Parse(horWallWidTxt.Text.Trim());
@@ -283,12 +283,12 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
             CheckTxtBoxTxt(e);
         }
 
-        private void topFolWidTxt_PreviewKeyDown(object sender, KeyEventArgs e)
+        private void topFloWidTxt_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             CheckTxtBoxTxt(e);
         }
 
-        private void topFolWidTxt_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void topFloWidTxt_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             CheckTxtBoxTxt(e);
         }
