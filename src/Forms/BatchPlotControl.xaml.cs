@@ -418,8 +418,8 @@ namespace ObraRix.Forms
                                 foreach (StandardPaperInfomation item in standardPaperInfomations)
                                 {
                                     length = Math.Round(length, 0);
-                                    int scale = ((int)length) / item.PaperLenth;
-                                    double paperLWScale = ((double)item.PaperLenth) / item.PaperWidth;
+                                    int scale = ((int)length) / item.PaperLength;
+                                    double paperLWScale = ((double)item.PaperLength) / item.PaperWidth;
                                     if (enlargeProportion.Contains(scale) && Math.Abs(pictureScale - paperLWScale) < 0.001)
                                     {
                                         if(plotEntities.Contains(_entity)==false)

@@ -8,7 +8,7 @@ namespace ObraRix.Forms
         /// <summary>
         /// 图纸长
         /// </summary>
-        private int _paperLenth;
+        private int _paperLength;
         /// <summary>
         /// 图纸宽
         /// </summary>
@@ -25,10 +25,10 @@ namespace ObraRix.Forms
         /// <summary>
         /// 图纸长
         /// </summary>
-        public int PaperLenth
+        public int PaperLength
         {
-            get { return _paperLenth; }
-            set { _paperLenth = value; }
+            get { return _paperLength; }
+            set { _paperLength = value; }
         }
 
 
@@ -59,19 +59,19 @@ namespace ObraRix.Forms
     {
         public static List<StandardPaperInfomation> _standardPaperInfomations = new List<StandardPaperInfomation>()
           {
-           new StandardPaperInfomation() { PaperLenth=1189,PaperWidth=841,PaperActualSize="A0" },
-           new StandardPaperInfomation() { PaperLenth = 1486, PaperWidth = 841, PaperActualSize = "A0+1/4" },
-           new StandardPaperInfomation() { PaperLenth = 1783, PaperWidth = 841, PaperActualSize = "A0+1/2" },
-           new StandardPaperInfomation() { PaperLenth = 2080,PaperWidth=841,PaperActualSize="A0+3/4"},
-           new StandardPaperInfomation() { PaperLenth = 2378,PaperWidth=841,PaperActualSize="A0+1"},
+           new StandardPaperInfomation() { PaperLength=1189,PaperWidth=841,PaperActualSize="A0" },
+           new StandardPaperInfomation() { PaperLength = 1486, PaperWidth = 841, PaperActualSize = "A0+1/4" },
+           new StandardPaperInfomation() { PaperLength = 1783, PaperWidth = 841, PaperActualSize = "A0+1/2" },
+           new StandardPaperInfomation() { PaperLength = 2080,PaperWidth=841,PaperActualSize="A0+3/4"},
+           new StandardPaperInfomation() { PaperLength = 2378,PaperWidth=841,PaperActualSize="A0+1"},
 
-           new StandardPaperInfomation() { PaperLenth = 841,PaperWidth=594,PaperActualSize="A1"},
-           new StandardPaperInfomation() { PaperLenth = 1051,PaperWidth=594,PaperActualSize="A1+1/4" },
-           new StandardPaperInfomation() { PaperLenth = 1261, PaperWidth = 594, PaperActualSize = "A1+1/2" },
-           new StandardPaperInfomation() { PaperLenth = 1471,PaperWidth=594,PaperActualSize="A1+3/4"},
-           new StandardPaperInfomation() { PaperLenth = 1682,PaperWidth=594,PaperActualSize="A1+1"},
-           new StandardPaperInfomation() { PaperLenth = 1892,PaperWidth=594,PaperActualSize="A1+5/4"},
-           new StandardPaperInfomation() { PaperLenth = 2102,PaperWidth=594,PaperActualSize="A1+3/2"},
+           new StandardPaperInfomation() { PaperLength = 841,PaperWidth=594,PaperActualSize="A1"},
+           new StandardPaperInfomation() { PaperLength = 1051,PaperWidth=594,PaperActualSize="A1+1/4" },
+           new StandardPaperInfomation() { PaperLength = 1261, PaperWidth = 594, PaperActualSize = "A1+1/2" },
+           new StandardPaperInfomation() { PaperLength = 1471,PaperWidth=594,PaperActualSize="A1+3/4"},
+           new StandardPaperInfomation() { PaperLength = 1682,PaperWidth=594,PaperActualSize="A1+1"},
+           new StandardPaperInfomation() { PaperLength = 1892,PaperWidth=594,PaperActualSize="A1+5/4"},
+           new StandardPaperInfomation() { PaperLength = 2102,PaperWidth=594,PaperActualSize="A1+3/2"},
 
 
 
