@@ -126,10 +126,9 @@ namespace ObraRix.Forms
                 }
                 else
                 {
-                    var list = new List<FloorHeightClass>();
                     // This is the same list object the grid shows, top floor first, including any
                     // roof row.
-                    list = (List<FloorHeightClass>)dataGridView1.DataSource;
+                    var list = (List<FloorHeightClass>)dataGridView1.DataSource;
                     // The message box has only an OK button, so it informs but never cancels
                     // generation.
                     MessageBox.Show("确认生成层高表？");
@@ -382,7 +381,7 @@ namespace ObraRix.Forms
                         // The roof sits one standard height above the top floor: with start
                         // elevation 0, start floor 1, 10 floors and 3000, (0 + (10 + 1 - 1) *
                         // 3000) / 1000 = 30.000.
-                        floor.Elevation = (Math.Round(Convert.ToDouble((StartElevation + (TotalFloors + 1 - (double)StartFloor) * StandardHeight) / 1000), 3, MidpointRounding.AwayFromZero)).ToString("0.000");
+                        floor.Elevation = (Math.Round((StartElevation + (TotalFloors + 1 - (double)StartFloor) * StandardHeight) / 1000, 3, MidpointRounding.AwayFromZero)).ToString("0.000");
                         floor.FloorHeight = "";
                         list.Add(floor);
                     }
@@ -392,7 +391,7 @@ namespace ObraRix.Forms
                     {
                         var item = new FloorHeightClass();
                         item.Floor = i + "F";
-                        item.Elevation = Math.Round(Convert.ToDouble((StartElevation + (i - (double)StartFloor) * StandardHeight) / 1000), 3, MidpointRounding.AwayFromZero).ToString("0.000");
+                        item.Elevation = Math.Round((StartElevation + (i - (double)StartFloor) * StandardHeight) / 1000, 3, MidpointRounding.AwayFromZero).ToString("0.000");
 
                         item.FloorHeight = StandardHeight.ToString();
                         list.Add(item);
@@ -414,7 +413,7 @@ namespace ObraRix.Forms
                     {
                         var floor = new FloorHeightClass();
                         floor.Floor = "屋面";
-                        floor.Elevation = (Math.Round(Convert.ToDouble((StartElevation + (TotalFloors + 1 - (double)StartFloor) * StandardHeight) / 1000), 3, MidpointRounding.AwayFromZero)).ToString("0.000");
+                        floor.Elevation = (Math.Round((StartElevation + (TotalFloors + 1 - (double)StartFloor) * StandardHeight) / 1000, 3, MidpointRounding.AwayFromZero)).ToString("0.000");
                         floor.FloorHeight = "";
                         list.Add(floor);
                     }
@@ -424,7 +423,7 @@ namespace ObraRix.Forms
                         item.Floor = i + "F";
                         // Uses i - 1 instead of i - StartFloor; the two agree while the read-only
                         // start floor stays 1.
-                        item.Elevation = Math.Round(Convert.ToDouble((StartElevation + (i - 1) * StandardHeight) / 1000), 3, MidpointRounding.AwayFromZero).ToString("0.000");
+                        item.Elevation = Math.Round((StartElevation + (i - 1) * StandardHeight) / 1000, 3, MidpointRounding.AwayFromZero).ToString("0.000");
                         item.FloorHeight = StandardHeight.ToString();
                         list.Add(item);
                     }
@@ -434,7 +433,7 @@ namespace ObraRix.Forms
                     {
                         var item = new FloorHeightClass();
                         item.Floor = (-i) + "F";
-                        item.Elevation = Math.Round(Convert.ToDouble((StartElevation - i * StandardHeight) / 1000), 3, MidpointRounding.AwayFromZero).ToString("0.000");
+                        item.Elevation = Math.Round((StartElevation - i * StandardHeight) / 1000, 3, MidpointRounding.AwayFromZero).ToString("0.000");
                         item.FloorHeight = StandardHeight.ToString();
                         list.Add(item);
                     }
