@@ -62,49 +62,49 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                 //创建datatable
                 List<DataTable> list1 = new List<DataTable>();
                 //第一个循环，主要是创建列名
-                foreach (var item1 in std.DwAttrs.Keys)
+                foreach (var columnName in std.DwAttrs.Keys)
                 {
-                    DataColumn dcTitle = new DataColumn(item1, typeof(DataTable));
+                    DataColumn dcTitle = new DataColumn(columnName, typeof(DataTable));
                     dt.Columns.Add(dcTitle);
 
                     DataTable dtVal = new DataTable();
                     //list的具体值在这帮绑定
-                    var valuePairs = std.DwAttrs[item1];
+                    var valuePairs = std.DwAttrs[columnName];
                     DataColumn dtValCol1 = new DataColumn("名称", typeof(string));
                     DataColumn dtValCol2 = new DataColumn("编号", typeof(string));
                     dtVal.Columns.Add(dtValCol1);
                     dtVal.Columns.Add(dtValCol2);
-                    foreach (var item2 in valuePairs.Keys)
+                    foreach (var name in valuePairs.Keys)
                     {
-                        DataRow newrow2 = dtVal.NewRow();
-                        newrow2["名称"] = item2;
-                        newrow2["编号"] = valuePairs[item2];
-                        dtVal.Rows.Add(newrow2);
+                        DataRow newRow = dtVal.NewRow();
+                        newRow["名称"] = name;
+                        newRow["编号"] = valuePairs[name];
+                        dtVal.Rows.Add(newRow);
                     }
-                    firstRow[item1] = dtVal;
+                    firstRow[columnName] = dtVal;
                 }
-                foreach (var item1 in std.Sizemantissaes.Keys)
+                foreach (var columnName in std.Sizemantissaes.Keys)
                 {
-                    DataColumn dcTitle = new DataColumn(item1, typeof(DataTable));
+                    DataColumn dcTitle = new DataColumn(columnName, typeof(DataTable));
                     dt.Columns.Add(dcTitle);
 
                     DataTable dtVal = new DataTable();
-                    var valuePairs = std.Sizemantissaes[item1];
+                    var valuePairs = std.Sizemantissaes[columnName];
                     DataColumn dtValCol1 = new DataColumn("宽度尾数", typeof(string));
                     DataColumn dtValCol2 = new DataColumn("高度尾数", typeof(string));
                     DataColumn dtValCol3 = new DataColumn("编号", typeof(string));
                     dtVal.Columns.Add(dtValCol1);
                     dtVal.Columns.Add(dtValCol2);
                     dtVal.Columns.Add(dtValCol3);
-                    foreach (var item2 in valuePairs.Keys)
+                    foreach (var size in valuePairs.Keys)
                     {
-                        DataRow newrow2 = dtVal.NewRow();
-                        newrow2["宽度尾数"] = item2.Width;
-                        newrow2["高度尾数"] = item2.Height;
-                        newrow2["编号"] = valuePairs[item2];
-                        dtVal.Rows.Add(newrow2);
+                        DataRow newRow = dtVal.NewRow();
+                        newRow["宽度尾数"] = size.Width;
+                        newRow["高度尾数"] = size.Height;
+                        newRow["编号"] = valuePairs[size];
+                        dtVal.Rows.Add(newRow);
                     }
-                    firstRow[item1] = dtVal;
+                    firstRow[columnName] = dtVal;
                 }
                 dt.Rows.Add(firstRow);
 
