@@ -487,7 +487,7 @@ namespace ObraRix.Forms
                     BlockTable acBlkTbl = acTrans.GetObject(acDb.BlockTableId, OpenMode.ForRead) as BlockTable;
                     BlockTableRecord acBlkTblRec = acTrans.GetObject(acBlkTbl[BlockTableRecord.ModelSpace], OpenMode.ForWrite, false, true) as BlockTableRecord;
 
-                    List<double> doubles = new List<double>();
+                    List<double> routeParams = new List<double>();
 
                     if (parkingBlocks != null)
                     {
@@ -540,32 +540,32 @@ namespace ObraRix.Forms
                                             // start. The call throws when the point is not on the
                                             // actual polyline, and that case raises an alert and
                                             // adds 0.0, so the block is left unnumbered.
-                                            doubles.Add(route.GetParameterAtPoint(ipts[0]));
+                                            routeParams.Add(route.GetParameterAtPoint(ipts[0]));
                                         }
                                         catch
                                         {
                                             Application.ShowAlertDialog("请确认绘制的路径跟每个图块都有且只有两个交点");
-                                            doubles.Add(0.0);
+                                            routeParams.Add(0.0);
                                         }
                                     }
                                     else
                                     {
                                         if(ipts.Count == 1)
                                         {
-                                            doubles.Add(route.GetParameterAtPoint(ipts[0]));
+                                            routeParams.Add(route.GetParameterAtPoint(ipts[0]));
                                         }
                                         else
                                         {
                                             // Blocks with no intersection get 0.0, which the sort
                                             // loop below treats as not on the path and leaves
                                             // unnumbered.
-                                            doubles.Add(0.0);
+                                            routeParams.Add(0.0);
                                         }
                                     }
                                 }
-                                List<double> sorteddoubles = doubles.OrderBy(t => t).ToList();
+                                List<double> sortedRouteParams = routeParams.OrderBy(t => t).ToList();
                                 List<BlockReference>  sortedParkingBlocks = new List<BlockReference>();
-                                foreach(double d in sorteddoubles)
+                                foreach(double d in sortedRouteParams)
                                 { 
                                     if(d != 0.0)
                                     {
@@ -574,8 +574,8 @@ namespace ObraRix.Forms
                                         // then spent, so an equal parameter finds the next block.
                                         // For parameters [2.5, 0.0, 1.2], the sorted order 0.0,
                                         // 1.2, 2.5 skips 0.0 and yields block 2 then block 0.
-                                        int k = doubles.IndexOf(d);
-                                        doubles[k] = double.NaN;
+                                        int k = routeParams.IndexOf(d);
+                                        routeParams[k] = double.NaN;
                                         sortedParkingBlocks.Add(parkingBlocks[k]);
                                     }
                                 }
