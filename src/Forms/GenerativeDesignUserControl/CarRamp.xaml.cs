@@ -395,7 +395,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     }
                     hatch.Normal = Vector3d.ZAxis;
                     //添加哪种边界类型，这里api多个重载API，我选择第二个指定实体边界方法
-                    hatch.AppendLoop((int)Autodesk.AutoCAD.DatabaseServices.HatchLoopTypes.Default, ObjIdCol);
+                    hatch.AppendLoop(Autodesk.AutoCAD.DatabaseServices.HatchLoopTypes.Default, ObjIdCol);
                     hatch.EvaluateHatch(true);
                     //提交事务
                     trans.Commit();
