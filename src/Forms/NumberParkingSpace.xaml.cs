@@ -216,7 +216,7 @@ namespace ObraRix.Forms
 
                     // Reduces the list to one entry per block name. For the names A, B, A, the
                     // first A matches the later A and is removed, which leaves B then A.
-                    RemoveDulipcateBlocks(parkingBlock);
+                    RemoveDuplicateBlocks(parkingBlock);
 
                     parentWindow.WindowState = WindowState.Normal;
                     // A single type gets a preview image, while several types only get a count.
@@ -277,7 +277,7 @@ namespace ObraRix.Forms
         /// </summary>
         private void FindBlockReferenceByName(Transaction acTrans, BlockTableRecord btr, string blockName)
         {
-            int num = 0;
+            int matchCount = 0;
             if (btr != null)
             {
                 foreach (ObjectId id in btr)
@@ -293,13 +293,13 @@ namespace ObraRix.Forms
                             parkingBlock.Clear();
                             parkingBlock.Add(blockRef);
                             BlockImage.Source = fun.AddPreview2(acTrans, parkingBlock[0]);
-                            num += 1;
+                            matchCount += 1;
                             break;
                         }
                     }
                 }
 
-                if (num <= 0)
+                if (matchCount <= 0)
                 {
                     Application.ShowAlertDialog("图中并不包含名为" + blockName + "的图块，请重新选择！");
                 }
@@ -350,7 +350,7 @@ namespace ObraRix.Forms
                         // erases duplicate references, and the commit after it makes those
                         // erasures permanent.
                         RemoveOversizeBlocks(parkingBlocks);
-                        RemoveDulipcateBlocks(parkingBlocks, num);
+                        RemoveDuplicateBlocks(parkingBlocks, num);
                         acTrans.Commit();
                     }
                     else
@@ -367,7 +367,7 @@ namespace ObraRix.Forms
                             }
                         }
                         RemoveOversizeBlocks(parkingBlocks);
-                        RemoveDulipcateBlocks(parkingBlocks, num);
+                        RemoveDuplicateBlocks(parkingBlocks, num);
                         acTrans.Commit();
                     }
 
@@ -451,11 +451,11 @@ namespace ObraRix.Forms
             {
                 using (Transaction acTrans = acDoc.Database.TransactionManager.StartTransaction())
                 {
-                    PromptEntityOptions acPolyLine = new PromptEntityOptions("请选择多义线编号路径");
-                    acPolyLine.SetRejectMessage("选择多义线");
+                    PromptEntityOptions acPolyLineOpts = new PromptEntityOptions("请选择多义线编号路径");
+                    acPolyLineOpts.SetRejectMessage("选择多义线");
                     // The true argument limits picks to exactly Polyline, not to derived classes.
-                    acPolyLine.AddAllowedClass(typeof(Polyline), true);
-                    PromptEntityResult acPESRes = acEditor.GetEntity(acPolyLine);
+                    acPolyLineOpts.AddAllowedClass(typeof(Polyline), true);
+                    PromptEntityResult acPESRes = acEditor.GetEntity(acPolyLineOpts);
                     if (acPESRes.Status == PromptStatus.Cancel)
                     {
                         return;
@@ -487,7 +487,7 @@ namespace ObraRix.Forms
                     BlockTable acBlkTbl = acTrans.GetObject(acDb.BlockTableId, OpenMode.ForRead) as BlockTable;
                     BlockTableRecord acBlkTblRec = acTrans.GetObject(acBlkTbl[BlockTableRecord.ModelSpace], OpenMode.ForWrite, false, true) as BlockTableRecord;
 
-                    List<double> doubles = new List<double>();
+                    List<double> routeParams = new List<double>();
 
                     if (parkingBlocks != null)
                     {
@@ -540,32 +540,32 @@ namespace ObraRix.Forms
                                             // start. The call throws when the point is not on the
                                             // actual polyline, and that case raises an alert and
                                             // adds 0.0, so the block is left unnumbered.
-                                            doubles.Add(route.GetParameterAtPoint(ipts[0]));
+                                            routeParams.Add(route.GetParameterAtPoint(ipts[0]));
                                         }
                                         catch
                                         {
                                             Application.ShowAlertDialog("请确认绘制的路径跟每个图块都有且只有两个交点");
-                                            doubles.Add(0.0);
+                                            routeParams.Add(0.0);
                                         }
                                     }
                                     else
                                     {
                                         if(ipts.Count == 1)
                                         {
-                                            doubles.Add(route.GetParameterAtPoint(ipts[0]));
+                                            routeParams.Add(route.GetParameterAtPoint(ipts[0]));
                                         }
                                         else
                                         {
                                             // Blocks with no intersection get 0.0, which the sort
                                             // loop below treats as not on the path and leaves
                                             // unnumbered.
-                                            doubles.Add(0.0);
+                                            routeParams.Add(0.0);
                                         }
                                     }
                                 }
-                                List<double> sorteddoubles = doubles.OrderBy(t => t).ToList();
+                                List<double> sortedRouteParams = routeParams.OrderBy(t => t).ToList();
                                 List<BlockReference>  sortedParkingBlocks = new List<BlockReference>();
-                                foreach(double d in sorteddoubles)
+                                foreach(double d in sortedRouteParams)
                                 { 
                                     if(d != 0.0)
                                     {
@@ -574,8 +574,8 @@ namespace ObraRix.Forms
                                         // then spent, so an equal parameter finds the next block.
                                         // For parameters [2.5, 0.0, 1.2], the sorted order 0.0,
                                         // 1.2, 2.5 skips 0.0 and yields block 2 then block 0.
-                                        int k = doubles.IndexOf(d);
-                                        doubles[k] = double.NaN;
+                                        int k = routeParams.IndexOf(d);
+                                        routeParams[k] = double.NaN;
                                         sortedParkingBlocks.Add(parkingBlocks[k]);
                                     }
                                 }
@@ -749,7 +749,7 @@ namespace ObraRix.Forms
         /// the database, and the later one is kept. For example, references at (0,0) and (10,5) are
         /// about 11.2 apart, so the first is erased.
         /// </summary>
-        public void RemoveDulipcateBlocks(List<BlockReference> parkingBlocks, int num)
+        public void RemoveDuplicateBlocks(List<BlockReference> parkingBlocks, int num)
         {
             // 创建一个用于存储要移除对象的列表
             List<BlockReference> duplicatesToRemove = new List<BlockReference>();
@@ -789,7 +789,7 @@ namespace ObraRix.Forms
         /// Keeps one entry per block name, the last occurrence of each. Nothing is erased from the
         /// drawing, only from the list.
         /// </summary>
-        public void RemoveDulipcateBlocks(List<BlockReference> parkingBlocks)
+        public void RemoveDuplicateBlocks(List<BlockReference> parkingBlocks)
         {
             // 创建一个用于存储要移除对象的列表
             List<BlockReference> duplicatesToRemove = new List<BlockReference>();
@@ -832,12 +832,12 @@ namespace ObraRix.Forms
                 try
                 {
                     Extents3d extents = parkingBlocks[i].GeometricExtents;
-                    double line = (extents.MaxPoint.X - extents.MinPoint.X) * (extents.MaxPoint.Y - extents.MinPoint.Y);
-                    if (line > 100000000 && line < 20000000)
+                    double area = (extents.MaxPoint.X - extents.MinPoint.X) * (extents.MaxPoint.Y - extents.MinPoint.Y);
+                    if (area > 100000000 && area < 20000000)
                     {
-                        BlockReference duplicateBlock = parkingBlocks[i];
+                        BlockReference oversizeBlock = parkingBlocks[i];
 
-                        oversizeToRemove.Add(duplicateBlock);
+                        oversizeToRemove.Add(oversizeBlock);
                     }
                 }
                 catch
