@@ -217,7 +217,7 @@ namespace ObraRix
 
 
             acDoc.Editor.WriteMessage("使用软件和版本\n");
-            string htoSoftVersion = RegistryEditor1.selcet_host_name();
+            string htoSoftVersion = RegistryEditor1.select_host_name();
             string hostVersion = "";
             string hostName = "AutoCAD";
             if (htoSoftVersion.StartsWith(hostName))

@@ -12,7 +12,7 @@ namespace ObraRix.CommonFunction
     class RegistryEditor1
     {
 
-        public static string selcet_host_name()
+        public static string select_host_name()
         {
             RegistryKey rk = host(true);
             return rk.GetValue("select_name") as string;
