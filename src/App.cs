@@ -109,14 +109,14 @@ namespace ObraRix
             String OAName = "";
             if (isIntranet)
             {
-                OAName = RegistryEditor1.GetOAName(true);
+                OAName = RegistryEditor.GetOAName(true);
                 if (String.IsNullOrEmpty(OAName))
                 {
                     LoginControl window = new LoginControl();
                     window.window.ShowDialog();
                     if (!String.IsNullOrEmpty(window.UserName))
                     {
-                        RegistryEditor1.SetOAName(window.UserName);
+                        RegistryEditor.SetOAName(window.UserName);
                         OAName = window.UserName;
                         hasLogin = true;
                     }
@@ -217,7 +217,7 @@ namespace ObraRix
 
 
             acDoc.Editor.WriteMessage("使用软件和版本\n");
-            string htoSoftVersion = RegistryEditor1.select_host_name();
+            string htoSoftVersion = RegistryEditor.select_host_name();
             string hostVersion = "";
             string hostName = "AutoCAD";
             if (htoSoftVersion.StartsWith(hostName))
@@ -437,14 +437,14 @@ namespace ObraRix
             {
                 return;
             }
-            string OAName = RegistryEditor1.GetOAName(true);
+            string OAName = RegistryEditor.GetOAName(true);
             if (String.IsNullOrEmpty(OAName))
             {
                 LoginControl window = new LoginControl();
                 window.window.ShowDialog();
                 if (!String.IsNullOrEmpty(window.UserName))
                 {
-                    RegistryEditor1.SetOAName(window.UserName);
+                    RegistryEditor.SetOAName(window.UserName);
                     OAName = window.UserName;
 
                     hasLogin = true;

@@ -9,7 +9,7 @@ using Microsoft.Win32;
 
 namespace ObraRix.CommonFunction
 {
-    class RegistryEditor1
+    class RegistryEditor
     {
 
         public static string select_host_name()
