@@ -55,7 +55,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="layername"></param>
 		/// <param name="colorindex"></param>
 		/// <returns></returns>
-		public ObjectId Creatlayer(string layername, short colorindex)
+		public ObjectId Createlayer(string layername, short colorindex)
 		{
 			if (layername != null)
 			{
@@ -91,7 +91,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="pt2"></param>
 		/// <param name="layername"></param>
 		/// <param name="colorindex"></param>
-		public ObjectId Creatline(Point3d pt1, Point3d pt2, string layername, short colorindex)
+		public ObjectId Createline(Point3d pt1, Point3d pt2, string layername, short colorindex)
 		{
 			Database db = acDoc.Database;
 			using (Transaction trans = db.TransactionManager.StartTransaction())
@@ -99,7 +99,7 @@ namespace ObraRix.CommonFunction
 				Line line = new Line(pt1, pt2);
 				if (layername != null)
 				{
-					Creatlayer(layername, 0);
+					Createlayer(layername, 0);
 					line.Layer = layername;
 				}
 
@@ -160,7 +160,7 @@ namespace ObraRix.CommonFunction
 
 					if (layername != null)
 					{
-						Creatlayer(layername, 0);
+						Createlayer(layername, 0);
 						objPolyArrow.Layer = layername;
 					}
 					objPolyArrow.ColorIndex = (int)colorindex;
@@ -201,7 +201,7 @@ namespace ObraRix.CommonFunction
 
 				if (layername != null)
 				{
-					Creatlayer(layername, 0);
+					Createlayer(layername, 0);
 					pText.Layer = layername;
 				}
 				pText.ColorIndex = (int)colorindex;
@@ -250,7 +250,7 @@ namespace ObraRix.CommonFunction
 
 					if (layername != null)
 					{
-						Creatlayer(layername, 0);
+						Createlayer(layername, 0);
 						pText.Layer = layername;
 					}
 					pText.ColorIndex = (int)colorindex;
@@ -270,7 +270,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="layername"></param>
 		/// <param name="colorindex"></param>
 		/// <returns></returns>
-		public ObjectId Creatcricle(Point3d pt, double rad, string layername, short colorindex)
+		public ObjectId Createcircle(Point3d pt, double rad, string layername, short colorindex)
 		{
 			Database db = acDoc.Database;
 			using (Transaction trans = db.TransactionManager.StartTransaction())
@@ -279,7 +279,7 @@ namespace ObraRix.CommonFunction
 
 				if (layername != null)
 				{
-					Creatlayer(layername, 0);
+					Createlayer(layername, 0);
 					circle.Layer = layername;
 				}
 				circle.ColorIndex = (int)colorindex;
@@ -305,7 +305,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="layername">图层名称</param>
 		/// <param name="colorindex">颜色</param>
 		/// <returns></returns>
-		public ObjectId Creatarc(Point3d pt, double rad, int startang, int endang, string layername, short colorindex)
+		public ObjectId Createarc(Point3d pt, double rad, int startang, int endang, string layername, short colorindex)
 		{
 			Database db = acDoc.Database;
 			using (Transaction trans = db.TransactionManager.StartTransaction())
@@ -319,7 +319,7 @@ namespace ObraRix.CommonFunction
 				arc.SetDatabaseDefaults();
 				if (layername != null)
 				{
-					Creatlayer(layername, 0);
+					Createlayer(layername, 0);
 					arc.Layer = layername;
 				}
 				arc.ColorIndex = (int)colorindex;
@@ -342,7 +342,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="rotateAngle">图块旋转角度</param>
 		/// <param name="attNameValues">图块属性Tag,值组合</param>
 		/// <returns></returns>
-		public ObjectId Createblockrefence(string blockName, Point3d postion, string layername, short colorindex, Autodesk.AutoCAD.Geometry.Scale3d scale, double rotateAngle, Dictionary<string, string> attNameValues)
+		public ObjectId Createblockreference(string blockName, Point3d postion, string layername, short colorindex, Autodesk.AutoCAD.Geometry.Scale3d scale, double rotateAngle, Dictionary<string, string> attNameValues)
 		{
 
 			Database db = acDoc.Database;
@@ -361,7 +361,7 @@ namespace ObraRix.CommonFunction
 				br.Rotation = rotateAngle;    //角度
 				if (layername != null)
 				{
-					Creatlayer(layername, 0);
+					Createlayer(layername, 0);
 					br.Layer = layername;
 				}
 				br.ColorIndex = (int)colorindex;
@@ -540,7 +540,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="width"></param>
 		/// <param name="Closeflag"></param>
 		/// <returns></returns>
-		public ObjectId CreatPolyline(Point3dCollection pointcollection, string layername, short colorindex, double width, bool Closeflag)
+		public ObjectId CreatePolyline(Point3dCollection pointcollection, string layername, short colorindex, double width, bool Closeflag)
 		{
 			Database db = acDoc.Database;
 
@@ -566,7 +566,7 @@ namespace ObraRix.CommonFunction
 
 					if (layername != null)
 					{
-						Creatlayer(layername, 0);
+						Createlayer(layername, 0);
 						pLine.Layer = layername;
 					}
 					pLine.ColorIndex = (int)colorindex;
@@ -810,7 +810,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="blocknamepath">图块路径</param>
 		/// <param name="iscover">当前图块已存在时是否替换</param>
 		/// <param name="iscreat"></param>
-		public void Serchandinsertblk(string blocknamepath, bool iscover, bool iscreat)
+		public void Searchandinsertblk(string blocknamepath, bool iscover, bool iscreat)
 		{
 			Database dbCur = acDoc.Database;
 			Point3d insPatt = new Point3d(0, 0, 0);
@@ -910,7 +910,7 @@ namespace ObraRix.CommonFunction
 
 					if (layerNamepl != null)
 					{
-						Creatlayer(layerNamepl, 0);
+						Createlayer(layerNamepl, 0);
 						objPolyArrow.Layer = layerNamepl;
 					}
 					objPolyArrow.ColorIndex = (int)colorindex;
@@ -924,7 +924,7 @@ namespace ObraRix.CommonFunction
 
 					if (layerNametxt != null)
 					{
-						Creatlayer(layerNametxt, 0);
+						Createlayer(layerNametxt, 0);
 						objDBText.Layer = layerNametxt;
 					}
 
@@ -994,7 +994,7 @@ namespace ObraRix.CommonFunction
 
 					if (layerNamepl != null)
 					{
-						Creatlayer(layerNamepl, 0);
+						Createlayer(layerNamepl, 0);
 						objPolyArrow.Layer = layerNamepl;
 					}
 					objPolyArrow.ColorIndex = 3;
@@ -1020,7 +1020,7 @@ namespace ObraRix.CommonFunction
 
 					if (layerNametxt != null)
 					{
-						Creatlayer(layerNametxt, 0);
+						Createlayer(layerNametxt, 0);
 						objDBText.Layer = layerNametxt;
 					}
 

@@ -151,9 +151,9 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     pts_ld4.Add(pts_ld3[3]);
                     pts_ld4.Add(pts_ld2[3]);
                     //创建多段线
-                    bs.CreatPolyline(pts_ld1, "A-其他", 6, 0, false);
-                    objIds.Add(bs.CreatPolyline(pts_ld2, "0", 256, 0, false));//内轮廓
-                    objIds.Add(bs.CreatPolyline(pts_ld4, "0", 256, 0, false));//构件线
+                    bs.CreatePolyline(pts_ld1, "A-其他", 6, 0, false);
+                    objIds.Add(bs.CreatePolyline(pts_ld2, "0", 256, 0, false));//内轮廓
+                    objIds.Add(bs.CreatePolyline(pts_ld4, "0", 256, 0, false));//构件线
                     //绘制坡道标注
                     Point3d TextMiddlePoint = new Point3d((shop.X + pt2.X) / 2, (shop.Y + pt2.Y) / 2, 0);
                     bs.CreateArrow(new Point3d(TextMiddlePoint.X, TextMiddlePoint.Y + 150, 0), "A-符号标注", 3, false, slope / 100, flag);
@@ -247,9 +247,9 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     pts_ld4.Add(pts_ld3[5]);
                     pts_ld4.Add(pts_ld2[5]);
                     //创建多段线
-                    bs.CreatPolyline(pts_ld1, "A-其他", 6, 0, false);
-                    objIds.Add(bs.CreatPolyline(pts_ld2, "0", 2, 0, false));
-                    objIds.Add(bs.CreatPolyline(pts_ld4, "0", 2, 0, false));
+                    bs.CreatePolyline(pts_ld1, "A-其他", 6, 0, false);
+                    objIds.Add(bs.CreatePolyline(pts_ld2, "0", 2, 0, false));
+                    objIds.Add(bs.CreatePolyline(pts_ld4, "0", 2, 0, false));
 
                     Point3d TextMiddlePoint = new Point3d((pt2.X + pt3.X) / 2, (pt2.Y + pt3.Y) / 2, 0);
                     Point3d TextMiddlePoint1 = new Point3d((shop.X + pt2.X) / 2, (shop.Y + pt2.Y) / 2, 0);
@@ -439,7 +439,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     mergePolyline.JoinEntities(Ent);
                     mergePolyline.ColorIndex = 2;
                     //合并后的多段线加载图层，并查看图层是否存在，不存在则创建
-                    bs.Creatlayer("A-墙体", 2);
+                    bs.Createlayer("A-墙体", 2);
                     mergePolyline.Layer = "A-墙体";
                     // Append the new object to the block table record and the
                     // transaction

@@ -187,7 +187,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                 pc4.Add(ptStart);
                 ptCenter = new Point3d(ptStart.X + leftPlatformLength, ptStart.Y, 0);
                 pc4.Add(ptCenter);
-                stair.CreatPolyline(pc4, layerName, 2, 0, false);
+                stair.CreatePolyline(pc4, layerName, 2, 0, false);
                 stair.CreateElevation(new Point3d((ptStart.X + ptCenter.X) / 2 - 350, (ptStart.Y + ptCenter.Y) / 2, 0), layerName, layerName, Convert.ToDouble(ele.Text) + (ptStart.Y + ptCenter.Y) / 2 - stairStartPoint.Y, false);
 
                 pcPlatformSurface.Add(new Point3d(ptStart.X, ptStart.Y - surfaceWidth, 0));
@@ -212,8 +212,8 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                         pc3.Add(ptEnd);
                     }
                 }
-                stair.CreatPolyline(pc, layerName, 2, 0, false);
-                stair.CreatPolyline(pc3, layerName, 2, 0, false);
+                stair.CreatePolyline(pc, layerName, 2, 0, false);
+                stair.CreatePolyline(pc3, layerName, 2, 0, false);
                 for (int i = 0; i < stepNum; i++)
                 {
                     Point3d a = new Point3d(ptCenter.X + i * stepWidth + surfaceWidth, ptCenter.Y + i * stepHeight - surfaceWidth, 0);
@@ -221,15 +221,15 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     Point3d c = new Point3d(ptCenter.X + i * stepWidth + surfaceWidth, ptCenter.Y + (i + 1) * stepHeight - surfaceWidth, 0);
                     pcSurface.Add(c);
                 }
-                listPblackHatch.Add(stair.CreatPolyline(pcSurface, layerName, 255, 0, false));
+                listPblackHatch.Add(stair.CreatePolyline(pcSurface, layerName, 255, 0, false));
 
                 pcSurface2.Add(ptEnd);
                 pcSurface2.Add(new Point3d(ptEnd.X + rightPlatformLength, ptEnd.Y, 0));
-                stair.CreatPolyline(pcSurface2, layerName, 2, 0, false);
+                stair.CreatePolyline(pcSurface2, layerName, 2, 0, false);
                 stair.CreateElevation(new Point3d((ptEnd.X + (ptEnd.X + rightPlatformLength)) / 2 - 350, (ptEnd.Y + ptEnd.Y) / 2, 0), layerName, layerName, Convert.ToDouble(ele.Text) + (ptEnd.Y + ptEnd.Y) / 2 - stairStartPoint.Y, false);
                 pcPlatform.Add(new Point3d(ptEnd.X + surfaceWidth, ptEnd.Y - surfaceWidth, 0));
                 pcPlatform.Add(new Point3d((ptEnd.X + rightPlatformLength), (ptEnd.Y - surfaceWidth), 0));
-                listPblackHatch.Add(stair.CreatPolyline(pcPlatform, layerName, 255, 0, false));
+                listPblackHatch.Add(stair.CreatePolyline(pcPlatform, layerName, 255, 0, false));
 
                 //画填充
                 Line line1 = new Line(new Point3d(ptCenter.X + surfaceWidth, ptCenter.Y - surfaceWidth, 0), new Point3d(ptEnd.X + surfaceWidth, ptEnd.Y - surfaceWidth - stepHeight, 0));
@@ -253,7 +253,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                 pointFloor.Add(new Point3d(ptEnd.X + surfaceWidth + Convert.ToDouble(beamWidth.Text), ptEnd.Y - surfaceWidth - Convert.ToDouble(floorThickness.Text), 0));
                 pointFloor.Add(new Point3d((ptEnd.X + rightPlatformLength), ptEnd.Y - surfaceWidth - Convert.ToDouble(floorThickness.Text), 0));
                 pointFloor.Add(new Point3d((ptEnd.X + rightPlatformLength), ptEnd.Y - surfaceWidth, 0));
-                listPblackHatch.Add(stair.CreatPolyline(pointFloor, layerName, 255, 0, false));
+                listPblackHatch.Add(stair.CreatePolyline(pointFloor, layerName, 255, 0, false));
                 using (acDoc.LockDocument())
                 {
                     using (Transaction acTrans = acDb.TransactionManager.StartTransaction())
@@ -318,8 +318,8 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                         pc3.Add(ptEnd);
                     }
                 }
-                stair.CreatPolyline(pc, layerName, 2, 0, false);
-                stair.CreatPolyline(pc3, layerName, 2, 0, false);
+                stair.CreatePolyline(pc, layerName, 2, 0, false);
+                stair.CreatePolyline(pc3, layerName, 2, 0, false);
                 for (int i = 0; i < stepNum; i++)
                 {
                     Point3d a = new Point3d(ptCenter.X - i * stepWidth - surfaceWidth, ptCenter.Y + i * stepHeight - surfaceWidth, 0);
@@ -332,7 +332,7 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                         pcSurface.Add(c);
                     }
                 }
-                stair.CreatPolyline(pcSurface, layerName, 255, 0, false);
+                stair.CreatePolyline(pcSurface, layerName, 255, 0, false);
             }
             return ptEnd;
         }
@@ -371,8 +371,8 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                         pcLine.Add(new Point3d(b.X, b.Y - Convert.ToDouble(floorThickness.Text) - stepHeight, 0));
                     }
                 }
-                stair.CreatPolyline(pc1, layerName, 2, 0, false);
-                stair.CreatPolyline(pc2, layerName, 2, 0, false);
+                stair.CreatePolyline(pc1, layerName, 2, 0, false);
+                stair.CreatePolyline(pc2, layerName, 2, 0, false);
             }
             else
             {
@@ -406,17 +406,17 @@ namespace ObraRix.Forms.GenerativeDesignUserControl
                     pcLine.Add(ptP8);
                     pcLine.Add(ptP9);
                 }
-                stair.CreatPolyline(pc1, layerName, 2, 0, false);
-                stair.CreatPolyline(pc2, layerName, 2, 0, false);
-                stair.CreatPolyline(pcLine, layerName, 2, 0, false);
+                stair.CreatePolyline(pc1, layerName, 2, 0, false);
+                stair.CreatePolyline(pc2, layerName, 2, 0, false);
+                stair.CreatePolyline(pcLine, layerName, 2, 0, false);
                 pcLine2.Add(ptCenter);
                 pcLine2.Add(ptP1);
-                stair.CreatPolyline(pcLine2, layerName, 2, 0, false);
+                stair.CreatePolyline(pcLine2, layerName, 2, 0, false);
                 Point3d ptP10 = new Point3d(ptCenter.X, ptCenter.Y + Convert.ToDouble(handrailHeight.Text), 0);
                 Point3d ptP11 = new Point3d(ptP1.X, ptP1.Y + Convert.ToDouble(handrailHeight.Text), 0);
                 pave.Add(ptP10);
                 pave.Add(ptP11);
-                stair.CreatPolyline(pave, layerName, 2, 0, false);
+                stair.CreatePolyline(pave, layerName, 2, 0, false);
             }
             return ptCenter;
         }
