@@ -45,9 +45,7 @@ namespace ObraRix.CommonFunction
 			pPtOpts.Message = optmessage;
 			pPtRes = acDoc.Editor.GetPoint(pPtOpts);
 
-			Point3d mypoint = pPtRes.Value;
-
-			return mypoint;
+			return pPtRes.Value;
 		}
 		/// <summary>
 		/// 创建图层
@@ -103,7 +101,7 @@ namespace ObraRix.CommonFunction
 					line.Layer = layername;
 				}
 
-				line.ColorIndex = (int)colorindex;//直线颜色索引值，ColorIndex 属性可以取 0~256之间的整数值，不区分大小写。可以取的值有：ByBlock（ 0）、ByLayer（ 256）、红（ 1）、黄（ 2）、绿（ 3）、青（ 4）、蓝（ 5）、洋红（6）和白（ 7）
+				line.ColorIndex = colorindex;//直线颜色索引值，ColorIndex 属性可以取 0~256之间的整数值，不区分大小写。可以取的值有：ByBlock（ 0）、ByLayer（ 256）、红（ 1）、黄（ 2）、绿（ 3）、青（ 4）、蓝（ 5）、洋红（6）和白（ 7）
 				BlockTable bt;
 				BlockTableRecord btr;
 				bt = trans.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
@@ -145,7 +143,7 @@ namespace ObraRix.CommonFunction
 
 					if (!direction)
 					{
-						rotateAngle = 3.1415926535897931 - rotateAngle;
+						rotateAngle = Math.PI - rotateAngle;
 					}
 
 					Polyline objPolyArrow = new Polyline();
@@ -163,7 +161,7 @@ namespace ObraRix.CommonFunction
 						Createlayer(layername, 0);
 						objPolyArrow.Layer = layername;
 					}
-					objPolyArrow.ColorIndex = (int)colorindex;
+					objPolyArrow.ColorIndex = colorindex;
 					objPolyArrow.Closed = Closeflag;
 
 					trans.Commit();
@@ -204,7 +202,7 @@ namespace ObraRix.CommonFunction
 					Createlayer(layername, 0);
 					pText.Layer = layername;
 				}
-				pText.ColorIndex = (int)colorindex;
+				pText.ColorIndex = colorindex;
 
 				btr.AppendEntity(pText);
 				trans.AddNewlyCreatedDBObject(pText, true);
@@ -253,7 +251,7 @@ namespace ObraRix.CommonFunction
 						Createlayer(layername, 0);
 						pText.Layer = layername;
 					}
-					pText.ColorIndex = (int)colorindex;
+					pText.ColorIndex = colorindex;
 
 					btr.AppendEntity(pText);
 					trans.AddNewlyCreatedDBObject(pText, true);
@@ -282,7 +280,7 @@ namespace ObraRix.CommonFunction
 					Createlayer(layername, 0);
 					circle.Layer = layername;
 				}
-				circle.ColorIndex = (int)colorindex;
+				circle.ColorIndex = colorindex;
 				BlockTable bt;
 				BlockTableRecord btr;
 				bt = trans.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
@@ -322,7 +320,7 @@ namespace ObraRix.CommonFunction
 					Createlayer(layername, 0);
 					arc.Layer = layername;
 				}
-				arc.ColorIndex = (int)colorindex;
+				arc.ColorIndex = colorindex;
 
 				btr.AppendEntity(arc);
 				trans.AddNewlyCreatedDBObject(arc, true);
@@ -364,7 +362,7 @@ namespace ObraRix.CommonFunction
 					Createlayer(layername, 0);
 					br.Layer = layername;
 				}
-				br.ColorIndex = (int)colorindex;
+				br.ColorIndex = colorindex;
 				btr.AppendEntity(br);
 				if (blockTableRecord.HasAttributeDefinitions && attNameValues != null)
 				{
@@ -569,7 +567,7 @@ namespace ObraRix.CommonFunction
 						Createlayer(layername, 0);
 						pLine.Layer = layername;
 					}
-					pLine.ColorIndex = (int)colorindex;
+					pLine.ColorIndex = colorindex;
 					pLine.Closed = Closeflag;
 
 					trans.Commit();
@@ -604,7 +602,7 @@ namespace ObraRix.CommonFunction
 			TypedValue[] aa = resBuf.AsArray();
 			for (int i = 0; i < aa.GetLength(0); i++)
 			{
-				if (aa[i].TypeCode == 1001)
+				if (aa[i].TypeCode == (int)DxfCode.ExtendedDataRegAppName)
 				{
 					appname = aa[i].Value.ToString();
 					break;
@@ -913,7 +911,7 @@ namespace ObraRix.CommonFunction
 						Createlayer(layerNamepl, 0);
 						objPolyArrow.Layer = layerNamepl;
 					}
-					objPolyArrow.ColorIndex = (int)colorindex;
+					objPolyArrow.ColorIndex = colorindex;
 					objPolyArrow.Closed = false;
 
 					objDBText.Height = 180;   //文本高度
