@@ -56,7 +56,7 @@ namespace ObraRix.CommonFunction
             }
         }
 
-        public delegate void SumCirlceDel(Entity entity, ref Dictionary<string, Dictionary<double, int>> lyrDetails, List<Circle> circles, Point3d blkOrigin, string lyrName);
+        public delegate void SumCircleDel(Entity entity, ref Dictionary<string, Dictionary<double, int>> lyrDetails, List<Circle> circles, Point3d blkOrigin, string lyrName);
 
         /// <summary>
         /// 递归块，统计圆，传入块参照的插入点
@@ -68,7 +68,7 @@ namespace ObraRix.CommonFunction
         /// <param name="circles"></param>
         /// <param name="blkBasePt"></param>
         /// <param name="lyrName"></param>
-        public static void BlockRecursion(Transaction acTrans, BlockTableRecord btr, SumCirlceDel func, ref Dictionary<string, Dictionary<double, int>> lyrDetails, List<Circle> circles, Point3d blkBasePt, string lyrName)
+        public static void BlockRecursion(Transaction acTrans, BlockTableRecord btr, SumCircleDel func, ref Dictionary<string, Dictionary<double, int>> lyrDetails, List<Circle> circles, Point3d blkBasePt, string lyrName)
         {
             if (btr != null)
             {
@@ -143,7 +143,7 @@ namespace ObraRix.CommonFunction
                     {
                         if (ent is BlockReference)//是块参照   那么再次遍历
                         {
-                            ObjectId blkRefId = ((DBObject)ent).ObjectId;
+                            ObjectId blkRefId = ent.ObjectId;
                             BlockReference br = ent as BlockReference;
                             if (!br.BlockTableRecord.IsNull)
                             {
@@ -547,7 +547,7 @@ namespace ObraRix.CommonFunction
                     {
                         if (ent is BlockReference)//是块参照   那么再次遍历
                         {
-                            ObjectId blkRefId = ((DBObject)ent).ObjectId;
+                            ObjectId blkRefId = ent.ObjectId;
 
                             BlockReference br = ent as BlockReference;
                             if (!br.BlockTableRecord.IsNull)
@@ -656,10 +656,10 @@ namespace ObraRix.CommonFunction
                             bool isDevice = false;
                             foreach (ObjectId attId in attColl)
                             {
-                                DBObject attOjbect = acTrans.GetObject(attId, OpenMode.ForRead);
-                                if (attOjbect is AttributeReference)
+                                DBObject attObject = acTrans.GetObject(attId, OpenMode.ForRead);
+                                if (attObject is AttributeReference)
                                 {
-                                    AttributeReference attRef = attOjbect as AttributeReference;
+                                    AttributeReference attRef = attObject as AttributeReference;
                                     if ((attRef.Tag=="A" || attRef.Tag == "S") && blkRefs.Contains(attRef.TextString))
                                     {
                                         isDevice = true;
