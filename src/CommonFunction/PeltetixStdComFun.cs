@@ -2,9 +2,9 @@
  * Brings drawing files into the active AutoCAD drawing and builds block thumbnails. InsertBlk
  * reads a DWG into a side database, turns it into a block definition in the active drawing, and
  * then shows a small scale panel. It repeats a drag jig so the user can place that block as many
- * times as wanted. The two AddPreview2 overloads return a WPF thumbnail: one for a whole DWG file
+ * times as wanted. The two AddPreview overloads return a WPF thumbnail: one for a whole DWG file
  * wrapped as a block in a scratch database, the other for the definition behind an existing block
- * reference. InsertBlk and the file-based AddPreview2 hold the active document's lock while they
+ * reference. InsertBlk and the file-based AddPreview hold the active document's lock while they
  * touch databases.
  */
 #region
@@ -206,7 +206,7 @@ namespace ObraRix.CommonFunction {
         /// the suffix when the file already holds a block of that name. Any exception leaves the
         /// result null.
         /// </summary>
-        public ImageSource AddPreview2(string dwgPath) {
+        public ImageSource AddPreview(string dwgPath) {
             ImageSource res = null;
             try {
                 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -273,7 +273,7 @@ namespace ObraRix.CommonFunction {
         /// <param name="acTrans"></param>
         /// <param name="br"></param>
         /// <returns></returns>
-        public ImageSource AddPreview2(Transaction acTrans, BlockReference br) {
+        public ImageSource AddPreview(Transaction acTrans, BlockReference br) {
             ImageSource res = null;
 
             // The using disposes the caller's transaction when this method returns, so the caller

@@ -224,7 +224,7 @@ namespace ObraRix.Forms
                     // in the drawing.
                     if (parkingBlock.Count == 1)
                     {
-                        BlockImage.Source = fun.AddPreview2(acTrans, parkingBlock[0]);
+                        BlockImage.Source = fun.AddPreview(acTrans, parkingBlock[0]);
                     }
                     else if (parkingBlock.Count > 1)
                     {
@@ -292,7 +292,7 @@ namespace ObraRix.Forms
                         {
                             parkingBlock.Clear();
                             parkingBlock.Add(blockRef);
-                            BlockImage.Source = fun.AddPreview2(acTrans, parkingBlock[0]);
+                            BlockImage.Source = fun.AddPreview(acTrans, parkingBlock[0]);
                             num += 1;
                             break;
                         }

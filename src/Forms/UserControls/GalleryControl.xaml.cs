@@ -148,7 +148,7 @@ namespace ObraRix.Forms.UserControls
                 foreach (FileInfo f in dirInfo.GetFiles("*.dwg"))
                 {
                     string blkName = Path.GetFileNameWithoutExtension(f.Name);
-                    ImageSource imgSource = comFunHlp.AddPreview2(f.FullName);
+                    ImageSource imgSource = comFunHlp.AddPreview(f.FullName);
 
                     if (imgSource != null)
                     {
