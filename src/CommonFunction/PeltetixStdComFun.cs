@@ -83,7 +83,7 @@ namespace ObraRix.CommonFunction {
                                     BlockTable blockTable = transaction.GetObject(sourceDb.BlockTableId, OpenMode.ForRead) as BlockTable;
                                     BlockTableRecord model = transaction.GetObject(sourceDb.CurrentSpaceId, OpenMode.ForRead) as BlockTableRecord;
                                     int otherCount = 0, blockCount = 0;
-                                    string blockName1 = "";
+                                    string refBlockName = "";
                                     ObjectIdCollection ids = new ObjectIdCollection();
                                     // Sorts the source's current space: each block reference adds
                                     // its definition id to ids and records its name, and every
@@ -94,7 +94,7 @@ namespace ObraRix.CommonFunction {
                                             BlockReference bref = entity as BlockReference;
                                             blockCount++;
                                             ids.Add(bref.BlockTableRecord);
-                                            blockName1 = bref.Name;
+                                            refBlockName = bref.Name;
                                         }
                                         else {
                                             otherCount++;
@@ -107,12 +107,12 @@ namespace ObraRix.CommonFunction {
                                     // drawing.
                                     if (blockCount == 1 && otherCount == 0) {
 
-                                        using (Transaction transaction1 = destDb.TransactionManager.StartTransaction()) {
-                                            BlockTable blockTable1 = transaction1.GetObject(destDb.BlockTableId, OpenMode.ForRead) as BlockTable;
+                                        using (Transaction destTransaction = destDb.TransactionManager.StartTransaction()) {
+                                            BlockTable destBlockTable = destTransaction.GetObject(destDb.BlockTableId, OpenMode.ForRead) as BlockTable;
                                             // An existing definition with the same name is never
                                             // replaced. The user is alerted and the method returns
                                             // before any panel or jig appears.
-                                            if (!blockTable1.Has(blockName1)) {
+                                            if (!destBlockTable.Has(refBlockName)) {
                                                 // Deep-clones the referenced definition, with what
                                                 // it depends on, into the active drawing's block
                                                 // table.
@@ -121,11 +121,11 @@ namespace ObraRix.CommonFunction {
                                                 // Looks the new definition up by name, while the
                                                 // transaction is still open, to get the id the jig
                                                 // places.
-                                                btrId = blockTable1[blockName1];
-                                                transaction1.Commit();
+                                                btrId = destBlockTable[refBlockName];
+                                                destTransaction.Commit();
                                             }
                                             else {
-                                                Application.ShowAlertDialog("已存在同名块：" + blockName1 + "!");
+                                                Application.ShowAlertDialog("已存在同名块：" + refBlockName + "!");
                                                 return;
                                             }
                                         }
@@ -144,8 +144,8 @@ namespace ObraRix.CommonFunction {
                                         // suffix once. For example, Stair.dwg that already
                                         // contains a Stair block, or a drawing that already has
                                         // one, gives Stair(复制).
-                                        using (Transaction transaction1 = destDb.TransactionManager.StartTransaction()) {
-                                            if (nameList.Contains(blockName) || ((BlockTable)transaction1.GetObject(destDb.BlockTableId, OpenMode.ForRead)).Has(blockName)) {
+                                        using (Transaction destTransaction = destDb.TransactionManager.StartTransaction()) {
+                                            if (nameList.Contains(blockName) || ((BlockTable)destTransaction.GetObject(destDb.BlockTableId, OpenMode.ForRead)).Has(blockName)) {
                                                 blockName += "(复制)";
                                             }
                                         }
@@ -210,15 +210,15 @@ namespace ObraRix.CommonFunction {
             ImageSource res = null;
             try {
                 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-                using (Database acCurDb = new Database()) {
-                    acCurDb.ReadDwgFile(dwgPath, FileShare.ReadWrite, true, null);
+                using (Database fileDb = new Database()) {
+                    fileDb.ReadDwgFile(dwgPath, FileShare.ReadWrite, true, null);
                     // Built with default tables, so Insert has a block table to add the new
                     // definition to; nothing here touches the active drawing's database.
-                    using (Database sourcedb = new Database(true, false)) {
+                    using (Database blockDb = new Database(true, false)) {
                         using (doc.LockDocument()) {
                             List<string> nameList = new List<string>();
-                            using (Transaction transaction = acCurDb.TransactionManager.StartTransaction()) {
-                                BlockTable blockTable = transaction.GetObject(acCurDb.BlockTableId, OpenMode.ForRead) as BlockTable;
+                            using (Transaction transaction = fileDb.TransactionManager.StartTransaction()) {
+                                BlockTable blockTable = transaction.GetObject(fileDb.BlockTableId, OpenMode.ForRead) as BlockTable;
 
                                 foreach (ObjectId id in blockTable) {
                                     BlockTableRecord btr = transaction.GetObject(id, OpenMode.ForRead) as BlockTableRecord;
@@ -234,9 +234,9 @@ namespace ObraRix.CommonFunction {
                                 }
                             }
 
-                            var btrId = sourcedb.Insert(blockName, acCurDb, true);
+                            var btrId = blockDb.Insert(blockName, fileDb, true);
 
-                            using (Transaction transaction = sourcedb.TransactionManager.StartTransaction()) {
+                            using (Transaction transaction = blockDb.TransactionManager.StartTransaction()) {
                                 var br = transaction.GetObject(btrId, OpenMode.ForRead) as BlockTableRecord;
                                 // The thumbnail is produced from the definition while its
                                 // transaction is still open.
