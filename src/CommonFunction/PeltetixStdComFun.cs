@@ -263,8 +263,7 @@ namespace ObraRix.CommonFunction {
             encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(src));
             encoder.Save(ms);
             ms.Flush();
-            System.Drawing.Image res = System.Drawing.Image.FromStream(ms);
-            return res;
+            return System.Drawing.Image.FromStream(ms);
         }
 
         /// <summary>
