@@ -161,9 +161,9 @@ namespace ObraRix.CommonFunction
             try
             {
                 StringBuilder sReturn = new StringBuilder();
-                ManagementClass mcSound = new ManagementClass(ComputerInfoTypeEnum.Win32_VideoController.ToString());
-                ManagementObjectCollection mocSound = mcSound.GetInstances();
-                foreach (ManagementObject mo in mocSound)
+                ManagementClass mc = new ManagementClass(ComputerInfoTypeEnum.Win32_VideoController.ToString());
+                ManagementObjectCollection moc = mc.GetInstances();
+                foreach (ManagementObject mo in moc)
                 {
                     sReturn.Append(mo[ComputerInfoPropertyEnum.Name.ToString()].ToString() + ",");
                 }
