@@ -42,16 +42,16 @@ namespace ObraRix.CommonFunction
         {
             // A control whose Name matches an existing tab is ignored, so each Name appears only
             // once; the Name also becomes the tab title.
-            bool flag = false; //记录属性面板是否存在
+            bool exists = false; //记录属性面板是否存在
             foreach (UserControl uc in ControlList)
             {
                 if (uc.Name == control.Name)
                 {
-                    flag = true;
+                    exists = true;
                     break;
                 }
             }
-            if (!flag)
+            if (!exists)
             {
                 Add(control.Name, control as Control);
                 ControlList.Add(control);
