@@ -21,7 +21,7 @@ namespace ObraRix.CommonFunction
         public Point3d DragPt
         {
             get => mPtDrag;
-            set => UpData(value);
+            set => Update(value);
         }
 
         public SampleJigEnts(InsertScaleControl uc)
@@ -31,7 +31,7 @@ namespace ObraRix.CommonFunction
             control = uc;
         }
 
-        private void UpData(Point3d ptNew)
+        private void Update(Point3d ptNew)
         {
             Vector3d vecShift = ptNew - mPtDrag;
             Matrix3d matTrans = Matrix3d.Displacement(vecShift);
