@@ -374,10 +374,10 @@ namespace ObraRix.CommonFunction
                     // GetContainers lists the block references that hold the picked entity, from
                     // innermost to outermost. For a line in block B inserted inside block A, it
                     // gives [B reference, A reference], and the last element is what gets stored.
-                    ObjectId[] tempId = ent_res.GetContainers();
+                    ObjectId[] containerIds = ent_res.GetContainers();
                     // An empty array means the pick was a top-level entity, so its own id is
                     // stored.
-                    if (tempId.Length == 0)
+                    if (containerIds.Length == 0)
                     {
                         if (!eObjectIds.Contains(ent_res.ObjectId))
                         {
@@ -386,9 +386,9 @@ namespace ObraRix.CommonFunction
                     }
                     else
                     {
-                        if (!eObjectIds.Contains(tempId[tempId.Length - 1]))
+                        if (!eObjectIds.Contains(containerIds[containerIds.Length - 1]))
                         {
-                            Entity entity = (Entity)acTrans.GetObject(tempId[tempId.Length - 1], OpenMode.ForRead);
+                            Entity entity = (Entity)acTrans.GetObject(containerIds[containerIds.Length - 1], OpenMode.ForRead);
                             if (entity is BlockReference)
                             {
                                 BlockReference blockReference = entity as BlockReference;
@@ -396,7 +396,7 @@ namespace ObraRix.CommonFunction
                             }
                             // Only the outermost container id is stored. Picking two different
                             // lines in the same insert therefore yields one id.
-                            eObjectIds.Add(tempId[tempId.Length - 1]);
+                            eObjectIds.Add(containerIds[containerIds.Length - 1]);
                         }
                     }
                     ed.WriteMessage("已选中\n");
