@@ -184,8 +184,7 @@ namespace ObraRix.CommonFunction
                 // The entity is opened ForRead through the caller's transaction, so it must not be
                 // used after that transaction ends. The as cast yields null if the id is not an
                 // Entity.
-                Entity entity = acTrans.GetObject(ent_res.ObjectId, OpenMode.ForRead) as Entity;
-                return entity;
+                return acTrans.GetObject(ent_res.ObjectId, OpenMode.ForRead) as Entity;
             }
         }
 
