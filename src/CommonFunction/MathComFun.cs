@@ -43,14 +43,12 @@ namespace ObraRix.CommonFunction
         {
             // Example: p1 (0,0) and p2 (2,2) give A=2, B=-2, C=0, that is 2x-2y=0, the line y=x.
             // The coefficients are not normalised, so they grow with segment length.
-            LineExpressionParams result = new LineExpressionParams
+            return new LineExpressionParams
             {
                 A = p2.Y - p1.Y,
                 B = p1.X - p2.X,
                 C = p2.X * p1.Y - p1.X * p2.Y,
             };
-
-            return result;
         }
 
         /// <summary>
@@ -65,14 +63,12 @@ namespace ObraRix.CommonFunction
                 // 求解直线AB的直线表达式的A、B、C
                 // (Y2-Y1)x+(X1-X2)y+X2*Y1-X1*Y2=0
                 // AX+BY+C=0；直线表达式为此
-                LineExpressionParams result = new LineExpressionParams
+                return new LineExpressionParams
                 {
                     A = line.EndPoint.Y - line.StartPoint.Y,
                     B = line.StartPoint.X - line.EndPoint.X,
                     C = line.EndPoint.X * line.StartPoint.Y - line.StartPoint.X * line.EndPoint.Y,
                 };
-
-                return result;
             }
             else
             {
