@@ -32,7 +32,7 @@ namespace ObraRix.CommonFunction
             TypedValue[] acTypValAry = new TypedValue[lyrs.Count + 2];
             // The filter needs the -4 "<or" opener, one layer-name entry per layer and the "or>"
             // closer, hence Count+2 slots; an empty list gives an OR group with nothing inside.
-            acTypValAry.SetValue(new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "<or"), 0);
+            acTypValAry.SetValue(new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)DxfCode.Operator, "<or"), 0);
             LayerTable layerTable = acTrans.GetObject(acDoc.Database.LayerTableId, OpenMode.ForRead) as LayerTable;
 
             for (int i = 0; i < lyrs.Count; i++)
@@ -56,7 +56,7 @@ namespace ObraRix.CommonFunction
                 acTypValAry.SetValue(new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)DxfCode.LayerName, layerTableRecord.Name), i + 1);
             }
 
-            acTypValAry.SetValue(new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "or>"), lyrs.Count + 1);
+            acTypValAry.SetValue(new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)DxfCode.Operator, "or>"), lyrs.Count + 1);
 
             // 生成选择集
             selSet = PromptComFun.GetSelectionSet(acDoc.Editor, SelTypeEnum.SelectAll, null, acTypValAry);
