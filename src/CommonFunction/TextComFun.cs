@@ -307,7 +307,7 @@ namespace ObraRix.CommonFunction
         /// <param name="e"></param>
         ///<param name="scale"></param>
         public static void UpdateTextHeight(Database acDb, Transaction acTrans, Entity e,
-            double scale, double widthFactior)
+            double scale, double widthFactor)
         {
             if (e is DBText)
             {
@@ -325,7 +325,7 @@ namespace ObraRix.CommonFunction
                         text.TextString = text.TextString.Replace(specStr.Key, specStr.Value);
                     }
                     text.Height = text.Height * scale;
-                    text.WidthFactor = text.WidthFactor * widthFactior;
+                    text.WidthFactor = text.WidthFactor * widthFactor;
                 }
             }
             else if (e is MText)
