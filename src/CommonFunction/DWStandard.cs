@@ -61,7 +61,7 @@ namespace ObraRix.CommonFunction
         /// <summary>
         /// 图号
         /// </summary>
-        public string SamlpeNumber { get; set; }
+        public string SampleNumber { get; set; }
         /// <summary>
         /// 部位
         /// </summary>
