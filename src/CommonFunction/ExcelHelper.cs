@@ -263,7 +263,7 @@ namespace ObraRix.CommonFunction
             DataRow dataRow = null;
             IWorkbook workbook = null;
             ISheet sheet = null;
-            IRow headRow = null;
+            IRow row = null;
             ICell cell = null;
             int startRow = 0;
             try
@@ -331,14 +331,14 @@ namespace ObraRix.CommonFunction
                                 //填充行
                                 for (int i = startRow; i <= rowCount; ++i)
                                 {
-                                    headRow = sheet.GetRow(i);
-                                    if (headRow == null) continue;
+                                    row = sheet.GetRow(i);
+                                    if (row == null) continue;
 
                                     dataRow = tmpDataTable.NewRow();
                                     //按列的位置写入，列从首行的第一个单元格算起
                                     for (int j = 0; j < tmpDataTable.Columns.Count; ++j)
                                     {
-                                        cell = headRow.GetCell(j + firstRow.FirstCellNum);
+                                        cell = row.GetCell(j + firstRow.FirstCellNum);
                                         if (cell == null)
                                         {
                                             dataRow[j] = "";
