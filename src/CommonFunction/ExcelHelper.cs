@@ -436,15 +436,15 @@ namespace ObraRix.CommonFunction
             //新建行标题以及行标题的样式
             IRow headerRow = sheet.CreateRow(0);
             headerRow.HeightInPoints = 25;
-            ICell ceil = headerRow.CreateCell(0);
-            ceil.SetCellValue(headerText);
+            ICell titleCell = headerRow.CreateCell(0);
+            titleCell.SetCellValue(headerText);
             ICellStyle headStyle = workbook.CreateCellStyle();
             headStyle.Alignment = HorizontalAlignment.Center;
             IFont font = workbook.CreateFont();
             font.FontHeightInPoints = 20;
             font.IsBold = true;
             headStyle.SetFont(font);
-            ceil.CellStyle = headStyle;
+            titleCell.CellStyle = headStyle;
             if (dt.Columns.Count > 1)
             {
                 sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, dt.Columns.Count - 1));
@@ -472,12 +472,12 @@ namespace ObraRix.CommonFunction
             style.SetFont(font2);
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                IRow dateRow = sheet.CreateRow(i + 2);
+                IRow dataRow = sheet.CreateRow(i + 2);
                 for (int j = 0; j < dt.Columns.Count; j++)
                 {
-                    ICell ceil1 = dateRow.CreateCell(j);
-                    ceil1.CellStyle = style;
-                    ceil1.SetCellValue(dt.Rows[i][j].ToString());
+                    ICell dataCell = dataRow.CreateCell(j);
+                    dataCell.CellStyle = style;
+                    dataCell.SetCellValue(dt.Rows[i][j].ToString());
                 }
             }
             using (MemoryStream stream = new MemoryStream())
@@ -515,15 +515,15 @@ namespace ObraRix.CommonFunction
             //新建行标题以及行标题的样式
             IRow headerRow = sheet.CreateRow(0);
             headerRow.HeightInPoints = 25;
-            ICell ceil = headerRow.CreateCell(0);
-            ceil.SetCellValue(headerText);
+            ICell titleCell = headerRow.CreateCell(0);
+            titleCell.SetCellValue(headerText);
             ICellStyle headStyle = workbook.CreateCellStyle();
             headStyle.Alignment = HorizontalAlignment.Center;
             IFont font = workbook.CreateFont();
             font.FontHeightInPoints = 20;
             font.IsBold = true;
             headStyle.SetFont(font);
-            ceil.CellStyle = headStyle;
+            titleCell.CellStyle = headStyle;
             if (colNameList.Count > 1)
             {
                 sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, colNameList.Count - 1));
