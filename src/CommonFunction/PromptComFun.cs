@@ -225,7 +225,7 @@ namespace ObraRix.CommonFunction
         /// transaction and highlighted, so the picks stay visible while the loop runs. This method
         /// never unhighlights them.
         /// </summary>
-        public static ObjectIdCollection BoxSelect1(Transaction acTrans, Editor ed)
+        public static ObjectIdCollection BoxSelectHighlight(Transaction acTrans, Editor ed)
         {
             ObjectIdCollection eObjectIds = new ObjectIdCollection();
             PromptEntityOptions ent_opt = new PromptEntityOptions("请选择实体");
