@@ -1,9 +1,9 @@
 /*
  * Sends HTTP requests and returns the response body as a string. PostRequest writes a UTF-8 JSON
  * body and decodes the reply using the charset named in the response's content type. GetRequest
- * and GetRequest2 send bodiless GETs and pass the response content type back through a ref
+ * and GetRequestOrError send bodiless GETs and pass the response content type back through a ref
  * argument. All three catch every exception. PostRequest and GetRequest signal failure with null,
- * while GetRequest2 returns the exception message in place of a body.
+ * while GetRequestOrError returns the exception message in place of a body.
  */
 using System;
 using System.Data;
@@ -104,7 +104,7 @@ namespace ObraRix.CommonFunction
         /// <summary>
         /// Sends the same request as GetRequest; only the failure path differs.
         /// </summary>
-        public static string GetRequest2(string url, ref string resContentType)
+        public static string GetRequestOrError(string url, ref string resContentType)
         {
             try
             {
