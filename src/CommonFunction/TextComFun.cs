@@ -466,7 +466,7 @@ namespace ObraRix.CommonFunction
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
-        public static string ReadTextPlus2(Transaction acTrans, Entity e)
+        public static string ReadTextPlusMeasurement(Transaction acTrans, Entity e)
         {
             string entText = null;
             if (e is DBText)
