@@ -45,9 +45,7 @@ namespace ObraRix.CommonFunction
 			pPtOpts.Message = optmessage;
 			pPtRes = acDoc.Editor.GetPoint(pPtOpts);
 
-			Point3d mypoint = pPtRes.Value;
-
-			return mypoint;
+			return pPtRes.Value;
 		}
 		/// <summary>
 		/// 创建图层
@@ -55,7 +53,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="layername"></param>
 		/// <param name="colorindex"></param>
 		/// <returns></returns>
-		public ObjectId Creatlayer(string layername, short colorindex)
+		public ObjectId Createlayer(string layername, short colorindex)
 		{
 			if (layername != null)
 			{
@@ -91,7 +89,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="pt2"></param>
 		/// <param name="layername"></param>
 		/// <param name="colorindex"></param>
-		public ObjectId Creatline(Point3d pt1, Point3d pt2, string layername, short colorindex)
+		public ObjectId Createline(Point3d pt1, Point3d pt2, string layername, short colorindex)
 		{
 			Database db = acDoc.Database;
 			using (Transaction trans = db.TransactionManager.StartTransaction())
@@ -99,11 +97,11 @@ namespace ObraRix.CommonFunction
 				Line line = new Line(pt1, pt2);
 				if (layername != null)
 				{
-					Creatlayer(layername, 0);
+					Createlayer(layername, 0);
 					line.Layer = layername;
 				}
 
-				line.ColorIndex = (int)colorindex;//直线颜色索引值，ColorIndex 属性可以取 0~256之间的整数值，不区分大小写。可以取的值有：ByBlock（ 0）、ByLayer（ 256）、红（ 1）、黄（ 2）、绿（ 3）、青（ 4）、蓝（ 5）、洋红（6）和白（ 7）
+				line.ColorIndex = colorindex;//直线颜色索引值，ColorIndex 属性可以取 0~256之间的整数值，不区分大小写。可以取的值有：ByBlock（ 0）、ByLayer（ 256）、红（ 1）、黄（ 2）、绿（ 3）、青（ 4）、蓝（ 5）、洋红（6）和白（ 7）
 				BlockTable bt;
 				BlockTableRecord btr;
 				bt = trans.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
@@ -145,7 +143,7 @@ namespace ObraRix.CommonFunction
 
 					if (!direction)
 					{
-						rotateAngle = 3.1415926535897931 - rotateAngle;
+						rotateAngle = Math.PI - rotateAngle;
 					}
 
 					Polyline objPolyArrow = new Polyline();
@@ -160,10 +158,10 @@ namespace ObraRix.CommonFunction
 
 					if (layername != null)
 					{
-						Creatlayer(layername, 0);
+						Createlayer(layername, 0);
 						objPolyArrow.Layer = layername;
 					}
-					objPolyArrow.ColorIndex = (int)colorindex;
+					objPolyArrow.ColorIndex = colorindex;
 					objPolyArrow.Closed = Closeflag;
 
 					trans.Commit();
@@ -201,10 +199,10 @@ namespace ObraRix.CommonFunction
 
 				if (layername != null)
 				{
-					Creatlayer(layername, 0);
+					Createlayer(layername, 0);
 					pText.Layer = layername;
 				}
-				pText.ColorIndex = (int)colorindex;
+				pText.ColorIndex = colorindex;
 
 				btr.AppendEntity(pText);
 				trans.AddNewlyCreatedDBObject(pText, true);
@@ -250,10 +248,10 @@ namespace ObraRix.CommonFunction
 
 					if (layername != null)
 					{
-						Creatlayer(layername, 0);
+						Createlayer(layername, 0);
 						pText.Layer = layername;
 					}
-					pText.ColorIndex = (int)colorindex;
+					pText.ColorIndex = colorindex;
 
 					btr.AppendEntity(pText);
 					trans.AddNewlyCreatedDBObject(pText, true);
@@ -270,7 +268,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="layername"></param>
 		/// <param name="colorindex"></param>
 		/// <returns></returns>
-		public ObjectId Creatcricle(Point3d pt, double rad, string layername, short colorindex)
+		public ObjectId Createcircle(Point3d pt, double rad, string layername, short colorindex)
 		{
 			Database db = acDoc.Database;
 			using (Transaction trans = db.TransactionManager.StartTransaction())
@@ -279,10 +277,10 @@ namespace ObraRix.CommonFunction
 
 				if (layername != null)
 				{
-					Creatlayer(layername, 0);
+					Createlayer(layername, 0);
 					circle.Layer = layername;
 				}
-				circle.ColorIndex = (int)colorindex;
+				circle.ColorIndex = colorindex;
 				BlockTable bt;
 				BlockTableRecord btr;
 				bt = trans.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
@@ -305,7 +303,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="layername">图层名称</param>
 		/// <param name="colorindex">颜色</param>
 		/// <returns></returns>
-		public ObjectId Creatarc(Point3d pt, double rad, int startang, int endang, string layername, short colorindex)
+		public ObjectId Createarc(Point3d pt, double rad, int startang, int endang, string layername, short colorindex)
 		{
 			Database db = acDoc.Database;
 			using (Transaction trans = db.TransactionManager.StartTransaction())
@@ -319,10 +317,10 @@ namespace ObraRix.CommonFunction
 				arc.SetDatabaseDefaults();
 				if (layername != null)
 				{
-					Creatlayer(layername, 0);
+					Createlayer(layername, 0);
 					arc.Layer = layername;
 				}
-				arc.ColorIndex = (int)colorindex;
+				arc.ColorIndex = colorindex;
 
 				btr.AppendEntity(arc);
 				trans.AddNewlyCreatedDBObject(arc, true);
@@ -342,7 +340,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="rotateAngle">图块旋转角度</param>
 		/// <param name="attNameValues">图块属性Tag,值组合</param>
 		/// <returns></returns>
-		public ObjectId Createblockrefence(string blockName, Point3d postion, string layername, short colorindex, Autodesk.AutoCAD.Geometry.Scale3d scale, double rotateAngle, Dictionary<string, string> attNameValues)
+		public ObjectId Createblockreference(string blockName, Point3d postion, string layername, short colorindex, Autodesk.AutoCAD.Geometry.Scale3d scale, double rotateAngle, Dictionary<string, string> attNameValues)
 		{
 
 			Database db = acDoc.Database;
@@ -361,10 +359,10 @@ namespace ObraRix.CommonFunction
 				br.Rotation = rotateAngle;    //角度
 				if (layername != null)
 				{
-					Creatlayer(layername, 0);
+					Createlayer(layername, 0);
 					br.Layer = layername;
 				}
-				br.ColorIndex = (int)colorindex;
+				br.ColorIndex = colorindex;
 				btr.AppendEntity(br);
 				if (blockTableRecord.HasAttributeDefinitions && attNameValues != null)
 				{
@@ -540,7 +538,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="width"></param>
 		/// <param name="Closeflag"></param>
 		/// <returns></returns>
-		public ObjectId CreatPolyline(Point3dCollection pointcollection, string layername, short colorindex, double width, bool Closeflag)
+		public ObjectId CreatePolyline(Point3dCollection pointcollection, string layername, short colorindex, double width, bool Closeflag)
 		{
 			Database db = acDoc.Database;
 
@@ -566,10 +564,10 @@ namespace ObraRix.CommonFunction
 
 					if (layername != null)
 					{
-						Creatlayer(layername, 0);
+						Createlayer(layername, 0);
 						pLine.Layer = layername;
 					}
-					pLine.ColorIndex = (int)colorindex;
+					pLine.ColorIndex = colorindex;
 					pLine.Closed = Closeflag;
 
 					trans.Commit();
@@ -604,7 +602,7 @@ namespace ObraRix.CommonFunction
 			TypedValue[] aa = resBuf.AsArray();
 			for (int i = 0; i < aa.GetLength(0); i++)
 			{
-				if (aa[i].TypeCode == 1001)
+				if (aa[i].TypeCode == (int)DxfCode.ExtendedDataRegAppName)
 				{
 					appname = aa[i].Value.ToString();
 					break;
@@ -810,7 +808,7 @@ namespace ObraRix.CommonFunction
 		/// <param name="blocknamepath">图块路径</param>
 		/// <param name="iscover">当前图块已存在时是否替换</param>
 		/// <param name="iscreat"></param>
-		public void Serchandinsertblk(string blocknamepath, bool iscover, bool iscreat)
+		public void Searchandinsertblk(string blocknamepath, bool iscover, bool iscreat)
 		{
 			Database dbCur = acDoc.Database;
 			Point3d insPatt = new Point3d(0, 0, 0);
@@ -910,10 +908,10 @@ namespace ObraRix.CommonFunction
 
 					if (layerNamepl != null)
 					{
-						Creatlayer(layerNamepl, 0);
+						Createlayer(layerNamepl, 0);
 						objPolyArrow.Layer = layerNamepl;
 					}
-					objPolyArrow.ColorIndex = (int)colorindex;
+					objPolyArrow.ColorIndex = colorindex;
 					objPolyArrow.Closed = false;
 
 					objDBText.Height = 180;   //文本高度
@@ -924,7 +922,7 @@ namespace ObraRix.CommonFunction
 
 					if (layerNametxt != null)
 					{
-						Creatlayer(layerNametxt, 0);
+						Createlayer(layerNametxt, 0);
 						objDBText.Layer = layerNametxt;
 					}
 
@@ -994,7 +992,7 @@ namespace ObraRix.CommonFunction
 
 					if (layerNamepl != null)
 					{
-						Creatlayer(layerNamepl, 0);
+						Createlayer(layerNamepl, 0);
 						objPolyArrow.Layer = layerNamepl;
 					}
 					objPolyArrow.ColorIndex = 3;
@@ -1020,7 +1018,7 @@ namespace ObraRix.CommonFunction
 
 					if (layerNametxt != null)
 					{
-						Creatlayer(layerNametxt, 0);
+						Createlayer(layerNametxt, 0);
 						objDBText.Layer = layerNametxt;
 					}
 

@@ -9,10 +9,10 @@ using Microsoft.Win32;
 
 namespace ObraRix.CommonFunction
 {
-    class RegistryEditor1
+    class RegistryEditor
     {
 
-        public static string selcet_host_name()
+        public static string select_host_name()
         {
             RegistryKey rk = host(true);
             return rk.GetValue("select_name") as string;
