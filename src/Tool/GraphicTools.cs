@@ -45,30 +45,30 @@ namespace ObraRix.Tool
                     if (ent is Polyline)
                     {
                         Polyline pl = ent as Polyline;
-                        DBObjectCollection DBObjectCollection = new DBObjectCollection();
-                        pl.Explode(DBObjectCollection);
-                        if (DBObjectCollection.Count > 1)
+                        DBObjectCollection exploded = new DBObjectCollection();
+                        pl.Explode(exploded);
+                        if (exploded.Count > 1)
                         {
-                            Entity[] arrayss = new Entity[DBObjectCollection.Count];
-                            for (int i = 0; i < DBObjectCollection.Count; i++)
+                            Entity[] segments = new Entity[exploded.Count];
+                            for (int i = 0; i < exploded.Count; i++)
                             {
-                                arrayss[i] = (Entity)DBObjectCollection[i];
+                                segments[i] = (Entity)exploded[i];
                             }
                             ent.Erase(true);
-                            for (int i = 0; i < arrayss.Length; i++)
+                            for (int i = 0; i < segments.Length; i++)
                             {
-                                if (arrayss[i] is Arc)
+                                if (segments[i] is Arc)
                                 {
-                                    Arc arc = arrayss[i] as Arc;
-                                    arrayss[i] = arc.Spline.ToPolyline(10) as Polyline;
+                                    Arc arc = segments[i] as Arc;
+                                    segments[i] = arc.Spline.ToPolyline(10) as Polyline;
                                 }
                             }
                             Polyline polyline1 = new Polyline();
-                            polyline1.TransformBy(arrayss[0].Ecs);
-                            Point3d point1 = ((Curve)arrayss[0]).StartPoint;
+                            polyline1.TransformBy(segments[0].Ecs);
+                            Point3d point1 = ((Curve)segments[0]).StartPoint;
                             Point3d point_0 = point1.TransformBy(polyline1.Ecs.Inverse());
                             polyline1.AddVertexAt(0, new Point2d(point_0.X, point_0.Y), 0, 0, 0);
-                            polyline1.JoinEntities(arrayss);
+                            polyline1.JoinEntities(segments);
                             btr.AppendEntity(polyline1);
                             trans.AddNewlyCreatedDBObject(polyline1, true);
                         }
@@ -89,8 +89,8 @@ namespace ObraRix.Tool
                             Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog("请输入数字");
                             return;
                         }
-                        int SpilineIndex = int.Parse(str_Num);
-                        uint SplinePlineNumber = (uint)SpilineIndex;
+                        int vertexCount = int.Parse(str_Num);
+                        uint SplinePlineNumber = (uint)vertexCount;
                         Spline sp = ent as Spline;
                         Polyline poly1 = sp.ToPolyline(SplinePlineNumber) as Polyline;
                         ent.Erase(true);
