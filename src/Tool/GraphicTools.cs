@@ -137,8 +137,7 @@ namespace ObraRix.Tool
             {
                 pts.Add(poly.GetPoint3dAt(i));
             }
-            DBObjectCollection dbc = poly.GetSplitCurves(pts);
-            return dbc;
+            return poly.GetSplitCurves(pts);
         }
         List<double> GetArcBulge(Arc arc, int n)
         {
