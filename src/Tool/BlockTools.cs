@@ -108,17 +108,17 @@ namespace ObraRix.Tool
                         }
 
                         //读取后缀数字
-                        int[] NumberArry = new int[NameList.Count];
+                        int[] NumberArray = new int[NameList.Count];
                         for (int i = 0; i < NameList.Count; i++)
                         {
                             if (!string.IsNullOrEmpty(Regex.Match(NameList[i], @"\d+$").Value))//判断字符串是否为空
                             {
-                                NumberArry[i] = Convert.ToInt32(Regex.Match(NameList[i], @"\d+$").Value); //除去非数字名称
+                                NumberArray[i] = Convert.ToInt32(Regex.Match(NameList[i], @"\d+$").Value); //除去非数字名称
                             }
                         }
 
                         //识别后缀最大值
-                        int MaxNumber = NumberArry.Max() + 1;
+                        int MaxNumber = NumberArray.Max() + 1;
                         string NewNumber = MaxNumber.ToString();
 
                         //累加数字后缀
@@ -225,13 +225,13 @@ namespace ObraRix.Tool
             Database db = doc.Database;
 
             ObjectId addofBlockRefIDmir = new ObjectId();
-            Point3d Minpoint2 = new Point3d(0, 0, 0);
+            Point3d mirrorPosition = new Point3d(0, 0, 0);
             BlockTableRecord addbtrmir = new BlockTableRecord();
             double slope = 0;//镜像线的斜率
             string IfkeepBlock = "";
 
             CommonFunction.BlockComFun bkcomfun = new CommonFunction.BlockComFun();
-            List<DBText> dBTextList0 = new List<DBText>();//存储镜像文字的集合
+            List<DBText> dBTextList = new List<DBText>();//存储镜像文字的集合
 
 
             using (Transaction trans = db.TransactionManager.StartTransaction())
@@ -278,12 +278,12 @@ namespace ObraRix.Tool
                             if (enth is BlockReference)
                             {
                                 BlockReference brclone1 = enth as BlockReference;
-                                bkcomfun.BlockRecursion(trans, brclone1, dBTextList0);
+                                bkcomfun.BlockRecursion(trans, brclone1, dBTextList);
                             }
                             else if (enth is DBText)
                             {
                                 DBText tangenText = enth as DBText;
-                                dBTextList0.Add(tangenText);
+                                dBTextList.Add(tangenText);
                             }
 
 
@@ -306,9 +306,9 @@ namespace ObraRix.Tool
                                         if (Number == "" || Number == null) { Number = "1"; }
                                         else
                                         {
-                                            int numtest = Convert.ToInt32(Number);
-                                            numtest++;
-                                            Number = Convert.ToString(numtest);
+                                            int suffixNum = Convert.ToInt32(Number);
+                                            suffixNum++;
+                                            Number = Convert.ToString(suffixNum);
                                         }
                                         while (bt.Has(NewName + Number)) { Number = Convert.ToString(Convert.ToInt32(Number) + 1); }//跳过已有块名
 
@@ -322,7 +322,7 @@ namespace ObraRix.Tool
 
                                     //镜像块对象
                                     brclone.TransformBy(Matrix3d.Mirroring(axis_of_mirroring));
-                                    Minpoint2 = brclone.Position;
+                                    mirrorPosition = brclone.Position;
                                     addbtrmir.Origin = brclone.Position;
 
 
@@ -350,7 +350,7 @@ namespace ObraRix.Tool
                                 if (tangenEnt2 is BlockReference)
                                 {
                                     BlockReference brclone1 = tangenEnt2 as BlockReference;
-                                    bkcomfun.BlockRecursion(trans, brclone1, IfkeepBlock, dBTextList0);
+                                    bkcomfun.BlockRecursion(trans, brclone1, IfkeepBlock, dBTextList);
                                 }
 
                                 modelspace.AppendEntity(tangenEnt2);//添加到当前空间
@@ -370,8 +370,8 @@ namespace ObraRix.Tool
                     BlockTable bt = trans.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
                     BlockTableRecord modelspace = trans.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite, false, true) as BlockTableRecord;
 
-                    BlockReference addbtrefmir = new BlockReference(Minpoint2, addofBlockRefIDmir);
-                    bkcomfun.BlockRecursion(trans, addbtrefmir, IfkeepBlock, dBTextList0);
+                    BlockReference addbtrefmir = new BlockReference(mirrorPosition, addofBlockRefIDmir);
+                    bkcomfun.BlockRecursion(trans, addbtrefmir, IfkeepBlock, dBTextList);
                     modelspace.AppendEntity(addbtrefmir);
                     trans.AddNewlyCreatedDBObject(addbtrefmir, true);
 
@@ -435,8 +435,8 @@ namespace ObraRix.Tool
                 double dicKeyMin = rowYs.First();//获取字典中的【Key】的最小值
 
                 ObjectId ValueOfMin = TextDictionary.Where(S => S.Key == dicKeyMin).Select(S => S.Value).First();//得到【MinKey对应的Value】
-                DBText Mymember = ValueOfMin.GetObject(OpenMode.ForWrite, false, true) as DBText;
-                double Rstheight = Convert.ToDouble(Mymember.TextString);
+                DBText minText = ValueOfMin.GetObject(OpenMode.ForWrite, false, true) as DBText;
+                double Rstheight = Convert.ToDouble(minText.TextString);
 
                 //修改选中的文字
                 foreach (SelectedObject SltObj in sltSet)
@@ -490,7 +490,7 @@ namespace ObraRix.Tool
                     BlockReference br1 = trans.GetObject(idBr, OpenMode.ForRead) as BlockReference;
 
                     //用来记录插入点位置和图层信息的集合
-                    List<Point3d> lisPoint = new List<Point3d>();
+                    List<Point3d> listPoint = new List<Point3d>();
                     List<string> listLayer = new List<string>();
 
                     //遍历记录插入点的位置
@@ -503,7 +503,7 @@ namespace ObraRix.Tool
                             if (br2.Name == br1.Name)
                             {
                                 br2.UpgradeOpen();
-                                lisPoint.Add(br2.Position);
+                                listPoint.Add(br2.Position);
                                 listLayer.Add(br2.Layer);
                                 br2.Erase();
                             }
@@ -520,12 +520,12 @@ namespace ObraRix.Tool
                     if (pr.Status != PromptStatus.OK) { return; }
 
                     //清除之前的选择
-                    var strChoic = pr.StringResult;
+                    var strChoice = pr.StringResult;
                     doc.Editor.SetImpliedSelection(new ObjectId[0]);
                     ObjectId idBtrEnd = new ObjectId();//用来存储终点块的ObjectId
 
                     //点选终点块
-                    if (strChoic == "点选块")
+                    if (strChoice == "点选块")
                     {
                         peo = new PromptEntityOptions("请选择目标块");
                         peo.SetRejectMessage("请选择块");
@@ -553,7 +553,7 @@ namespace ObraRix.Tool
                         List<string> listBlockName = new List<string>();
 
                         //定义布尔类型，用来判断导入的DWG文件是否符合要求
-                        bool flag = false;
+                        bool isSingleBlock = false;
                         string NameofInsertObj = "";
 
                         //初始化需要复制的块
@@ -602,7 +602,7 @@ namespace ObraRix.Tool
                             }
 
                             //满足单一块的标准
-                            if ((NumOfBlock + NumOfOtherObj) == 1) { flag = true; }
+                            if ((NumOfBlock + NumOfOtherObj) == 1) { isSingleBlock = true; }
 
                             //写入BlockTableID
                             BlockTable bt1 = (BlockTable)trans1.GetObject(dbForInsert.BlockTableId, OpenMode.ForRead);
@@ -616,7 +616,7 @@ namespace ObraRix.Tool
                             //插入的块要求是单一块，且只包含一个块，否则会报错
 
                             //如果图形满足块的要求
-                            if (flag == true)
+                            if (isSingleBlock == true)
                             {
                                 if (bt.Has(NameofInsertObj))//判断程序是否已经存在该块的名字
                                 {
@@ -659,9 +659,9 @@ namespace ObraRix.Tool
 
 
                     //用于插入块的【插入点】集合
-                    for (int i = 0; i < lisPoint.Count; i++)
+                    for (int i = 0; i < listPoint.Count; i++)
                     {
-                        using (BlockReference brClone = new BlockReference(lisPoint[i], idBtrEnd))
+                        using (BlockReference brClone = new BlockReference(listPoint[i], idBtrEnd))
                         {
                             brClone.Layer = listLayer[i];
                             btr.AppendEntity(brClone);//将复制块添加到模型空间
@@ -796,10 +796,10 @@ namespace ObraRix.Tool
                                     //将块中的文字重新链接到新建的块中
                                     brr=(BlockReference)dbobj2;
                                     DBObjectCollection col3 = new DBObjectCollection();
-                                    bool judge = BlockRecursion(trans, ref brr,col3);
+                                    bool hasTchText = BlockRecursion(trans, ref brr,col3);
                                 
                                     //反向递归将天正文字放到BlockTable
-                                    if (judge)//如果块中包含天正文字
+                                    if (hasTchText)//如果块中包含天正文字
                                     {
                                         foreach (DBObject de in col3)
                                         {
@@ -853,33 +853,33 @@ namespace ObraRix.Tool
         /// 炸开之前深度探查内部天正文字
         /// </summary>
         /// <returns></returns>
-        public static bool BlockRecursion(Transaction acTrans, ref BlockReference tangenTextBr,DBObjectCollection dBObjectCollection1)//ref是传入引用
+        public static bool BlockRecursion(Transaction acTrans, ref BlockReference tangenTextBr,DBObjectCollection explodedObjs)//ref是传入引用
         {
             BlockTableRecord tangenTextBt = (BlockTableRecord)acTrans.GetObject(tangenTextBr.BlockTableRecord, OpenMode.ForWrite,false,true);
 
-            bool flag = false;
+            bool hasTchText = false;
             foreach (ObjectId id in tangenTextBt)
             {
                 Entity e = (Entity)acTrans.GetObject(id, OpenMode.ForWrite, false, true);
                 if (e.ObjectId.ObjectClass.DxfName == "TCH_TEXT")//判断【块对象1】管理的对象是不是天正文字
                 {
-                    flag = true;
+                    hasTchText = true;
                 }
                 else if (e is BlockReference)
                 {
                     BlockReference bre = (BlockReference)e;
                     DBObjectCollection dbObjCol = new DBObjectCollection();
-                    if (BlockRecursion(acTrans, ref bre, dbObjCol)) { flag = true; }//嵌套块中含天正文字
+                    if (BlockRecursion(acTrans, ref bre, dbObjCol)) { hasTchText = true; }//嵌套块中含天正文字
                 }
             }
-            if (flag == true)
+            if (hasTchText == true)
             {
                 DBObjectCollection exploded = new DBObjectCollection();
                 tangenTextBr.Explode(exploded);
                 foreach (DBObject obj in exploded)
                 {
                     BlockReference nestedBr = obj as BlockReference;//嵌套块继续炸开到天正文字所在的一层
-                    if (nestedBr == null || !BlockRecursion(acTrans, ref nestedBr, dBObjectCollection1)) { dBObjectCollection1.Add(obj); }
+                    if (nestedBr == null || !BlockRecursion(acTrans, ref nestedBr, explodedObjs)) { explodedObjs.Add(obj); }
                 }
                 return true;
             }
