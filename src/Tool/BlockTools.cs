@@ -635,7 +635,7 @@ namespace ObraRix.Tool
                                 {
                                     var pso3 = new PromptStringOptions("请输入新块名");
                                     pr = doc.Editor.GetString(pso3);
-                                    if (pr.Status != PromptStatus.OK) { return; ; }
+                                    if (pr.Status != PromptStatus.OK) { return; }
                                     BlockNameForInsert = pr.StringResult;
 
                                     if (bt.Has(BlockNameForInsert))
@@ -903,7 +903,7 @@ namespace ObraRix.Tool
                 else if (entity is DBText)
                 {
                     DBText dbText = entity as DBText;
-                    double min_Y = (double)dbText.Bounds.Value.MinPoint.Y;
+                    double min_Y = dbText.Bounds.Value.MinPoint.Y;
                     double length = dbText.Bounds.Value.MaxPoint.X - dbText.Bounds.Value.MinPoint.X + dbText.Bounds.Value.MinPoint.X;
                     dbText.Position = new Point3d(length, min_Y, 0);
                     dbText.IsMirroredInX = true;
