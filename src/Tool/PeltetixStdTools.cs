@@ -140,7 +140,7 @@ namespace ObraRix.Tool
                     if (ent is BlockReference)
                     {
                         BlockReference blk=ent as BlockReference;
-                        BlockTableRecord blkDef = trans.GetObject(((BlockReference)ent).BlockTableRecord, OpenMode.ForWrite, false, true) as BlockTableRecord;
+                        BlockTableRecord blkDef = trans.GetObject(blk.BlockTableRecord, OpenMode.ForWrite, false, true) as BlockTableRecord;
                         if (blk.AttributeCollection.Count > 0)
                         {
                             DBObject dbObject = trans.GetObject(blk.AttributeCollection[0], OpenMode.ForRead);
