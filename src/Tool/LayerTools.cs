@@ -11,7 +11,6 @@ using Autodesk.AutoCAD.Internal;
 
 using System.Windows.Forms;
 
-using Car = Autodesk.AutoCAD.DatabaseServices;
 using ObraRix.Forms;
 using System.Windows.Controls;
 using System.Windows;
@@ -467,7 +466,7 @@ namespace ObraRix.Tool
         public void BlockLayerToParentLayer(Transaction acTrans, string parentLayerName, string colorName, BlockReference bref)
         {
             // 判断图层是否冻结
-            Car.LayerTableRecord acLyrTblRec = (Car.LayerTableRecord)acTrans.GetObject(bref.LayerId, OpenMode.ForRead);
+            LayerTableRecord acLyrTblRec = (LayerTableRecord)acTrans.GetObject(bref.LayerId, OpenMode.ForRead);
             if (acLyrTblRec.IsFrozen == false)
             {
                 if (parentLayerName!=null)
@@ -499,7 +498,7 @@ namespace ObraRix.Tool
         public void BlockLayerToZeroLayer(Transaction acTrans, string parentLayerName, string colorName, BlockReference bref)
         {
             // 判断图层是否冻结
-            Car.LayerTableRecord acLyrTblRec = (Car.LayerTableRecord)acTrans.GetObject(bref.LayerId, OpenMode.ForRead);
+            LayerTableRecord acLyrTblRec = (LayerTableRecord)acTrans.GetObject(bref.LayerId, OpenMode.ForRead);
             if (acLyrTblRec.IsFrozen == false)
             {
                 if (bref.Layer != "0")
@@ -535,7 +534,7 @@ namespace ObraRix.Tool
         public void EntityLayerToParentLayer(Transaction acTrans, string parentLayerName, string colorName, Entity e)
         {
             // 判断图层是否冻结
-            Car.LayerTableRecord acLyrTblRec = (Car.LayerTableRecord)acTrans.GetObject(e.LayerId, OpenMode.ForRead);
+            LayerTableRecord acLyrTblRec = (LayerTableRecord)acTrans.GetObject(e.LayerId, OpenMode.ForRead);
             if (acLyrTblRec.IsFrozen == false)
             {
                 if (parentLayerName != null)
@@ -567,7 +566,7 @@ namespace ObraRix.Tool
         public void EntityLayerToZeroLayer(Transaction acTrans, string parentLayerName, string colorName, Entity e)
         {
             // 判断图层是否冻结
-            Car.LayerTableRecord acLyrTblRec = (Car.LayerTableRecord)acTrans.GetObject(e.LayerId, OpenMode.ForRead);
+            LayerTableRecord acLyrTblRec = (LayerTableRecord)acTrans.GetObject(e.LayerId, OpenMode.ForRead);
             if (acLyrTblRec.IsFrozen == false)
             {
                 if (e.Layer != "0")
