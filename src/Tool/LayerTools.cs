@@ -201,12 +201,12 @@ namespace ObraRix.Tool
                 }
 
                 var layerTable = ts.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
-                var curLayerStPt =
+                var curLayerRcd =
                     ts.GetObject(entLyr.LayerId, OpenMode.ForWrite, false, true) as
                         LayerTableRecord;
                 foreach (var item in layerTable)
                 {
-                    if (item != curLayerStPt.ObjectId)
+                    if (item != curLayerRcd.ObjectId)
                     {
                         var layer =
                             ts.GetObject(item, OpenMode.ForWrite, false, true) as
@@ -638,7 +638,7 @@ namespace ObraRix.Tool
                 bkkc.AllowNone = true;
                 var bpoc = acDedit.GetKeywords(bkkc);
 
-                var num = 0;
+                var nonBlkCount = 0;
                 foreach (SelectedObject selObject in selSet)
                 {
                     var ent = acT.GetObject(selObject.ObjectId, OpenMode.ForWrite, false, true) as Entity;
@@ -657,10 +657,10 @@ namespace ObraRix.Tool
                     }
                     else
                     {
-                        num++;
+                        nonBlkCount++;
                     }
                 }
-                if (num == selSet.Count)
+                if (nonBlkCount == selSet.Count)
                 {
                     Application.ShowAlertDialog("所选对象中没有块");
                 }
@@ -850,7 +850,7 @@ namespace ObraRix.Tool
 
                 var layerTable = ts.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
 
-                var unLockenLyrs = new List<LayerModel>();
+                var lockedLyrs = new List<LayerModel>();
                 foreach (var item in layerTable)
                 {
                     var layer = ts.GetObject(item, OpenMode.ForRead) as LayerTableRecord;
@@ -861,11 +861,11 @@ namespace ObraRix.Tool
                             Name = layer.Name,
                         };
 
-                        unLockenLyrs.Add(layerModel);
+                        lockedLyrs.Add(layerModel);
                     }
                 }
 
-                if (unLockenLyrs.Count == 0)
+                if (lockedLyrs.Count == 0)
                 {
                     Application.ShowAlertDialog("无可解锁图层！");
                     return;
@@ -873,7 +873,7 @@ namespace ObraRix.Tool
                 var validLyrControl = new LayerOpControl();
 
                 validLyrControl.listModel.LayerList =
-                    new ObservableCollection<LayerModel>(unLockenLyrs);
+                    new ObservableCollection<LayerModel>(lockedLyrs);
                 validLyrControl.layerOpEnum = LayerOpEnum.UnLocked;
                 validLyrControl.originalSource =
                         validLyrControl.listModel.LayerList;
@@ -1006,7 +1006,7 @@ namespace ObraRix.Tool
 
                 var layerTable = ts.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
 
-                var frzLyrs = new List<LayerModel>();
+                var closeLyrs = new List<LayerModel>();
                 foreach (var item in layerTable)
                 {
                     var layer = ts.GetObject(item, OpenMode.ForRead) as LayerTableRecord;
@@ -1017,26 +1017,26 @@ namespace ObraRix.Tool
                             Name = layer.Name,
                         };
 
-                        frzLyrs.Add(layerModel);
+                        closeLyrs.Add(layerModel);
                     }
                 }
 
-                if (frzLyrs.Count == 0)
+                if (closeLyrs.Count == 0)
                 {
                     Application.ShowAlertDialog("无可关闭图层！");
                     return;
                 }
 
-                var frzLyrControl = new LayerOpControl();
+                var closeLyrControl = new LayerOpControl();
 
-                frzLyrControl.listModel.LayerList =
-                    new ObservableCollection<LayerModel>(frzLyrs);
-                frzLyrControl.layerOpEnum = LayerOpEnum.Close;
-                frzLyrControl.originalSource =
-                        frzLyrControl.listModel.LayerList;
-                frzLyrControl.OpName.Text = "可关闭图层";
-                Application.ShowModalWindow(frzLyrControl.window);
-                if (frzLyrControl.boxSelected)
+                closeLyrControl.listModel.LayerList =
+                    new ObservableCollection<LayerModel>(closeLyrs);
+                closeLyrControl.layerOpEnum = LayerOpEnum.Close;
+                closeLyrControl.originalSource =
+                        closeLyrControl.listModel.LayerList;
+                closeLyrControl.OpName.Text = "可关闭图层";
+                Application.ShowModalWindow(closeLyrControl.window);
+                if (closeLyrControl.boxSelected)
                 {
                     var boxEnts =
                         CommonFunction.PromptComFun.BoxSelect(doc.Editor);
@@ -1051,12 +1051,12 @@ namespace ObraRix.Tool
                 }
                 else
                 {
-                    if (!frzLyrControl.btnClicked)
+                    if (!closeLyrControl.btnClicked)
                     {
                         return;
                     }
 
-                    foreach (var item in frzLyrControl.LayerListView.SelectedItems)
+                    foreach (var item in closeLyrControl.LayerListView.SelectedItems)
                     {
                         var itemLayer = item as LayerModel;
                         var lyrRcd =
@@ -1091,12 +1091,12 @@ namespace ObraRix.Tool
                 }
 
                 var layerTable = ts.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
-                var curLayerStPt =
+                var curLayerRcd =
                     ts.GetObject(entLyr.LayerId, OpenMode.ForWrite, false, true) as
                         LayerTableRecord;
                 foreach (var item in layerTable)
                 {
-                    if (item != curLayerStPt.ObjectId)
+                    if (item != curLayerRcd.ObjectId)
                     {
                         var layer =
                             ts.GetObject(item, OpenMode.ForWrite, false, true) as
@@ -1122,17 +1122,17 @@ namespace ObraRix.Tool
             {
                 var layerTable = ts.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
 
-                var frzLyrs = new List<string>();
+                var offLyrs = new List<string>();
                 foreach (var item in layerTable)
                 {
                     var layer = ts.GetObject(item, OpenMode.ForRead) as LayerTableRecord;
                     if (layer.IsOff)
                     {
-                        frzLyrs.Add(layer.Name);
+                        offLyrs.Add(layer.Name);
                     }
                 }
 
-                if (frzLyrs.Count == 0)
+                if (offLyrs.Count == 0)
                 {
                     Application.ShowAlertDialog("无可打开图层！");
                     return;
@@ -1165,17 +1165,17 @@ namespace ObraRix.Tool
             {
                 var layerTable = ts.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
 
-                var frzLyrs = new List<string>();
+                var lockedLyrs = new List<string>();
                 foreach (var item in layerTable)
                 {
                     var layer = ts.GetObject(item, OpenMode.ForRead) as LayerTableRecord;
                     if (layer.IsLocked)
                     {
-                        frzLyrs.Add(layer.Name);
+                        lockedLyrs.Add(layer.Name);
                     }
                 }
 
-                if (frzLyrs.Count == 0)
+                if (lockedLyrs.Count == 0)
                 {
                     Application.ShowAlertDialog("无可解锁图层！");
                     return;
@@ -1256,7 +1256,7 @@ namespace ObraRix.Tool
                 }
 
                 var layerTable = ts.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
-                var curLayerStPt =
+                var curLayerRcd =
                     ts.GetObject(entLyr.LayerId, OpenMode.ForWrite, false, true) as
                         LayerTableRecord;
                 foreach (var item in layerTable)
@@ -1264,7 +1264,7 @@ namespace ObraRix.Tool
                     var layer =
                         ts.GetObject(item, OpenMode.ForWrite, false, true) as
                             LayerTableRecord;
-                    if (item != curLayerStPt.ObjectId &&
+                    if (item != curLayerRcd.ObjectId &&
                         layer.ObjectId != db.Clayer && !layer.IsFrozen)
                     {
                         layer.IsFrozen = true;
