@@ -801,7 +801,7 @@ namespace ObraRix.Tool
                                               oldFont.PitchAndFamily);
                                     acTextSt.Font = newFont;
                                     //****下述代码禁止布局自动创建视窗
-                                    var temp = DotNetARX.Preferences.Display.LayoutCreateViewport =
+                                    DotNetARX.Preferences.Display.LayoutCreateViewport =
                                            false;
                                   
                                     ts2.Commit();
