@@ -196,7 +196,7 @@ namespace ObraRix.Tool
             {
                 Line l = ent as Line;
 
-                LineToHandtail(acTrans, acDb, acBlkTblRec, l, handrailOption, handrailheight);
+                LineToHandrail(acTrans, acDb, acBlkTblRec, l, handrailOption, handrailheight);
             }
             else if (ent is Polyline)
             {
@@ -215,7 +215,7 @@ namespace ObraRix.Tool
                     }
                     foreach (Line l in DrawingLine)
                     {
-                        LineToHandtail(acTrans, acDb, acBlkTblRec, l, handrailOption, handrailheight);
+                        LineToHandrail(acTrans, acDb, acBlkTblRec, l, handrailOption, handrailheight);
                     }
                 }
             }
@@ -247,7 +247,7 @@ namespace ObraRix.Tool
         }
 
         //直线生成栏杆
-        public void LineToHandtail(Transaction acTrans, Database acDb, BlockTableRecord acBlkTblRec, Line line, string handrailOption, double handrailheight)
+        public void LineToHandrail(Transaction acTrans, Database acDb, BlockTableRecord acBlkTblRec, Line line, string handrailOption, double handrailheight)
         {
             //插入block
             Point3d hanglineEndpoint = new Point3d();
