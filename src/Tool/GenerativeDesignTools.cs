@@ -288,14 +288,14 @@ namespace ObraRix.Tool
 
             ObjectId btrId;     //块ID
             String btrName = handrailOption == "玻璃栏杆" ? "筑博栏杆_玻璃" : "筑博栏杆_铁艺";          //二维块名
-            Database SouceBlockDb = new Database(false, true);
+            Database SourceBlockDb = new Database(false, true);
 
             //判断选项，插入铁艺栏杆或玻璃栏杆
             if (handrailOption == "玻璃栏杆")
             {
                 if (System.IO.File.Exists(glass_railings))
                 {
-                    SouceBlockDb.ReadDwgFile(glass_railings, System.IO.FileShare.Read, true, null);
+                    SourceBlockDb.ReadDwgFile(glass_railings, System.IO.FileShare.Read, true, null);
                 }
                 else
                 {
@@ -307,7 +307,7 @@ namespace ObraRix.Tool
 
                 if (System.IO.File.Exists(iron_railings))
                 {
-                    SouceBlockDb.ReadDwgFile(iron_railings, System.IO.FileShare.Read, true, null);
+                    SourceBlockDb.ReadDwgFile(iron_railings, System.IO.FileShare.Read, true, null);
                 }
                 else
                 {
@@ -315,7 +315,7 @@ namespace ObraRix.Tool
                 }
             }
 
-            btrId = acDb.Insert(btrName, SouceBlockDb, false);
+            btrId = acDb.Insert(btrName, SourceBlockDb, false);
             // Create a new block reference
             BlockReference br = new BlockReference(hanglineEndpoint, btrId);
 
@@ -500,11 +500,11 @@ namespace ObraRix.Tool
                     ObjectIdCollection ids = PromptComFun.BoxSelect(doc.Editor);
                     foreach (ObjectId id in ids)
                     {
-                        Entity etyt1 = (Entity)acTrans.GetObject(id, OpenMode.ForRead);
+                        Entity ent = (Entity)acTrans.GetObject(id, OpenMode.ForRead);
 
                         // 获得图层
-                        LayerTableRecord tcLyr1 = acTrans.GetObject(etyt1.LayerId, OpenMode.ForWrite, false, true) as LayerTableRecord;
-                        layernames.Add(tcLyr1.Name);
+                        LayerTableRecord entLyr = acTrans.GetObject(ent.LayerId, OpenMode.ForWrite, false, true) as LayerTableRecord;
+                        layernames.Add(entLyr.Name);
                     }
                 }
                 else
@@ -520,9 +520,9 @@ namespace ObraRix.Tool
                     }
                 }
                 BlockTableRecord selRcd = acTrans.GetObject(acCurDb.CurrentSpaceId, OpenMode.ForRead) as BlockTableRecord;
-                List<string> DwTxts1 = new List<string>();
+                List<string> DwTxts = new List<string>();
                 if (layernames.Count == 0) return;
-                BlockComFun.BlockRecursion(acTrans, selRcd, layernames, GetTextStr, DwTxts1);
+                BlockComFun.BlockRecursion(acTrans, selRcd, layernames, GetTextStr, DwTxts);
 
                 //门窗编号配置文件
                 var dwXml = DwXmlConfig.ReadWindowNumberXml(ObraRix.App.dwNumberXmlPath);
@@ -533,7 +533,7 @@ namespace ObraRix.Tool
                 List<string> strList = new List<string>(dwTypes.Values);
                 Dictionary<string, List<WindowTableCell>> dwTableDic = new Dictionary<string, List<WindowTableCell>>();
                 // 循环读取门窗编号文字
-                foreach (string txt in DwTxts1)
+                foreach (string txt in DwTxts)
                 {
                     //读取门窗编号
 
@@ -1246,16 +1246,16 @@ namespace ObraRix.Tool
 
         public BlockReference GetBlockReference(Database acDb, string bloName, Point3d insPoint, string filePath)
         {
-            Database SouceBlockDb = new Database(false, true);
+            Database SourceBlockDb = new Database(false, true);
             if (System.IO.File.Exists(filePath))
             {
-                SouceBlockDb.ReadDwgFile(filePath, System.IO.FileShare.Read, true, null);
+                SourceBlockDb.ReadDwgFile(filePath, System.IO.FileShare.Read, true, null);
             }
             else
             {
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowAlertDialog("路径" + filePath + "不存在！");
             }
-            ObjectId btrId = acDb.Insert(bloName, SouceBlockDb, false);
+            ObjectId btrId = acDb.Insert(bloName, SourceBlockDb, false);
 
             return new BlockReference(insPoint, btrId);
         }
