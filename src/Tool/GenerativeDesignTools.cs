@@ -417,8 +417,7 @@ namespace ObraRix.Tool
                     //Polyline转ObjectIdCollection
                     ObjectIdCollection ids = new ObjectIdCollection();
                     ids.Add(entity.Id);
-                    Hatch _hatch=new Hatch(){Layer = "A-立面阳台栏杆", PatternScale=patternFillFactor,ColorIndex=8};//横向栏杆填充
-                    Hatch hatch= _hatch;
+                    Hatch hatch=new Hatch(){Layer = "A-立面阳台栏杆", PatternScale=patternFillFactor,ColorIndex=8};//横向栏杆填充
                     acBlkTbl.AppendEntity(hatch);
                     acTrans.AddNewlyCreatedDBObject(hatch, true);
                     hatch.Associative = true;
