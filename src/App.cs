@@ -327,8 +327,7 @@ namespace ObraRix
             try
             {
                 dynamic acadPref = acadPrefs.Files;
-                if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(hatchLocalDir.ToLower()))
-                    acadPref.SupportPath += ";" + hatchLocalDir;
+                AddSupportPath(acadPref, hatchLocalDir);
             }
             catch (System.Exception ee)
             {
@@ -345,8 +344,7 @@ namespace ObraRix
             try
             {
                 dynamic acadPref = acadPrefs.Files;
-                if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(fontLocalDir.ToLower()))
-                    acadPref.SupportPath += ";" + fontLocalDir;
+                AddSupportPath(acadPref, fontLocalDir);
             }
             catch (System.Exception ee)
             {
@@ -363,8 +361,7 @@ namespace ObraRix
             try
             {
                 dynamic acadPref = acadPrefs.Files;
-                if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(lispLocalDir.ToLower()))
-                    acadPref.SupportPath += ";" + lispLocalDir;
+                AddSupportPath(acadPref, lispLocalDir);
             }
             catch (System.Exception ee)
             {
@@ -398,8 +395,7 @@ namespace ObraRix
             try
             {
                 dynamic acadPref = acadPrefs.Files;
-                if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(settingLocalDir.ToLower()))
-                    acadPref.SupportPath += ";" + settingLocalDir;
+                AddSupportPath(acadPref, settingLocalDir);
             }
             catch (System.Exception ee)
             {
@@ -425,6 +421,13 @@ namespace ObraRix
                 
 
             return err;
+        }
+
+        //支持路径中还没有该目录时才添加，重复加载不会重复添加
+        private static void AddSupportPath(dynamic acadPref, string dir)
+        {
+            if (!((string)acadPref.SupportPath).ToLower().Split(';').Contains(dir.ToLower()))
+                acadPref.SupportPath += ";" + dir;
         }
 
         private void DoLogin(object sender, EventArgs e)
